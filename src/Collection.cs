@@ -1,0 +1,23 @@
+using UnityEngine;
+using QuabeRex;
+using DG.Tweening;
+
+/// <summary>
+/// Links a scene object to its CollectionModel.
+/// </summary>
+public class Collection : MonoBehaviour
+{
+    private CollectionModel _model;
+
+    public CollectionModel model
+    {
+        get
+        {
+            return _model;
+        }
+        set
+        {
+            _model = value;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using System;
+using System.Runtime.Serialization.Formatters.Binary;
+
+[Serializable()]
+public class DictionaryOfStringAndInt : SerializableDictionary<string, Int32>{}

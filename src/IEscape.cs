@@ -1,0 +1,6 @@
+/// <summary>
+/// A single boolean query; the interface itself performs no escape action.
+/// </summary>
+public interface IEscape {
+	bool CanEscape();
+}

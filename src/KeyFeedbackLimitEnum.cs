@@ -1,0 +1,7 @@
+/// <summary>
+/// Only member stringKeys, with value 0.
+/// </summary>
+public enum KeyFeedbackLimitEnum
+{
+    stringKeys
+}

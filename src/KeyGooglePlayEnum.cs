@@ -1,0 +1,7 @@
+/// <summary>
+/// Only member taskId, with value 0.
+/// </summary>
+public enum KeyGooglePlayEnum
+{
+    taskId
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Only member cutscene, value 0.
+/// </summary>
+public enum KeyLevelWinFeedbackConfigEnum
+{
+    cutscene
+}

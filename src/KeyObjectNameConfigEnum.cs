@@ -1,0 +1,7 @@
+/// <summary>
+/// Only member active, value 0.
+/// </summary>
+public enum KeyObjectNameConfigEnum
+{
+    active
+}

@@ -1,0 +1,5 @@
+public enum PoolObjectResource
+{
+    Resource,
+    AssetsBundle
+}

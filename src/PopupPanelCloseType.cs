@@ -1,0 +1,9 @@
+/// <summary>
+/// Close is 0, so an unset close type reads as Close.
+/// </summary>
+public enum PopupPanelCloseType
+{
+	Close,
+	OK,
+	Goto
+}

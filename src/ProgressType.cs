@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Serializable and stored by integer; Speed is 0 and Step is 1.
+/// </summary>
+[Serializable]
+public enum ProgressType
+{
+    Speed,
+    Step
+}
