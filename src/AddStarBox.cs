@@ -30,6 +30,6 @@ public class AddStarBox : PopupPanel {
     }
 
     public void OnClose() {
-        PopupPanelManager.Current.HideAddStarBox(this);
+        PopupPanelManager.Current.HideAddStarBox(this, PopupPanelCloseType.Close);
     }
 }

@@ -591,7 +591,7 @@ public class AssetUtility
     }
     
     //方块，卡通，实物物体
-    public static Element CreateElement(ElementModel model, bool mask)
+    public static Element CreateElement(ElementModel model, bool mask = false)
     {
         string path = null;
         string particlePath = null;
@@ -1495,7 +1495,7 @@ public class AssetUtility
     //hop飞到收集框的目标物品
     public static GameObject CreateFlyingTargetByTargetModel(TargetModel target)
     {
-        if (target.type == API.ItemType.Element)
+        if (target.type == ItemType.Element)
         {
             var elementType = (ElementType)target.subType;
             ElementModel elementModel = null;
@@ -1536,7 +1536,7 @@ public class AssetUtility
                 return AssetUtility.CreateElement(elementModel, false).gameObject;
             }
         }
-        else if (target.type == API.ItemType.Obstacle)
+        else if (target.type == ItemType.Obstacle)
         {
             var obstacleType = (ObstacleType)target.subType;
             ObstacleModel obstacleModel = null;
@@ -1551,7 +1551,7 @@ public class AssetUtility
                 return AssetUtility.CreateObstacle(obstacleModel, false).gameObject;
             }
         }
-        else if (target.type == API.ItemType.Addition)
+        else if (target.type == ItemType.Addition)
         {
             var additionType = (AdditionType)target.subType;
             switch (additionType)

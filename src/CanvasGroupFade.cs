@@ -40,7 +40,7 @@ public class CanvasGroupFade : MonoBehaviour
 		}
 	}
 
-	public void FadeInAnim(Action actionCallBack)
+	public void FadeInAnim(Action actionCallBack = null)
 	{
 		if (canvasGroup != null)
 		{
@@ -54,7 +54,7 @@ public class CanvasGroupFade : MonoBehaviour
 		}
 	}
 
-	public void FadeOutAnim(Action actionCallBack)
+	public void FadeOutAnim(Action actionCallBack = null)
 	{
 		if (canvasGroup != null)
 		{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuabeRex;
-using DG.Tweening;
 
 /// <summary>
 /// Links a scene object to its CollectionModel.

@@ -48,7 +48,7 @@ public class CutsceneManager : MonoBehaviour
         get { return SingleObject.Get<CutsceneManager>(); }
     }
 
-    public Cutscene Play(string cutsceneName, CutsceneStartType startType, bool trackable)
+    public Cutscene Play(string cutsceneName, CutsceneStartType startType, bool trackable = false)
     {
         if (string.IsNullOrEmpty(cutsceneName))
             return null;

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using QuabeRex;
 using QuabeRex.Utils;
-using DG.Tweening;
 
 /// <summary>
 ///     钻石商店Box.

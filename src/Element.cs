@@ -355,7 +355,7 @@ public class Element : ItemView
 	}
 
 	#region Animations
-	public void ShowTriggerAnim(CellModel[] triggers, float flyTime)
+	public void ShowTriggerAnim(CellModel[] triggers = null, float flyTime = 0f)
 	{
 		if (element.type == ElementType.JamJar)
 		{

@@ -17,5 +17,6 @@ public enum ElementColor
 	MagicMirror,
 	AlternaterColor,
 	MushroomColor,
-	Popcorn
+	Popcorn,
+	Orange
 }

@@ -740,7 +740,7 @@ public class ElementModel : ItemModel
         return e;
     }
 
-    public static ElementModel CreateBomb(BombType type, ElementColor color)
+    public static ElementModel CreateBomb(BombType type, ElementColor color = ElementColor.None)
     {
         ElementModel e = new ElementModel(ElementType.Bomb, (int)type, color);
         return e;

@@ -3,6 +3,7 @@
 /// </summary>
 public enum EliminateResult {
 	None,
+	Nothing = None,
 	CollectionCollect,
 	ObstacleBreak,
 	JamSpread,

@@ -10,7 +10,7 @@ public class FlyProp : MonoBehaviour {
     public Text labelCoinReward;
     public Vector2 targetScale = Vector2.one;
 
-    public void Fly(System.Action flyItemGenerateOver, System.Action flyOver)
+    public void Fly(System.Action flyItemGenerateOver, System.Action flyOver = null)
     {
         // Works on a copy of the item. Every type except the four listed shrinks to 0.1 scale as
         // it reaches its target.

@@ -5,5 +5,7 @@ public enum FriendType
 {
     Facebook = 0x2,
     MM = 0x4,
+    Handbook = MM,
+    NotFBFriends = MM,
     All = 0x6
 }

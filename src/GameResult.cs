@@ -4,6 +4,7 @@
 public enum GameResult
 {
     Pass,
+    Win = Pass,
     Fail,
     Quit
 }

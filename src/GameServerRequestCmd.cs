@@ -26,5 +26,6 @@ public enum GameServerRequestCmd
 	askGift,
 	getUserGiftRecord,
 	getUserFirstFacebookReward,
-	setUserFirstFacebookReward
+	setUserFirstFacebookReward,
+	replyMail
 }

@@ -14,7 +14,7 @@ public class HopUIDailyBonusEntry : MapButtonEntry
 
         base.Awake();
         // base.Awake must run first, because Show needs the container it finds.
-        if (QuabeRex.Singleton<GameManager>.Instance.User.dailybonus.Check())
+        if (QuabeRex.Singleton<GameManager>.Instance.User.dailybonus.Check(dayIndex))
         {
             Show();
         }

@@ -94,7 +94,7 @@ public class LevelBottomBarItem : MonoBehaviour
                 // Add 5 Moves is used at once, taking one prop, and also goes through the bar
                 // press below.
                 LevelController.Current.level.moves += 5;
-                GameManager.Instance.User.ReduceProp(PropsType.Add5Moves, 1);
+                GameManager.Instance.User.ReduceProp(PropsType.Add5Moves, 1, TrackGotSource.none);
             }
             else
             {

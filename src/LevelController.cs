@@ -1361,7 +1361,7 @@ public class LevelController : MonoBehaviour {
     {
         List<CellModel> cells = Engine.Instance.GetAdjacentCells(targetCell.row, targetCell.col, 1, 0, (CellModel cell) => {
             return cell.isSwappable;
-        });
+        }, true);
         return Singleton<TutorManager>.Instance.CheckCellClickable(cells);
     }
 

@@ -77,7 +77,7 @@ public class LevelLog
 	public void AddStartPropUsed(StartPropType type, int num = 1)
 	{
 		// NONE is never counted, neither in usedProps nor in numProps.
-		if (type == StartPropType.NONE) return;//StartPropType为NONE的道具不允许使用
+		if (type == StartPropType.None) return;//StartPropType为NONE的道具不允许使用
 		// Start props and in-level props share usedProps; the system id keeps their keys apart by
 		// item type.
 		string id = UserModel.GetSystemId(SysteItemType.StartProp, type);

@@ -13,5 +13,6 @@ public enum LevelProgressIconType
     Compote2,
     Cup2,
     Sofa2,
-    Vase2
+    Vase2,
+    Unknown
 }

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using QuabeRex;
 using UnityEngine;
 
@@ -171,7 +170,7 @@ public class LevelRequirePreview : PopupPanel, UICacheInfo
         for (int i = 0; i < reqs.Count; i++)
         {
             TargetModel item = reqs[i];
-            if (item.type != RequireType.None)
+            if (item.type != ItemType.None)
             {
                 effectedReqs.Add(item);
             }

@@ -364,7 +364,7 @@ public class MailManager {
 			GameManager.Instance.User.GetAward(awardItems);
 			if(hasFriendRequest){
 				//当收到了加好友的时候会顺带请求朋友列表
-				GameServerHelper.Instance.GetFriendListDelay();
+				GameServerHelper.Instance.GetFriendListDelay(GameServerHelper.Instance.retryDelay);
 			}
 		}
 		for(int i = ids.Length - 1; i >= 0; i--){

@@ -114,7 +114,7 @@ public class MapBuildingInfoObject : MonoBehaviour
 				TaskInfo info = MapManager.Current.User.GetTaskInfo (id);
 				// The task is marked Finish before the end-of-build cutscene plays.
 				info.SetStatus (TaskStatus.Finish);
-				CutsceneManager.Current.Play (TaskConfig.Current.GetItem (id).eBuildCutsceneId, CutsceneStartType.Task);
+				CutsceneManager.Current.Play (TaskConfig.Current.GetItem (id).eBuildCutsceneId, CutsceneStartType.Task, true);
 			}
 		}
 	}

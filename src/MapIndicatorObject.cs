@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using QuabeRex;
 
 /// <summary>
 /// Icon floating over a customisable item; its child named after the active mode is the only one

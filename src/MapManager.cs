@@ -49,7 +49,7 @@ public class MapManager : MonoBehaviour
         {
             if (_user == null)
             {
-                _user = UserModel.Create(false);
+                _user = UserModel.Create(false, null, UserDataDeserializeType.Local);
             }
             return _user;
         }
@@ -142,7 +142,7 @@ public class MapManager : MonoBehaviour
         {
             if (item.Value.IsActive && !item.Value.IsUnlock)
             {
-                if (AssetBundleManager.Instance.HasMissingAssets())
+                if (AssetBundleManager.Instance.HasMissingAssets(false))
                 {
                     PopupPanelManager.Current.ShowResourcesDownloadBox();
                 }
@@ -234,10 +234,10 @@ public class MapManager : MonoBehaviour
 
         // NextPoints is kept until it can act, so it waits across frames; when it fires, the
         // locked set is cleared.
-        if (NextPoints != null && NextPoints.CanAction())
+        if (NextPoints != null && NextPoints.CanAction(false))
         {
             ResetLockMapPoints();
-            NextPoints.TriggerAction();
+            NextPoints.TriggerAction(true);
             NextPoints = null;
         }
 
@@ -248,9 +248,9 @@ public class MapManager : MonoBehaviour
         {
             MapPoint point = _lockMapPoints[i];
             // IsAction guards against retriggering a point that is already running its action.
-            if (!point.IsAction() && point.CanAction())
+            if (!point.IsAction() && point.CanAction(true))
             {
-                point.TriggerAction();
+                point.TriggerAction(false);
             }
         }
 
@@ -266,7 +266,7 @@ public class MapManager : MonoBehaviour
         Dictionary<string, MapCharactorObject>.Enumerator ie2 = Charactors.GetEnumerator();
         while (ie2.MoveNext())
         {
-            if (ie2.Current.Value.IsFreeStatus())
+            if (ie2.Current.Value.IsFreeStatus(true, true))
             {
                 ie2.Current.Value.ChangeMapPoint();
             }
@@ -445,7 +445,7 @@ public class MapManager : MonoBehaviour
                 {
                     continue;
                 }
-                CutsceneManager.Current.Play(item.sBuildCutsceneId, CutsceneStartType.Task);
+                CutsceneManager.Current.Play(item.sBuildCutsceneId, CutsceneStartType.Task, true);
                 var cutscene = CutsceneManager.Current.Get(item.sBuildCutsceneId);
                 // Replay straight after Play puts the build cutscene into its state at once; Get
                 // must return it or this throws.
@@ -648,7 +648,7 @@ public class MapManager : MonoBehaviour
                 new MTDelayTime(10f),
                 new MTRemoveSelf());
             go.transform.position = hit.point;
-            obj.MoveTo(go.transform);
+            obj.MoveTo(go.transform, null);
         }
     }
 

@@ -3,7 +3,6 @@ using QuabeRex;
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using DG.Tweening;
 
 /// <summary>
 /// Map screen container: tab toggles, each paired by index with a MapUIBase panel for one

@@ -5,5 +5,7 @@ public enum PopupPanelCloseType
 {
 	Close,
 	OK,
-	Goto
+	Goto,
+	CloseButton,
+	HideButton
 }

@@ -584,7 +584,7 @@ public class PopupPanelManager : MonoBehaviour,
     /// Decides whether the level start box may appear, and shows a different box when it may not.
     /// Checks run in order and the first match returns.
     /// </summary>
-    public void ShowStartBox(int level, PopupPanelWayType wayType, ShowStartBoxReason reason, Action onLoadDone = null) {
+    public void ShowStartBox(int level, PopupPanelWayType wayType, ShowStartBoxReason reason = ShowStartBoxReason.keepSameReason, Action onLoadDone = null) {
         // When a test level config is set and no start box exists, the map scene is loaded instead
         // of any box.
         if (LevelEditor.LevelEditorController.testLevelConf != null && LevelStart.Current == null)  {

@@ -1,5 +1,5 @@
 /// <summary>
-/// All values are implicit, from Default 0 through CoinSaleGiftBox 67; inserting a member renumbers
+/// All values are implicit, from Default 0 through StartNextLevelBox 69; inserting a member renumbers
 /// everything after it, so add new panels at the end.
 /// </summary>
 public enum PopupPanelType
@@ -75,5 +75,7 @@ public enum PopupPanelType
     /// </summary>
     Alert_NoAds,
     VideoAdsRewardBox,
-    CoinSaleGiftBox
+    CoinSaleGiftBox,
+    Start,
+    StartNextLevelBox
 }

@@ -4,6 +4,7 @@
 public enum PopupPanelWayType
 {
             Normal = 0,
+            DEFAULT = 0,
             Recover = 1,
             SLIDE_UP = 2,
             SLIDE_DOWN = 3,

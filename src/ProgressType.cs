@@ -7,5 +7,6 @@ using System;
 public enum ProgressType
 {
     Speed,
+    PER_DELTA = Speed,
     Step
 }

@@ -18,7 +18,7 @@ public class PurchasePromptBoxInfo
 
     public IAPItem item;
 
-    public PurchasePromptBoxInfo(MTPurchaseResult type_, IAPItem item_, OnExitEvent eEvent, object parameter_)
+    public PurchasePromptBoxInfo(MTPurchaseResult type_, IAPItem item_, OnExitEvent eEvent = null, object parameter_ = null)
     {
         type = type_;
         item = item_;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using I2.Loc;
 using QuabeRex;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 /// <summary>
-/// None is 0; LauncherScene 1 through LevelEditorScene 4.
+/// None is 0; LauncherScene 1 through Menu 5.
 /// </summary>
 public enum SceneType
 {
@@ -7,5 +7,6 @@ public enum SceneType
 	LauncherScene,
 	MapScene,
 	LevelScene,
-	LevelEditorScene
+	LevelEditorScene,
+	Menu
 }

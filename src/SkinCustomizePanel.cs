@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using I2.Loc;
 using QuabeRex;
 using QuabeRex.Actions;
 
@@ -377,7 +376,7 @@ public class SkinCustomizePanel : ContentUIBase<SkinCustomizePanel>
 			
 				mapObj.SetSkin (skinItem.index);
 				if (isInitSkin) {
-					mapObj.PlaySkeletonAnim();
+					mapObj.PlaySkeletonAnim(mapObj.MapObjectItem.skinAnim);
 				}
 				else
 				{	

@@ -1,5 +1,5 @@
 /// <summary>
-/// AutoLogin is 0; SettingPanel is last at 6.
+/// AutoLogin is 0; SendContacts is last at 8.
 /// </summary>
 public enum SocialTrackSource
 {
@@ -9,5 +9,7 @@ public enum SocialTrackSource
 	SendGiftPanel,
 	AskGiftPanel,
 	RoomCompletePanel,
-	SettingPanel
+	SettingPanel,
+	AskContacts,
+	SendContacts
 }

@@ -74,7 +74,7 @@ public class TaskInfo
     /// Sets the status.
     /// </summary>
     /// <param name="value">Value.</param>
-    public void SetStatus(TaskStatus value, bool triggerEvent)
+    public void SetStatus(TaskStatus value, bool triggerEvent = true)
     {
         TaskStatus oldStatus = _status;
         // The new status is stored before the cascade so dependent tasks already see this one as

@@ -7,6 +7,7 @@ using System;
 public enum TaskStatus
 {
     Unactive,
+    Unfit = Unactive,
     Active,
     Build,
     Finish

@@ -1641,7 +1641,7 @@ public class UserModel
         }
     }
 
-    public int GetProp(PropsType type, bool correct)
+    public int GetProp(PropsType type, bool correct = true)
     {
         return GetProp(GetSystemId(SysteItemType.Prop, type), correct);
     }
@@ -1668,7 +1668,7 @@ public class UserModel
         }
     }
 
-    public int GetStartProp(StartPropType type, bool correct)
+    public int GetStartProp(StartPropType type, bool correct = true)
     {
         return GetProp(GetSystemId(SysteItemType.StartProp, type), correct);
     }
@@ -2802,7 +2802,7 @@ public class UserModel
     /// Keys look like "Prop-Spoon". Integer subtypes are cast to the matching enum so they give the
     /// same key as the enum value would.
     /// </summary>
-    public static string GetSystemId(SysteItemType type, object subType)
+    public static string GetSystemId(SysteItemType type, object subType = null)
     {
         string typeName;
         if (type == SysteItemType.Prop)

@@ -574,7 +574,7 @@ namespace CinemaDirector
                         break;
                     }
                 }
-                OpenGiftView.Data box_data = new OpenGiftView.Data(BonusDataManager.Instance.AwardList, "UIRewardAnimation/BonusGift", goldPropertyDelay);
+                OpenGiftView.Data box_data = new OpenGiftView.Data(BonusDataManager.Instance.AwardList, "UIRewardAnimation/BonusGift", goldPropertyDelay, null, null);
                 PopupPanelManager.Current.ShowOpenGiftView(box_data);
             }
         }

@@ -1,0 +1,9 @@
+namespace QuabeRex.Utils
+{
+    public enum DeviceIDType
+    {
+        AAID,
+        IDFA,
+        IDFV
+    }
+}

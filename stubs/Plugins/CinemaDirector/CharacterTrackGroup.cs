@@ -1,0 +1,7 @@
+// Stand-in for Cinema Director's CharacterTrackGroup: an actor track group whose actor is a character.
+namespace CinemaDirector
+{
+    public class CharacterTrackGroup : ActorTrackGroup
+    {
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Cinema Director's IRevertable: an item that can record the state it changes so the cutscene can put it back.
+namespace CinemaDirector.Helpers
+{
+    public interface IRevertable
+    {
+        RevertMode EditorRevertMode { get; set; }
+        RevertMode RuntimeRevertMode { get; set; }
+        RevertInfo[] CacheState();
+    }
+}

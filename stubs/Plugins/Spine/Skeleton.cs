@@ -1,0 +1,30 @@
+// Stand-in for Spine's Skeleton: keeps its data, skin and alpha; posing has nothing to draw here.
+namespace Spine {
+	public class Skeleton {
+		private readonly SkeletonData _data;
+		private Skin _skin;
+
+		public float A = 1;
+
+		public Skeleton (SkeletonData data) {
+			_data = data;
+		}
+
+		public SkeletonData Data { get { return _data; } }
+		public Skin Skin { get { return _skin; } }
+
+		public void SetSkin (string skinName) {
+			_skin = new Skin(skinName);
+		}
+
+		public void SetToSetupPose () {
+		}
+
+		public void PoseWithAnimation (string animationName, float time, bool loop = false) {
+			PoseWithAnimation(_data.FindAnimation(animationName), time, loop);
+		}
+
+		public void PoseWithAnimation (Animation animation, float time, bool loop = false) {
+		}
+	}
+}

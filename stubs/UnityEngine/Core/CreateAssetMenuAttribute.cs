@@ -1,0 +1,15 @@
+// Stand-in for Unity's CreateAssetMenuAttribute: an editor menu entry with no effect at run time.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CreateAssetMenuAttribute : Attribute
+    {
+        public string menuName { get; set; }
+
+        public string fileName { get; set; }
+
+        public int order { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Unity's HorizontalWrapMode: whether text wraps or overflows sideways.
+namespace UnityEngine
+{
+    public enum HorizontalWrapMode
+    {
+        Wrap,
+        Overflow
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's RenderMode: how a Canvas is placed on screen.
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+}

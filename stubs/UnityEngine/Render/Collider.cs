@@ -1,0 +1,8 @@
+// Stand-in for Unity's Collider: a 3D collision shape that is only switched on or off; physics does nothing.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+}

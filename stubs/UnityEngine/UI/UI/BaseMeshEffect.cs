@@ -1,0 +1,15 @@
+// Stand-in for Unity's BaseMeshEffect: a component that modifies the mesh of the Graphic beside it.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class BaseMeshEffect : UIBehaviour
+    {
+        protected Graphic graphic
+        {
+            get { return GetComponent<Graphic>(); }
+        }
+
+        public abstract void ModifyMesh(VertexHelper vh);
+    }
+}

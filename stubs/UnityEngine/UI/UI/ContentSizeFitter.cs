@@ -1,0 +1,24 @@
+// Stand-in for Unity's ContentSizeFitter: keeps how each axis fits its content; no layout is computed.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
+    {
+        public enum FitMode
+        {
+            Unconstrained,
+            MinSize,
+            PreferredSize,
+        }
+
+        public FitMode horizontalFit { get; set; }
+
+        public FitMode verticalFit { get; set; }
+
+        public virtual void SetLayoutHorizontal() { }
+
+        public virtual void SetLayoutVertical() { }
+    }
+}
