@@ -145,7 +145,7 @@ public class AddFiveStep : PopupPanel
         //余额不足
         if(cost > currentCash)
         {
-            PopupPanelManager.Current.ShowDiamondShopBox(new DiamondShopBoxInfo(PaySourceVia.AddFiveStep));
+            PopupPanelManager.Current.ShowDiamondShopBox(new DiamondShopBoxInfo(PaySourceVia.AddFiveStep, null, null));
             return;
         }
         GameManager.Instance.User.ReduceCash(cost, UseCashSourceType.AddFiveMoves);

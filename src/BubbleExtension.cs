@@ -35,7 +35,7 @@ public static class BubbleExtension
         return resouce;
     }
 
-    public static void SetBubbleParent(Transform parent, Canvas canvas)
+    public static void SetBubbleParent(this Transform parent, Canvas canvas)
     {
         bubbleParent = parent;
         if (canvas == null)

@@ -713,7 +713,7 @@ public class CheatPanel : PopupPanel
 				{
 					// Serializes local data and reads it back in server-override mode, which makes
 					// the full-pull path run against the local state.
-					string userDataStr = GameManager.Instance.User.SerializeToJson(UserDataSerializeType.Local);
+					MTJSONObject userDataStr = GameManager.Instance.User.SerializeToJson(UserDataSerializeType.Local);
 					GameManager.Instance.User.DeserializeFromJson(userDataStr, UserDataDeserializeType.ServerOverride);
 				}
 				break;

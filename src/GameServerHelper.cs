@@ -128,7 +128,7 @@ public class GameServerHelper : MonoBehaviour
 
     public void AddOfflineSyncUser(UserModel user)
     {
-        if (user.LoginPlatform == EPlatformType.None)
+        if (user.LoginPlatform == PlatformType.None)
         {
             return;
         }

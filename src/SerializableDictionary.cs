@@ -1,18 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 
 /// <summary>
-/// A Dictionary that BinaryFormatter can write and read back as its own type.
+/// A Dictionary marked serializable; concrete types such as DictionaryOfStringAndInt close its
+/// type arguments, since serializers that store fields take no open generic types.
 /// </summary>
 [Serializable]
 public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
 {
-    public SerializableDictionary()
-    {
-    }
-
-    protected SerializableDictionary(SerializationInfo info, StreamingContext context) : base(info, context)
-    {
-    }
 }

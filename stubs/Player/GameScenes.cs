@@ -1,17 +1,34 @@
 // Stand-in for the game's scene files: each scene of the build, in build-index order, with the root scripts it holds.
+using QuabeRex;
 using UnityEngine;
 
 public static class GameScenes {
     public static void Declare() {
         EngineLoop.DeclareScene("LauncherLoaderScene", () => Root("LauncherLoader", typeof(LauncherLoader)));
-        EngineLoop.DeclareScene("LauncherScene", () => { });
+        EngineLoop.DeclareScene("LauncherScene", () => {
+            MainCamera();
+        });
         EngineLoop.DeclareScene("MapScene", () => { });
-        EngineLoop.DeclareScene("LevelScene", () => { });
+        EngineLoop.DeclareScene("LevelScene", () => {
+            MainCamera(typeof(CameraAdapter)).GetComponent<Camera>().orthographic = true;
+            Root("UI", typeof(RectTransform), typeof(Canvas));
+        });
         EngineLoop.DeclareScene("LevelEditorScene", () => { });
-        EngineLoop.DeclareScene("LoadingScene", () => { });
+        EngineLoop.DeclareScene("LoadingScene", () => {
+            MainCamera();
+        });
     }
 
     private static GameObject Root(string name, params System.Type[] scripts) {
         return new GameObject(name, scripts);
+    }
+
+    private static GameObject MainCamera(params System.Type[] scripts) {
+        GameObject camera = Root("Main Camera", typeof(Camera));
+        camera.tag = "MainCamera";
+        foreach (System.Type script in scripts) {
+            camera.AddComponent(script);
+        }
+        return camera;
     }
 }

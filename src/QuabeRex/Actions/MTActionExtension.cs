@@ -14,9 +14,6 @@ namespace QuabeRex.Actions
             return MTActionManager.RunActions(target, action);
         }
 
-        /// <summary>
-        /// The actions run one after another.
-        /// </summary>
         public static MTActionState RunActions(this GameObject target, params MTFiniteTimeAction[] actions)
         {
             return MTActionManager.RunActions(target, actions);

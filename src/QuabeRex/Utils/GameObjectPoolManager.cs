@@ -7,10 +7,11 @@ namespace QuabeRex.Utils
 {
     /// <summary>
     /// Keeps ready-made inactive instances of prefabs. Each config names a prefab, the place it
-    /// serves (map, level, or Global for both), its group and how many instances to keep. When
-    /// the game moves to another place, DynamicConfigPool decides each config's countReal for it
-    /// and the pools are filled or emptied to match. Get hands out a pooled instance, Release
-    /// takes instances back while their pool has room and destroys the rest.
+    /// serves (map, level, or Global for both), its group and how many instances to keep. The
+    /// place follows GameManager's scene type; when it changes, DynamicConfigPool decides each
+    /// config's countReal for the new place and the pools are filled or emptied to match. Get
+    /// hands out a pooled instance, Release takes instances back while their pool has room and
+    /// destroys the rest. The first manager is kept across scenes; later ones remove themselves.
     /// </summary>
     public class GameObjectPoolManager : MonoBehaviour
     {
@@ -33,6 +34,7 @@ namespace QuabeRex.Utils
 
         private readonly Dictionary<string, Stack<PooledObj>> _pools = new Dictionary<string, Stack<PooledObj>>();
         private readonly Dictionary<string, PoolObjConfig> _configsByPath = new Dictionary<string, PoolObjConfig>();
+        private GameManager _gameManager;
 
         private void Awake()
         {
@@ -47,7 +49,11 @@ namespace QuabeRex.Utils
 
         private void Update()
         {
-            PoolPlace place = PlaceOfScene(Singleton<GameManager>.Instance.CurrSceneType);
+            if (_gameManager == null)
+            {
+                _gameManager = FindObjectOfType<GameManager>();
+            }
+            PoolPlace place = _gameManager == null ? PoolPlace.None : PlaceOfScene(_gameManager.CurrSceneType);
             if (place != _curPlace)
             {
                 ChangePlace(place);

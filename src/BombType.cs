@@ -1,0 +1,17 @@
+/// <summary>
+/// The bomb sub-type of a Bomb or Fish element. BigBomb2x2 is 8, as the level data and
+/// GameConfig.GetMaxHP have it.
+/// </summary>
+public enum BombType
+{
+    None,
+    Horizontal,
+    Vertical,
+    Square,
+    Color,
+    Cross,
+    Dye,
+    Area3x3,
+    BigBomb2x2,
+    Layer5x5
+}

@@ -1,0 +1,10 @@
+public enum ConfEnumsFileEnum
+{
+    CommonConf,
+    PropConf,
+    StartPropConf,
+    ElimConf,
+    LevelReward,
+    LevelSupply,
+    PropPay
+}

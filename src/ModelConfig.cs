@@ -1,0 +1,4 @@
+public static class ModelConfig
+{
+    public static bool ShowDebug = false;
+}

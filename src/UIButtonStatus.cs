@@ -1,0 +1,6 @@
+public enum UIButtonStatus
+{
+    enable,
+    disenable,
+    loading
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// What took stars away from the player.
+/// </summary>
+public enum UseStarSourceType
+{
+    Cheat
+}
