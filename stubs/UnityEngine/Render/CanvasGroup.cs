@@ -1,4 +1,4 @@
-// Stand-in for Unity's CanvasGroup: keeps the group's alpha and interaction flags.
+// Stand-in for Unity's CanvasGroup: keeps the group's alpha and whether it blocks raycasts.
 namespace UnityEngine
 {
     public class CanvasGroup : Behaviour

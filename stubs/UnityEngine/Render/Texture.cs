@@ -6,7 +6,7 @@ namespace UnityEngine
         protected int _width = 2;
         protected int _height = 2;
 
-        public virtual int width { get { return _width; } set { _width = value; } }
-        public virtual int height { get { return _height; } set { _height = value; } }
+        public virtual int width { get { return _width; } }
+        public virtual int height { get { return _height; } }
     }
 }

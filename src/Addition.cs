@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/// <summary>
+/// The view of a cell's addition. Masking by the grid applies to the pooled art under it.
+/// </summary>
+public class Addition : MonoBehaviour
+{
+    private AdditionModel _model;
+
+    private bool _isGridMasked;
+
+    private GameObject _pooledObj;
+
+    public AdditionModel model
+    {
+        get { return _model; }
+        set { _model = value; }
+    }
+
+    public AdditionModel addition
+    {
+        get { return _model; }
+    }
+
+    public GameObject pooledObj
+    {
+        get { return _pooledObj; }
+        set
+        {
+            _pooledObj = value;
+            ApplyMask();
+        }
+    }
+
+    public bool isGridMasked
+    {
+        get { return _isGridMasked; }
+        set
+        {
+            _isGridMasked = value;
+            ApplyMask();
+        }
+    }
+
+    private void ApplyMask()
+    {
+        if (_pooledObj == null || LevelController.Current == null || LevelController.Current.gridMask == null)
+        {
+            return;
+        }
+        if (_isGridMasked)
+        {
+            LevelController.Current.gridMask.MaskGameObject(_pooledObj);
+        }
+        else
+        {
+            LevelController.Current.gridMask.UnmaskGameObject(_pooledObj);
+        }
+    }
+}
