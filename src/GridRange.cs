@@ -37,6 +37,11 @@ public class GridRange
         return row >= minRow && row <= maxRow && col >= minCol && col <= maxCol;
     }
 
+    public bool Contains(GridPosition pos)
+    {
+        return Contains(pos.row, pos.col);
+    }
+
     /// <summary>
     /// True when every cell of the other range lies in this one.
     /// </summary>

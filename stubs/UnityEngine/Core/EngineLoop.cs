@@ -25,6 +25,7 @@ namespace UnityEngine
         }
 
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+        private static readonly List<Behaviour> _engineComponents = new List<Behaviour>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<Invocation> _invokes = new List<Invocation>();
         private static readonly List<PendingDestroy> _destroys = new List<PendingDestroy>();
@@ -74,6 +75,11 @@ namespace UnityEngine
             }
             SendToStarted(scripts, "FixedUpdate");
             SendToStarted(scripts, "Update");
+            foreach (Behaviour component in _engineComponents.ToArray())
+            {
+                if (!component.IsDestroyed && component.isActiveAndEnabled)
+                    ((IFrameUpdate)component).FrameUpdate();
+            }
             RunInvokes();
             RunCoroutines(false);
             SendToStarted(scripts, "LateUpdate");
@@ -81,6 +87,7 @@ namespace UnityEngine
             SceneManager.ProcessPending(true);
             RunDestroys();
             _behaviours.RemoveAll(b => b.IsDestroyed);
+            _engineComponents.RemoveAll(b => b.IsDestroyed);
         }
 
         public static void Reset()
@@ -88,6 +95,7 @@ namespace UnityEngine
             foreach (GameObject root in SceneManager.AllRoots())
                 MarkDestroyed(root);
             _behaviours.Clear();
+            _engineComponents.Clear();
             _coroutines.Clear();
             _invokes.Clear();
             _destroys.Clear();
@@ -155,6 +163,11 @@ namespace UnityEngine
             }
             foreach (Transform child in t.Children.ToArray())
                 SendToTree(child, message);
+        }
+
+        internal static void AddFrameUpdate(Behaviour component)
+        {
+            _engineComponents.Add(component);
         }
 
         internal static void AddBehaviour(MonoBehaviour script)

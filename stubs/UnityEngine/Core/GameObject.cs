@@ -131,6 +131,8 @@ namespace UnityEngine
             MonoBehaviour script = component as MonoBehaviour;
             if (script != null)
                 EngineLoop.AddBehaviour(script);
+            else if (component is IFrameUpdate)
+                EngineLoop.AddFrameUpdate((Behaviour)component);
             return component;
         }
 

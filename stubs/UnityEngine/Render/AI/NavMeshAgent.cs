@@ -1,7 +1,7 @@
 // Stand-in for Unity's NavMeshAgent: no navmesh; each frame its Update moves the transform in a straight line toward the destination at speed.
 namespace UnityEngine.AI
 {
-    public class NavMeshAgent : Behaviour
+    public class NavMeshAgent : Behaviour, IFrameUpdate
     {
         private Vector3 _destination;
         private bool _hasPath;
@@ -35,7 +35,7 @@ namespace UnityEngine.AI
             return true;
         }
 
-        private void Update()
+        void IFrameUpdate.FrameUpdate()
         {
             if (!_hasPath)
                 return;
