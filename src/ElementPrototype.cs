@@ -53,9 +53,14 @@ public class ElementPrototype
         return element.type == _type && (_color == ElementColor.None || element.color == _color) && (_subType == 0 || element.subType == _subType);
     }
 
+    /// <summary>
+    /// A new piece of this kind; fireworks and sub-type 3 bombs start with 2 hp, as the level
+    /// generators drop them.
+    /// </summary>
     public ElementModel CreateElementModel()
     {
-        return new ElementModel(_type, _subType, _color);
+        int hp = (_type == ElementType.FireWork || (_type == ElementType.Bomb && _subType == 3)) ? 2 : 1;
+        return new ElementModel(_type, _subType, _color, hp);
     }
 
     public override string ToString()
