@@ -1,0 +1,29 @@
+using System;
+
+namespace CinemaDirector
+{
+    /// <summary>
+    /// Shows a piece of UI from a cutscene and holds the cutscene until the UI hides.
+    /// </summary>
+    public abstract class UIEvent<T> : CinemaGlobalSpringEvent where T : ContentUIBase<T>
+    {
+        protected override void OnTrigger()
+        {
+            ContentUIBase<T>.Current.Hided += OnHided;
+        }
+
+        protected override void OnEnd()
+        {
+            ContentUIBase<T>.Current.Hided -= OnHided;
+        }
+
+        protected override void OnReverse()
+        {
+        }
+
+        private void OnHided(object sender, EventArgs e)
+        {
+            End();
+        }
+    }
+}
