@@ -7,11 +7,7 @@ using QuabeRex.Actions;
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using Message;
-using LevelData;
-using HopUI;
 using QuabeRex;
-using StructConfigSysItem;
 
 public class AssetUtility
 {

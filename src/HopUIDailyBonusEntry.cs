@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CalriLix;
 using System.Collections.Generic;
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CalriLix;
 
 /// <summary>
 /// Shown while MailCount is positive, hidden otherwise.

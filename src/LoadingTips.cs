@@ -5,7 +5,6 @@ using Spine.Unity;
 using Spine;
 using QuabeRex;
 using QuabeRex.Utils;
-using AssetBundles;
 
 public class LoadingTips : MonoBehaviour
 {

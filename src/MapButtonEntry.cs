@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using CalriLix;
 
 /// <summary>
 /// One side button on the map. Its first child is the content, which is created from

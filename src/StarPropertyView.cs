@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using QuabeRex;
 using QuabeRex.Utils;
 using Spine.Unity;
-using DevelopKit;
 
 /// <summary>
 /// Star counter that holds back the displayed value while delayed arrivals are pending, then plays

@@ -3,5 +3,6 @@
 /// </summary>
 public enum UseStarSourceType
 {
-    Cheat
+    Cheat,
+    Task
 }

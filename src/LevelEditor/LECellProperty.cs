@@ -27,7 +27,7 @@ namespace LevelEditor {
         /// <summary>
         /// Returns the position in fourDirections, or defaultIndex when dir is not one of the four.
         /// </summary>
-        public static int GetFourDirectionIndex(Direction dir, int defaultIndex) {
+        public static int GetFourDirectionIndex(Direction dir, int defaultIndex = 0) {
             for (int i = 0, count = fourDirections.Length; i < count; i++) {
                 if (fourDirections[i] == dir) {
                     return i;

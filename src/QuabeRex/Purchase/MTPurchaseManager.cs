@@ -39,10 +39,7 @@ namespace QuabeRex.Purchase
 
             // instantiate purchasePlatform
             GameObject go = Resources.Load<GameObject>(mtIPurchasePlatfomPath);
-            if(null == go) {
-                return;
-            }
-            GameObject instance = Instantiate(go) as GameObject;
+            GameObject instance = null != go ? Instantiate(go) as GameObject : new GameObject("MTIPurchasePlatformItem", typeof(MTStorePurchasePlatform));
 
             // init IPurchasePlatform's delegate
             _purchasePlatform = instance.GetComponent<MTIPurchasePlatform>();

@@ -21,7 +21,7 @@ namespace QuabeRex.Utils
             return text;
         }
 
-        public static string FormatXNum(int num)
+        public static string FormatXNum(this int num)
         {
             return "x" + num;
         }

@@ -1,0 +1,7 @@
+/// <summary>
+/// Where a friend request was made, for tracking.
+/// </summary>
+public enum AddFriendSource
+{
+    RandomVisitAddButton
+}

@@ -1,0 +1,39 @@
+/// <summary>
+/// A dye rug dyes the plain piece standing on it the rug's colour.
+/// </summary>
+public class DyeRugTakeEffectCmd : BaseCommand
+{
+    private CellModel _cell;
+    private float _time;
+
+    public DyeRugTakeEffectCmd(CellModel cell)
+    {
+        _cell = cell;
+    }
+
+    public override void Start()
+    {
+        base.Start();
+        ElementModel element = _cell.element;
+        if (element == null || _cell.dyeRug == null || !element.CanDyeing())
+        {
+            return;
+        }
+        element.color = _cell.dyeRug.color;
+        Element view = gridView.GetElement(element);
+        if (view != null)
+        {
+            view.UpdateView();
+        }
+    }
+
+    public override void Update(float deltaTime)
+    {
+        base.Update(deltaTime);
+        _time += deltaTime;
+        if (_time >= RECV_DELAY)
+        {
+            Done();
+        }
+    }
+}

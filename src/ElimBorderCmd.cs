@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// A wall that took a hit: once broken its view leaves the board.
+/// </summary>
+public class ElimBorderCmd : BaseCommand
+{
+    private BorderModel _border;
+    private float _time;
+
+    public ElimBorderCmd(BorderModel border)
+    {
+        _border = border;
+    }
+
+    public override void Start()
+    {
+        base.Start();
+        if (!_border.CanRemove)
+        {
+            return;
+        }
+        Transform holder = gridView.GetHolder(GridHolderType.Borders);
+        for (int i = 0; i < holder.childCount; i++)
+        {
+            BorderView view = holder.GetChild(i).GetComponent<BorderView>();
+            if (view != null && view.model == _border)
+            {
+                Object.Destroy(view.gameObject);
+                return;
+            }
+        }
+    }
+
+    public override void Update(float deltaTime)
+    {
+        base.Update(deltaTime);
+        _time += deltaTime;
+        if (_time >= RECV_DELAY)
+        {
+            Done();
+        }
+    }
+}

@@ -1,0 +1,49 @@
+// Stand-in for Unity's Social API (the platform's achievements service): sign-in fails, so nothing is reported, unless a test allows it with TestSetSignedIn.
+using System;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        private static readonly LocalUser _localUser = new LocalUser();
+        private static bool _canSignIn;
+
+        public static void TestSetSignedIn(bool signedIn)
+        {
+            _canSignIn = signedIn;
+            _localUser.authenticated &= signedIn;
+        }
+
+        public static ILocalUser localUser
+        {
+            get { return _localUser; }
+        }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            if (callback != null)
+            {
+                callback(_localUser.authenticated);
+            }
+        }
+
+        public static void ShowAchievementsUI()
+        {
+        }
+
+        private class LocalUser : ILocalUser
+        {
+            public bool authenticated { get; set; }
+
+            public void Authenticate(Action<bool> callback)
+            {
+                authenticated = _canSignIn;
+                if (callback != null)
+                {
+                    callback(authenticated);
+                }
+            }
+        }
+    }
+}
