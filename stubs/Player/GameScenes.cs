@@ -1,4 +1,5 @@
 // Stand-in for the game's scene files: each scene of the build, in build-index order, with the root scripts it holds.
+using LevelEditor;
 using QuabeRex;
 using UnityEngine;
 
@@ -7,15 +8,28 @@ public static class GameScenes {
         EngineLoop.DeclareScene("LauncherLoaderScene", () => Root("LauncherLoader", typeof(LauncherLoader)));
         EngineLoop.DeclareScene("LauncherScene", () => {
             MainCamera();
+            Root("Launcher", typeof(Launcher));
+            Root("HopPoolsManager", typeof(HopPoolsManager));
+            Root("PopupPanelManager", typeof(PopupPanelManager));
+            Root("Timmer", typeof(Timmer));
+            Root("HopVideoAds", typeof(HopVideoAds));
         });
-        EngineLoop.DeclareScene("MapScene", () => { });
+        EngineLoop.DeclareScene("MapScene", () => {
+            Root("HopEnvController", typeof(HopEnvController));
+            Root("CutsceneManager", typeof(CutsceneManager));
+            Root("EventCutsceneTrigger", typeof(EventCutsceneTrigger));
+        });
         EngineLoop.DeclareScene("LevelScene", () => {
             MainCamera(typeof(CameraAdapter)).GetComponent<Camera>().orthographic = true;
             Root("UI", typeof(RectTransform), typeof(Canvas));
         });
-        EngineLoop.DeclareScene("LevelEditorScene", () => { });
+        EngineLoop.DeclareScene("LevelEditorScene", () => {
+            MainCamera();
+            Root("LevelEditor", typeof(LEAssets), typeof(LevelEditorController));
+        });
         EngineLoop.DeclareScene("LoadingScene", () => {
             MainCamera();
+            Root("LoadingScene", typeof(LoadingScene));
         });
     }
 
