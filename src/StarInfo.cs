@@ -24,7 +24,7 @@ public class StarInfo
         set
         {
             _base = value;
-            OnChanged();
+            OnChanged(false);
         }
     }
 

@@ -1,18 +1,54 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Starts the game as stubs/Player does, in a fresh persistent-data folder.
+// Starts the game as stubs/Player does. Each start runs in a load context of its own, so the game's
+// static state begins fresh, as in a new process.
 public static class GamePlayer {
-    public static void Start() {
+    private static readonly string[] GameAssemblies = { "UnityEngine", "Plugins", "Assembly-CSharp", "Player", "Tests" };
+
+    private class GameContext : AssemblyLoadContext {
+        public GameContext() : base("game", true) {
+        }
+
+        protected override Assembly Load(AssemblyName name) {
+            if (Array.IndexOf(GameAssemblies, name.Name) < 0) {
+                return null;
+            }
+            return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+        }
+    }
+
+    // Runs a static scenario method of the tests in a fresh start of the game.
+    public static void Run(Action scenario, string dataPath = null) {
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath ?? NewDataPath());
+        GameContext context = new GameContext();
+        try {
+            Module tests = context.LoadFromAssemblyName(new AssemblyName("Tests")).ManifestModule;
+            tests.ResolveMethod(scenario.Method.MetadataToken).Invoke(null, null);
+        } catch (TargetInvocationException e) {
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        } finally {
+            context.Unload();
+        }
+    }
+
+    public static string NewDataPath() {
         string dataPath = Path.Combine(Path.GetTempPath(), "unity-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dataPath);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
-        EngineLoop.Reset();
+        return dataPath;
+    }
+
+    // Inside a scenario: loads build index 0, as the Player does.
+    public static void Start() {
         GameScenes.Declare();
         SceneManager.LoadScene(0);
     }
@@ -21,5 +57,18 @@ public static class GamePlayer {
         for (int i = 0; i < count; i++) {
             EngineLoop.RunFrame();
         }
+    }
+
+    // Runs frames, letting real time pass for the requests in flight, until the condition holds.
+    public static bool RunUntil(Func<bool> condition, int seconds = 30) {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition()) {
+            if (clock.Elapsed.TotalSeconds > seconds) {
+                return false;
+            }
+            EngineLoop.RunFrame();
+            Thread.Sleep(1);
+        }
+        return true;
     }
 }

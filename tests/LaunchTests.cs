@@ -1,15 +1,46 @@
+using System.IO;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LaunchTests {
     [Fact]
     public void Boot_LauncherLoaderLoadsBuildIndex1() {
+        GamePlayer.Run(Boot);
+    }
+
+    private static void Boot() {
         GamePlayer.Start();
         GamePlayer.RunFrames(1);
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LauncherLoader>());
+        Assert.NotNull(Object.FindObjectOfType<LauncherLoader>());
 
         GamePlayer.RunFrames(2);
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal("LauncherScene", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void Launch_FirstStartSavesNewUser_SecondStartLoadsIt() {
+        string dataPath = GamePlayer.NewDataPath();
+        GamePlayer.Run(FirstStart, dataPath);
+        GamePlayer.Run(SecondStart, dataPath);
+    }
+
+    private static string _firstDevId;
+
+    private static void FirstStart() {
+        GamePlayer.Start();
+        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
+        Assert.True(GamePlayer.RunUntil(() => SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb)));
+        Assert.True(GameManager.Instance.NewInstallUser);
+        Assert.False(string.IsNullOrEmpty(GameManager.Instance.User.devId));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "devId.txt"), GameManager.Instance.User.devId);
+    }
+
+    private static void SecondStart() {
+        GamePlayer.Start();
+        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched));
+        Assert.False(GameManager.Instance.NewInstallUser);
+        Assert.Equal(File.ReadAllText(Path.Combine(Application.persistentDataPath, "devId.txt")), GameManager.Instance.User.devId);
     }
 }

@@ -11,6 +11,12 @@ public static class GameScenes {
             Root("Launcher", typeof(Launcher));
             Root("HopPoolsManager", typeof(HopPoolsManager));
             Root("PopupPanelManager", typeof(PopupPanelManager));
+            Root("UserInfo", typeof(UserInfo));
+            Root("UIBoxOverlay", typeof(UIBoxOverlay));
+            Root("PromptInfo", typeof(PromptInfo));
+            Root("ConnectingServerCanvas", typeof(ConnectingServerCanvas));
+            Root("Cheat", typeof(Cheat));
+            Root("LoadingTips", typeof(LoadingTips));
             Root("Timmer", typeof(Timmer));
             Root("HopVideoAds", typeof(HopVideoAds));
         });

@@ -1,4 +1,6 @@
-// Stand-in for the Unity player: loads build index 0 and runs frames until Application.Quit, or for the number of frames given.
+// Stand-in for the Unity player: loads build index 0 and runs frames at the engine's frame rate until Application.Quit, or for the number of frames given.
+using System.Diagnostics;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -7,7 +9,14 @@ public static class Program {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 0;
         GameScenes.Declare();
         SceneManager.LoadScene(0);
-        EngineLoop.Run(frames);
+        Stopwatch clock = Stopwatch.StartNew();
+        for (int frame = 1; !EngineLoop.QuitRequested && (frames <= 0 || frame <= frames); frame++) {
+            EngineLoop.RunFrame();
+            int ahead = (int)(frame * 1000 / 30 - clock.ElapsedMilliseconds);
+            if (ahead > 0) {
+                Thread.Sleep(ahead);
+            }
+        }
         return 0;
     }
 }

@@ -281,7 +281,7 @@ namespace QuabeRex.Utils
             return null;
         }
 
-        public string GetString(string key, string defaultValue = "")
+        public string GetString(string key, string defaultValue = null)
         {
             MTJSONObject value = Get(key);
             if (value == null || value._kind == Kind.Null)

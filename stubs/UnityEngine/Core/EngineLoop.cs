@@ -44,17 +44,6 @@ namespace UnityEngine
             _posted.Enqueue(action);
         }
 
-        public static int Run(int maxFrames)
-        {
-            int frames = 0;
-            while (!QuitRequested && (maxFrames <= 0 || frames < maxFrames))
-            {
-                RunFrame();
-                frames++;
-            }
-            return frames;
-        }
-
         public static void RunFrame()
         {
             Action action;
