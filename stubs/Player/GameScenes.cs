@@ -5,6 +5,7 @@ using UnityEngine;
 
 public static class GameScenes {
     public static void Declare() {
+        EngineLoop.DeclarePrefab("Effects/Path/Path", path => { });
         EngineLoop.DeclareScene("LauncherLoaderScene", () => Root("LauncherLoader", typeof(LauncherLoader)));
         EngineLoop.DeclareScene("LauncherScene", () => {
             MainCamera();

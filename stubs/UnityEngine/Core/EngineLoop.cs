@@ -39,6 +39,11 @@ namespace UnityEngine
             SceneManager.Declare(name, build);
         }
 
+        public static void DeclarePrefab(string path, Action<GameObject> build)
+        {
+            Resources.DeclarePrefab(path, build);
+        }
+
         public static void Post(Action action)
         {
             _posted.Enqueue(action);

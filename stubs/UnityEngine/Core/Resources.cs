@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources: data files under <assets>/Resources load as TextAssets, art as blank placeholders, prefabs as null.
+// Stand-in for Unity's Resources: data files under <assets>/Resources load as TextAssets, art as blank placeholders, prefabs declared by the player are built once, others are null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,8 @@ namespace UnityEngine
         private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd" };
         private static readonly string[] AudioExtensions = { ".mp3", ".wav", ".ogg" };
         private static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Action<GameObject>> _prefabs = new Dictionary<string, Action<GameObject>>();
+        private static GameObject _prefabHolder;
 
         public static Object Load(string path)
         {
@@ -57,6 +59,30 @@ namespace UnityEngine
             return operation;
         }
 
+        internal static void DeclarePrefab(string path, Action<GameObject> build)
+        {
+            _prefabs[path] = build;
+        }
+
+        // A declared prefab is built once, under an inactive holder kept across scenes, so that its
+        // scripts never run; Instantiate gives live copies.
+        private static GameObject BuildPrefab(string path)
+        {
+            Action<GameObject> build;
+            if (!_prefabs.TryGetValue(path, out build))
+                return null;
+            if (_prefabHolder == null)
+            {
+                _prefabHolder = new GameObject("Prefabs");
+                _prefabHolder.SetActive(false);
+                Object.DontDestroyOnLoad(_prefabHolder);
+            }
+            GameObject prefab = new GameObject(Path.GetFileName(path));
+            prefab.transform.SetParent(_prefabHolder.transform, false);
+            build(prefab);
+            return prefab;
+        }
+
         internal static void Forget()
         {
             _loaded.Clear();
@@ -67,7 +93,14 @@ namespace UnityEngine
             string file = Find(path);
             string extension = file == null ? "" : Path.GetExtension(file).ToLowerInvariant();
             Object asset = null;
-            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type))
+            if (type == typeof(GameObject))
+                return BuildPrefab(path);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                GameObject prefab = BuildPrefab(path);
+                return prefab == null ? null : prefab.GetComponent(type);
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
                 return null;
             if (type == typeof(TextAsset) || (type == typeof(Object) && file != null
                 && Array.IndexOf(ImageExtensions, extension) < 0 && Array.IndexOf(AudioExtensions, extension) < 0))
