@@ -26,8 +26,6 @@ public class LaunchTests {
         GamePlayer.Run(SecondStart, dataPath);
     }
 
-    private static string _firstDevId;
-
     private static void FirstStart() {
         GamePlayer.Start();
         string userDb = Path.Combine(Application.persistentDataPath, "user.db");
