@@ -245,7 +245,7 @@ public class EnergyStatus
     {
         get
         {
-            return true;
+            return UnLimitEnergyRemainTime > 0;
         }
     }
 

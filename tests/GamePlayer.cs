@@ -33,7 +33,9 @@ public static class GamePlayer {
         GameContext context = new GameContext();
         try {
             Module tests = context.LoadFromAssemblyName(new AssemblyName("Tests")).ManifestModule;
-            tests.ResolveMethod(scenario.Method.MetadataToken).Invoke(null, null);
+            using (context.EnterContextualReflection()) {
+                tests.ResolveMethod(scenario.Method.MetadataToken).Invoke(null, null);
+            }
         } catch (TargetInvocationException e) {
             System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
         } finally {
@@ -60,14 +62,15 @@ public static class GamePlayer {
     }
 
     // Runs frames, letting real time pass for the requests in flight, until the condition holds.
-    public static bool RunUntil(Func<bool> condition, int seconds = 30) {
+    // Paced frames keep the Player's 30 a second, for waits the game measures on its own clock.
+    public static bool RunUntil(Func<bool> condition, int seconds = 30, bool paced = false) {
         Stopwatch clock = Stopwatch.StartNew();
         while (!condition()) {
             if (clock.Elapsed.TotalSeconds > seconds) {
                 return false;
             }
             EngineLoop.RunFrame();
-            Thread.Sleep(1);
+            Thread.Sleep(paced ? 1000 / 30 : 1);
         }
         return true;
     }

@@ -14,7 +14,7 @@ namespace QuabeRex
             //Regex to split blocks.
             Regex regex = new Regex(@"(?<Order>\d+)\r?\n" +
                                     @"(?<StartTime>(\d\d:){2}\d\d,\d{3}) --> (?<EndTime>(\d\d:){2}\d\d,\d{3})\r?\n" +
-                                    @"(?<Text>(.|[\r?\n])+?(?=\r?\n\r?\n|$))");
+                                    @"(?<Text>(.|[\r?\n])+?(?=\r?\n\r?\n|\r?$))");
 
             MatchCollection matchCollection = regex.Matches(text);
             Subtitle[] ret = new Subtitle[matchCollection.Count];

@@ -67,7 +67,6 @@ namespace QuabeRex.Utils
                 case SceneType.MapScene:
                     return PoolPlace.Map;
                 case SceneType.LevelScene:
-                case SceneType.LevelEditorScene:
                     return PoolPlace.Level;
                 default:
                     return PoolPlace.None;

@@ -60,6 +60,8 @@ namespace UnityEngine
                     Stop();
                     return;
                 }
+                if (Done)
+                    return;
                 if (!more)
                 {
                     _stack.Pop();

@@ -84,36 +84,6 @@ namespace UnityEngine
             _engineComponents.RemoveAll(b => b.IsDestroyed);
         }
 
-        public static void Reset()
-        {
-            foreach (GameObject root in SceneManager.AllRoots())
-                MarkDestroyed(root);
-            _behaviours.Clear();
-            _engineComponents.Clear();
-            _coroutines.Clear();
-            _invokes.Clear();
-            _destroys.Clear();
-            _deferred.Clear();
-            Action ignored;
-            while (_posted.TryDequeue(out ignored))
-            {
-            }
-            SceneManager.Reset();
-            Time.Reset();
-            PlayerPrefs.Forget();
-            Resources.Forget();
-            QuitRequested = false;
-        }
-
-        private static void MarkDestroyed(GameObject go)
-        {
-            foreach (Transform child in go.transform.Children)
-                MarkDestroyed(child.gameObject);
-            foreach (Component c in go.Components)
-                c.IsDestroyed = true;
-            go.IsDestroyed = true;
-        }
-
         private static void Guard(Action action)
         {
             try

@@ -58,11 +58,6 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonSerializer.Serialize(doc));
         }
 
-        internal static void Forget()
-        {
-            _values = null;
-        }
-
         private static T Get<T>(string key, T defaultValue)
         {
             object value;

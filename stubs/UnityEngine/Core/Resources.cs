@@ -77,15 +77,10 @@ namespace UnityEngine
                 _prefabHolder.SetActive(false);
                 Object.DontDestroyOnLoad(_prefabHolder);
             }
-            GameObject prefab = new GameObject(Path.GetFileName(path));
+            GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(path));
             prefab.transform.SetParent(_prefabHolder.transform, false);
             build(prefab);
             return prefab;
-        }
-
-        internal static void Forget()
-        {
-            _loaded.Clear();
         }
 
         private static Object Create(string path, Type type)

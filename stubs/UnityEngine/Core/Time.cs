@@ -60,14 +60,5 @@ namespace UnityEngine
         {
             _sinceLevelLoad = 0;
         }
-
-        internal static void Reset()
-        {
-            frameCount = 0;
-            Now = 0;
-            _sinceLevelLoad = 0;
-            _unscaled = 0;
-            _timeScale = 1f;
-        }
     }
 }

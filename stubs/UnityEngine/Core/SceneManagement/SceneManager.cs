@@ -323,18 +323,5 @@ namespace UnityEngine.SceneManagement
                 }
             }
         }
-
-        internal static void Reset()
-        {
-            _declared.Clear();
-            _loaded.Clear();
-            _pending.Clear();
-            _active = null;
-            _building = null;
-            _dontDestroy = null;
-            sceneLoaded = null;
-            sceneUnloaded = null;
-            activeSceneChanged = null;
-        }
     }
 }

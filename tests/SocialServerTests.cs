@@ -1,0 +1,438 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Two users are two starts of the game against one stubs/GameServer; a user's id is its device id
+// (Tracker's id in PlayerPrefs), given by the test in env SOCIAL_DEV_ID, the other user's in SOCIAL_PEER_ID.
+public class SocialServerTests : IDisposable {
+    private readonly Process _server;
+
+    public SocialServerTests() {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+        info.ArgumentList.Add(port.ToString());
+        _server = new Process { StartInfo = info };
+        ManualResetEventSlim listening = new ManualResetEventSlim();
+        _server.OutputDataReceived += (sender, e) => {
+            if (e.Data != null && e.Data.Contains("listening")) {
+                listening.Set();
+            }
+        };
+        _server.Start();
+        _server.BeginOutputReadLine();
+        if (!listening.Wait(TimeSpan.FromSeconds(30))) {
+            _server.Kill();
+            throw new TimeoutException("GameServer did not start");
+        }
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", "hop-api.gamesvc.example=127.0.0.1:" + port + ",time-api.example=127.0.0.1:" + port);
+    }
+
+    public void Dispose() {
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
+        As(null);
+        _server.Kill();
+        _server.WaitForExit();
+        _server.Dispose();
+    }
+
+    private static void As(string devId, string peerId = null) {
+        Environment.SetEnvironmentVariable("SOCIAL_DEV_ID", devId);
+        Environment.SetEnvironmentVariable("SOCIAL_PEER_ID", peerId);
+    }
+
+    [Fact]
+    public void CloudSave_FreshInstallWithSameIdTakesServerDataThroughSyncChoice() {
+        As("device-a");
+        GamePlayer.Run(EarnCashAndSync);
+        GamePlayer.Run(ReinstallAndChooseServerData);
+    }
+
+    // The user earns coins; the change syncs the user's data to the server.
+    private static void EarnCashAndSync() {
+        Launch();
+        UserModel user = GameManager.Instance.User;
+        user.AddCash(777, TrackGotSource.Visit);
+        Assert.True(GamePlayer.RunUntil(() => user.SyncNum > 0 && !GameServerHelper.Instance.IsSyncing));
+    }
+
+    private static void ReinstallAndChooseServerData() {
+        DeclareSyncBoxes();
+        Launch();
+        UserModel user = GameManager.Instance.User;
+        Assert.True(GameManager.Instance.NewInstallUser);
+        int fresh = user.Cash;
+        PauseAndResume();
+        Assert.True(GamePlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserSyncChooseBox>() != null));
+        UserSyncChooseBox choose = UnityEngine.Object.FindObjectOfType<UserSyncChooseBox>();
+        Assert.Equal((fresh + 777).ToString(), choose.serverGoldNum.text);
+        Assert.Equal(fresh.ToString(), choose.localGoldNum.text);
+
+        choose.OnServer();
+        Assert.True(GamePlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserSyncConfirmBox>() != null));
+        UserSyncConfirmBox confirm = UnityEngine.Object.FindObjectOfType<UserSyncConfirmBox>();
+        confirm.input.text = "ok";
+        confirm.OnValueChanged(confirm.input.text);
+        Assert.True(confirm.okButton.interactable);
+        confirm.OnOK();
+        Assert.Equal(fresh + 777, GameManager.Instance.User.Cash);
+    }
+
+    [Fact]
+    public void Gift_FriendsLifeReachesMailAndAcceptingAddsIt() {
+        As("device-a");
+        GamePlayer.Run(EarnCashAndSync);
+        As("device-b", "device-a");
+        GamePlayer.Run(VisitAndAskFriendship);
+        As("device-a", "device-b");
+        GamePlayer.Run(AcceptFriendAndSendLife);
+        As("device-b", "device-a");
+        GamePlayer.Run(AcceptLife);
+    }
+
+    // Adding a friend is offered on a visit (MapUIVisit's add button sends the request).
+    private static void VisitAndAskFriendship() {
+        Launch();
+        HopEnvController.Current.StartVisit(Environment.GetEnvironmentVariable("SOCIAL_PEER_ID"));
+        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 30, true));
+        Assert.Equal(VisitFriendType.ServerRandom, HopEnvController.Current.VisitFriendType);
+        GameServerHelper.Instance.RequestFriend(HopEnvController.Current.VisitId);
+        Assert.True(GamePlayer.RunUntil(() => OfflineQueueEmpty()));
+    }
+
+    private static void AcceptFriendAndSendLife() {
+        FriendModel friend = AcceptFriendRequest();
+        GameManager.Instance.User.SendGift(friend, SysteItemType.Energy, 0, SocialTrackSource.SocialPanel);
+        Assert.True(GamePlayer.RunUntil(() => friend.GiftSended));
+    }
+
+    // The friend request in the mailbox is accepted; the peer then shows in the friend list.
+    private static FriendModel AcceptFriendRequest() {
+        Launch();
+        string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
+        MailData request = null;
+        Assert.True(GamePlayer.RunUntil(() => (request = FindMail(MailData.EMailType.FriendRequest)) != null));
+        MailManager.current.Accept(request.ID);
+        UserModel user = GameManager.Instance.User;
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null));
+        return user.GetFriendModel(peer);
+    }
+
+    private static void AcceptLife() {
+        Launch();
+        UserModel user = GameManager.Instance.User;
+        MailData gift = null;
+        Assert.True(GamePlayer.RunUntil(() => (gift = FindMail(MailData.EMailType.ReceiveLive)) != null));
+        Assert.Equal("device-a", gift.FromUid);
+        user.EnergyStatus.ReduceEnergy(1);
+        int lives = user.EnergyStatus.Energy;
+
+        MailManager.current.Accept(gift.ID);
+        Assert.Equal(lives + 1, user.EnergyStatus.Energy);
+        Assert.Null(MailManager.current.GetMailData(gift.ID));
+    }
+
+    [Fact]
+    public void Visit_LoadsVisitedUsersHome() {
+        As("device-a");
+        GamePlayer.Run(EarnCashAndSync);
+        As("device-b", "device-a");
+        GamePlayer.Run(VisitPeer);
+    }
+
+    // The visit button of a friend in the social panel (MapUISocialItem) starts the visit.
+    private static void VisitPeer() {
+        Launch();
+        UserModel user = GameManager.Instance.User;
+        HopEnvController.Current.StartVisit("device-a");
+        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 30, true));
+        UserModel home = MapManager.Current.User;
+        Assert.NotSame(user, home);
+        Assert.Equal("device-a", home.devId);
+        Assert.Equal(user.Cash + 777, home.Cash);
+    }
+
+    [Fact]
+    public void AskLife_FriendAcceptingTheAskSendsALife() {
+        As("device-a");
+        GamePlayer.Run(EarnCashAndSync);
+        As("device-b", "device-a");
+        GamePlayer.Run(VisitAndAskFriendship);
+        As("device-a", "device-b");
+        GamePlayer.Run(AcceptFriend);
+        As("device-b", "device-a");
+        GamePlayer.Run(AskForLife);
+        As("device-a", "device-b");
+        GamePlayer.Run(AcceptAsk);
+        As("device-b", "device-a");
+        GamePlayer.Run(SeeLifeFromFriend);
+    }
+
+    private static void AcceptFriend() {
+        AcceptFriendRequest();
+    }
+
+    // SendMessageBox's ask button asks the chosen friends for a life.
+    private static void AskForLife() {
+        Launch();
+        string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
+        UserModel user = GameManager.Instance.User;
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null));
+        bool? asked = null;
+        user.AskGift(new System.Collections.Generic.List<string> { peer }, SysteItemType.Energy, 0, SocialTrackSource.AskContacts, result => asked = result);
+        Assert.True(GamePlayer.RunUntil(() => asked.HasValue));
+        Assert.True(asked.Value);
+        Assert.True(user.GetFriendModel(peer).GiftAsked);
+    }
+
+    private static void AcceptAsk() {
+        Launch();
+        MailData ask = null;
+        Assert.True(GamePlayer.RunUntil(() => (ask = FindMail(MailData.EMailType.AskForLive)) != null));
+        Assert.Equal("device-b", ask.FromUid);
+        MailManager.current.Accept(ask.ID);
+        Assert.Null(MailManager.current.GetMailData(ask.ID));
+        Assert.True(GamePlayer.RunUntil(() => OfflineQueueEmpty()));
+    }
+
+    private static void SeeLifeFromFriend() {
+        Launch();
+        MailData gift = null;
+        Assert.True(GamePlayer.RunUntil(() => (gift = FindMail(MailData.EMailType.ReceiveLive)) != null));
+        Assert.Equal("device-a", gift.FromUid);
+    }
+
+    [Fact]
+    public void FacebookLogin_FacebookFriendsBecomeGameFriends() {
+        As("device-b");
+        GamePlayer.Run(SignInBea);
+        As("device-a", "device-b");
+        GamePlayer.Run(SignInAnnWithFriendBea);
+    }
+
+    // MapUISocial's connect button signs in with the read permissions.
+    private static void SignInBea() {
+        Launch();
+        Facebook.Unity.FB.SignInForTest("fb-b", "Bea");
+        FacebookHelper.Instance.LogIn(SocialTrackSource.SocialPanel, true);
+        UserModel user = GameManager.Instance.User;
+        Assert.True(GamePlayer.RunUntil(() => user.SyncNum > 0 && OfflineQueueEmpty()));
+        Assert.Equal("fb-b", user.fbId);
+    }
+
+    private static void SignInAnnWithFriendBea() {
+        Launch();
+        Facebook.Unity.FB.SignInForTest("fb-a", "Ann", "fb-b");
+        FacebookHelper.Instance.LogIn(SocialTrackSource.SocialPanel, true);
+        UserModel user = GameManager.Instance.User;
+        string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null));
+        FriendModel friend = user.GetFriendModel(peer);
+        Assert.Equal("fb-b", friend.FbId);
+        Assert.True(friend.IsFbFriend);
+        Assert.Equal("Bea", friend.FbName);
+    }
+
+    [Fact]
+    public void OfflineQueue_RequestMadeOfflineIsKeptAndSentOnNextStart() {
+        string hosts = Environment.GetEnvironmentVariable("UNITY_HOSTS");
+        As("device-a");
+        GamePlayer.Run(EarnCashAndSync);
+        As("device-b", "device-a");
+        string path = GamePlayer.NewDataPath();
+        try {
+            GamePlayer.Run(AskFriendshipOffline, path);
+        } finally {
+            Environment.SetEnvironmentVariable("UNITY_HOSTS", hosts);
+        }
+        GamePlayer.Run(RestartOnline, path);
+        As("device-a");
+        GamePlayer.Run(SeeFriendRequest);
+    }
+
+    // The game server becomes unreachable after the visit started, before the add button is pressed.
+    private static void AskFriendshipOffline() {
+        Launch();
+        HopEnvController.Current.StartVisit(Environment.GetEnvironmentVariable("SOCIAL_PEER_ID"));
+        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 30, true));
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", "hop-api.gamesvc.example=127.0.0.1:1");
+        GameServerHelper.Instance.RequestFriend(HopEnvController.Current.VisitId);
+        FieldInfo status = typeof(GameServerHelper).GetField("_offlineSendStatus", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.True(GamePlayer.RunUntil(() => (int)status.GetValue(GameServerHelper.Instance) == -1));
+        GamePlayer.RunFrames(1);
+        Assert.False(OfflineQueueEmpty());
+    }
+
+    private static void RestartOnline() {
+        Launch();
+        Assert.True(GamePlayer.RunUntil(() => OfflineQueueEmpty()));
+    }
+
+    private static void SeeFriendRequest() {
+        Launch();
+        MailData request = null;
+        Assert.True(GamePlayer.RunUntil(() => (request = FindMail(MailData.EMailType.FriendRequest)) != null));
+        Assert.Equal("device-b", request.FromUid);
+    }
+
+    private static MailData FindMail(MailData.EMailType type) {
+        FieldInfo mails = typeof(MailManager).GetField("MailDatas", BindingFlags.Instance | BindingFlags.NonPublic);
+        return ((System.Collections.Generic.List<MailData>)mails.GetValue(MailManager.current)).Find(mail => mail.mailType == type);
+    }
+
+    private static bool OfflineQueueEmpty() {
+        FieldInfo queue = typeof(GameServerHelper).GetField("_offlineQueue", BindingFlags.Instance | BindingFlags.NonPublic);
+        return ((System.Collections.ICollection)queue.GetValue(GameServerHelper.Instance)).Count == 0;
+    }
+
+    // Starts the game as the given device (Tracker's id in PlayerPrefs) and waits until the map shows.
+    private static void Launch() {
+        PlayerPrefs.SetString("Tracker_TrackId", Environment.GetEnvironmentVariable("SOCIAL_DEV_ID"));
+        DeclareMapPrefabs();
+        EngineLoop.DeclarePrefab("LoadingAnim", go => {
+            LoadingScreenAnim anim = go.AddComponent<LoadingScreenAnim>();
+            anim.background = Child<SkeletonGraphic>(go, "Background");
+            anim.MidPic = new[] { Child<SkeletonGraphic>(go, "Pic0"), Child<SkeletonGraphic>(go, "Pic1"), Child<SkeletonGraphic>(go, "Pic2") };
+        });
+        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_in", go => go.AddComponent<CurveTemplate>());
+        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_out", go => go.AddComponent<CurveTemplate>());
+        GamePlayer.Start();
+        Assert.True(GamePlayer.RunUntil(() => UserInfo.Current != null));
+        BuildUserInfoBars();
+        BuildLoadingTips();
+        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
+        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && File.Exists(userDb) && GameManager.Instance.IsActiveMapScene()
+            && NetworkStatus.Instance.IsConnectivity));
+        GamePlayer.RunFrames(5);
+    }
+
+    // LoadingTips' scene content (LauncherScene): its canvas and progress bar.
+    private static void BuildLoadingTips() {
+        LoadingTips tips = LoadingTips.Instance;
+        SetField(tips, "_uiCanvas", tips.gameObject.AddComponent<Canvas>());
+        GameObject barObject = Child(tips.gameObject, "ProgressBar", typeof(RectTransform));
+        barObject.SetActive(false);
+        ProgressBar bar = barObject.AddComponent<ProgressBar>();
+        SetField(bar, "fillImage", Child<Image>(barObject, "Fill"));
+        SetField(bar, "progressText", Child<Text>(barObject, "Text"));
+        SetField(tips, "_progressBar", bar);
+    }
+
+    // The app goes to the background and back, as the engine tells the scripts.
+    private static void PauseAndResume() {
+        MethodInfo pause = typeof(GameManager).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic);
+        pause.Invoke(GameManager.Instance, new object[] { true });
+        pause.Invoke(GameManager.Instance, new object[] { false });
+    }
+
+    // The scene content of UserInfo (LauncherScene) that the map panels read: the lives, gold and
+    // star bars (the same content HomeMapTests builds).
+    private static void BuildUserInfoBars() {
+        UserInfo userInfo = UserInfo.Current;
+        GameObject holder = new GameObject("Bars");
+        holder.SetActive(false);
+        GameObject heart = Child(holder, "Heart", typeof(UIElementEffect));
+        userInfo.heartView = heart.GetComponent<UIElementEffect>();
+        userInfo.heartPlusView = Child(heart, "Plus");
+        userInfo.heartNum = Child(heart, "Num", typeof(Text)).GetComponent<Text>();
+        userInfo.heartCoolDown = Child(heart, "CoolDown", typeof(Text)).GetComponent<Text>();
+        EnergyPropertyView energyView = heart.AddComponent<EnergyPropertyView>();
+        energyView.text = userInfo.heartNum;
+        energyView.coolDown = userInfo.heartCoolDown;
+        energyView.fullView = Child(heart, "Full");
+        energyView.energyIcon = userInfo.energyIcon = Child(heart, "Icon");
+        energyView.unlimitedIcon = userInfo.unlimitedEnergyIcon = Child(heart, "Unlimited");
+        userInfo.energyPropertyView = energyView;
+
+        GameObject gold = Child(holder, "Gold", typeof(UIElementEffect));
+        userInfo.goldView = gold.GetComponent<UIElementEffect>();
+        userInfo.goldPlusView = Child(gold, "Plus");
+        GoldPropertyView goldView = gold.AddComponent<GoldPropertyView>();
+        goldView.text = Child(gold, "Num", typeof(Text)).GetComponent<Text>();
+        goldView.icon = Child(gold, "Anim", typeof(SkeletonGraphic)).transform;
+        userInfo.goldIcon = Child(gold, "Icon", typeof(Image));
+        SetField(goldView, "_iconUI", userInfo.goldIcon);
+        userInfo.goldPropertyView = goldView;
+
+        GameObject star = Child(holder, "Star", typeof(UIElementEffect));
+        userInfo.starView = star.GetComponent<UIElementEffect>();
+        StarPropertyView starView = star.AddComponent<StarPropertyView>();
+        starView.text = Child(star, "Num", typeof(Text)).GetComponent<Text>();
+        starView.decreaseNumEff = Child(star, "Decrease", typeof(Text)).GetComponent<Text>();
+        starView.icon = Child(star, "Anim", typeof(SkeletonGraphic)).transform;
+        SetField(starView, "_iconAnim", starView.icon.GetComponent<SkeletonGraphic>());
+        userInfo.starIcon = Child(star, "Icon", typeof(Image));
+        SetField(starView, "_iconUI", userInfo.starIcon);
+        userInfo.starPropertyView = starView;
+
+        holder.transform.SetParent(userInfo.transform, false);
+        holder.SetActive(true);
+    }
+
+    // The map's prefab content the scripts run through: the map with its MapManager, and the
+    // characters with C1. The HopEnv build also gives the MapScene's HopEnvController the scene
+    // references Unity deserializes before its Awake (map camera, UI canvases).
+    private static void DeclareMapPrefabs() {
+        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/HopEnv.prefab", go => {
+            go.AddComponent<MapManager>().visitMapCameraViewPoint = Child(go, "VisitViewPoint").AddComponent<MapCameraViewPoint>();
+            HopEnvController env = HopEnvController.Current;
+            GameObject cameraRoot = new GameObject("MapCamera");
+            cameraRoot.transform.SetParent(env.transform, false);
+            GameObject camera = new GameObject("Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.SetParent(cameraRoot.transform, false);
+            env.mapCamera = cameraRoot.AddComponent<MapCamera>();
+            env.mapCamera.camera = camera.GetComponent<Camera>();
+            env.uiRoot = Child(env.gameObject, "UIRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
+            env.uiOverlayRoot = Child(env.gameObject, "UIOverlayRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
+        });
+        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Charactors.prefab", go => {
+            GameObject c1 = Child(go, "C1", typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(SkinnedMeshRenderer));
+            c1.AddComponent<MapCharactorObject>().skins = new[] { new Mesh() };
+        });
+        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Areas/Garden/Garden.prefab", go => { });
+    }
+
+    private static void DeclareSyncBoxes() {
+        EngineLoop.DeclarePrefab("Popup/UserSyncChooseBox", box => {
+            UserSyncChooseBox choose = box.AddComponent<UserSyncChooseBox>();
+            choose.serverLevelNum = Child<Text>(box, "ServerLevel");
+            choose.serverGoldNum = Child<Text>(box, "ServerGold");
+            choose.serverStarNum = Child<Text>(box, "ServerStar");
+            choose.localLevelNum = Child<Text>(box, "LocalLevel");
+            choose.localGoldNum = Child<Text>(box, "LocalGold");
+            choose.localStarNum = Child<Text>(box, "LocalStar");
+        });
+        EngineLoop.DeclarePrefab("Popup/UserSyncConfirmBox", box => {
+            UserSyncConfirmBox confirm = box.AddComponent<UserSyncConfirmBox>();
+            confirm.okButton = Child<Button>(box, "OK");
+            confirm.serverLevel = Child<Text>(box, "ServerLevel");
+            confirm.input = Child<InputField>(box, "Input");
+        });
+    }
+
+    private static T Child<T>(GameObject parent, string name) where T : Component {
+        return Child(parent, name, typeof(RectTransform), typeof(T)).GetComponent<T>();
+    }
+
+    private static GameObject Child(GameObject parent, string name, params Type[] components) {
+        GameObject go = new GameObject(name, components);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    private static void SetField(object target, string name, object value) {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+}
