@@ -13,7 +13,9 @@ using Xunit;
 // Starts the game as stubs/Player does. Each start runs in a load context of its own, so the game's
 // static state begins fresh, as in a new process.
 public static class GamePlayer {
-    private static readonly string[] GameAssemblies = { "UnityEngine", "Plugins", "Assembly-CSharp", "Player", "Tests" };
+    // The BinaryFormatter package goes with the game: its process-wide type-name cache would otherwise
+    // hand a start the types of an earlier start's context, and a saved list would read back as empty.
+    private static readonly string[] GameAssemblies = { "UnityEngine", "Plugins", "Assembly-CSharp", "Player", "Tests", "System.Runtime.Serialization.Formatters" };
 
     private class GameContext : AssemblyLoadContext {
         public GameContext() : base("game", true) {

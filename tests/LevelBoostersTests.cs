@@ -185,6 +185,7 @@ public class LevelBoostersTests {
     private static void EnterLevel(int level) {
         GameManager.Instance.GotoLevelScene(level);
         Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && LevelController.Current.IsOperatable(), 30));
+        UnityEngine.Random.InitState(level);
         LevelController.Current.level.targets[0].AddNumReq(1000);
     }
 
