@@ -51,19 +51,6 @@ public class SoundManager : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// The music heard now: null while it is stopped or the music switch is off.
-    /// </summary>
-    public AudioClip PlayingMusic
-    {
-        get { return _musicEnabled && !_musicStopped ? _music : null; }
-    }
-
-    public AudioClip LastSound
-    {
-        get { return _lastSound; }
-    }
-
     public static void InitInstance()
     {
         if (_instance != null)
