@@ -38,9 +38,6 @@ public class AdsAndNoticesTests {
     private static void AdPlayed() {
         AppLovin.TestSetAdReady(true);
         Launch();
-        // LauncherScene's ConnectingServerCanvas holds its fade, as the scene file has it.
-        ConnectingServerCanvas connecting = ConnectingServerCanvas.instance;
-        SetField(connecting, "_fade", connecting.gameObject.AddComponent<CanvasGroupFade>());
         UserModel user = GameManager.Instance.User;
         user.EnergyStatus.Energy = 3;
         int remainEnergyAds = user.videoAdsModel.remainCountEnergy;
@@ -100,12 +97,7 @@ public class AdsAndNoticesTests {
             feedbackBox._endHolder = new GameObject("EndHolder", typeof(RectTransform)).transform;
             feedbackBox._endHolder.SetParent(box.transform, false);
         });
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_in", curve => curve.AddComponent<CurveTemplate>());
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_out", curve => curve.AddComponent<CurveTemplate>());
         Launch();
-        // UserInfo's plus buttons (LauncherScene), which a popup's show and hide refresh.
-        UserInfo.Current.heartPlusView = new GameObject("heartPlus");
-        UserInfo.Current.goldPlusView = new GameObject("goldPlus");
         RatingGameFeedbackBox.ratingStars = 2;
         ConfirmFeedback(string.Empty);
         ConfirmFeedback("The lives come back too slowly");

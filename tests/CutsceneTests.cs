@@ -105,13 +105,8 @@ public class CutsceneTests {
         statusEvent.status = status;
     }
 
-    // The map scene's cutscene UI: the black bars with the skip button, and the camera the
-    // CutsceneManager resets.
+    // The map scene's black bars (the Player's).
     private static BlackBar BuildCutsceneUI() {
-        GameObject uiRoot = HopEnvController.Current.uiRoot.gameObject;
-        LevelEditorTests.Child(uiRoot, "SkipButton", typeof(RectTransform), typeof(Button), typeof(UIElementEffect)).AddComponent<SkipButton>();
-        BlackBar blackBar = LevelEditorTests.Child(uiRoot, "BlackBar", typeof(RectTransform)).AddComponent<BlackBar>();
-        LevelEditorTests.SetField(CutsceneManager.Current, "_camera", HopEnvController.Current.mapCamera);
-        return blackBar;
+        return HopEnvController.Current.uiOverlayRoot.GetComponentInChildren<BlackBar>(true);
     }
 }

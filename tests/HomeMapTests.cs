@@ -220,88 +220,17 @@ public class HomeMapTests {
 
     // Starts the game as the Player does and waits until the map is shown.
     private static void LaunchToMap() {
-        DeclareMapPrefabs();
         GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => UserInfo.Current != null));
-        BuildUserInfoBars();
-        Assert.True(GamePlayer.RunUntil(() => CutsceneManager.Current != null));
-        SetField(CutsceneManager.Current, "_camera", HopEnvController.Current.mapCamera);
+        DeclareMapPrefabs();
         string userDb = Path.Combine(Application.persistentDataPath, "user.db");
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb) && GameManager.Instance.IsActiveMapScene()));
         GamePlayer.RunFrames(5);
     }
 
-    // The scene content of UserInfo (LauncherScene) that the map panels read: the lives, gold and
-    // star bars (the same content ShopTests builds).
-    private static void BuildUserInfoBars() {
-        UserInfo userInfo = UserInfo.Current;
-        GameObject holder = new GameObject("Bars");
-        holder.SetActive(false);
-        GameObject heart = Child(holder, "Heart", typeof(UIElementEffect));
-        userInfo.heartView = heart.GetComponent<UIElementEffect>();
-        userInfo.heartPlusView = Child(heart, "Plus");
-        userInfo.heartNum = Child(heart, "Num", typeof(Text)).GetComponent<Text>();
-        userInfo.heartCoolDown = Child(heart, "CoolDown", typeof(Text)).GetComponent<Text>();
-        EnergyPropertyView energyView = heart.AddComponent<EnergyPropertyView>();
-        energyView.text = userInfo.heartNum;
-        energyView.coolDown = userInfo.heartCoolDown;
-        energyView.fullView = Child(heart, "Full");
-        energyView.energyIcon = userInfo.energyIcon = Child(heart, "Icon");
-        energyView.unlimitedIcon = userInfo.unlimitedEnergyIcon = Child(heart, "Unlimited");
-        userInfo.energyPropertyView = energyView;
-
-        GameObject gold = Child(holder, "Gold", typeof(UIElementEffect));
-        userInfo.goldView = gold.GetComponent<UIElementEffect>();
-        userInfo.goldPlusView = Child(gold, "Plus");
-        GoldPropertyView goldView = gold.AddComponent<GoldPropertyView>();
-        goldView.text = Child(gold, "Num", typeof(Text)).GetComponent<Text>();
-        goldView.icon = Child(gold, "Anim", typeof(SkeletonGraphic)).transform;
-        userInfo.goldIcon = Child(gold, "Icon", typeof(Image));
-        SetField(goldView, "_iconUI", userInfo.goldIcon);
-        userInfo.goldPropertyView = goldView;
-
-        GameObject star = Child(holder, "Star", typeof(UIElementEffect));
-        userInfo.starView = star.GetComponent<UIElementEffect>();
-        StarPropertyView starView = star.AddComponent<StarPropertyView>();
-        starView.text = Child(star, "Num", typeof(Text)).GetComponent<Text>();
-        starView.decreaseNumEff = Child(star, "Decrease", typeof(Text)).GetComponent<Text>();
-        starView.dereaseAlphaCurve = new AnimationCurve();
-        starView.icon = Child(star, "Anim", typeof(SkeletonGraphic)).transform;
-        SetField(starView, "_iconAnim", starView.icon.GetComponent<SkeletonGraphic>());
-        userInfo.starIcon = Child(star, "Icon", typeof(Image));
-        SetField(starView, "_iconUI", userInfo.starIcon);
-        userInfo.starPropertyView = starView;
-
-        holder.transform.SetParent(userInfo.transform, false);
-        holder.SetActive(true);
-    }
-
-    // The map's prefab content the scripts run through: the map with its MapManager, the
-    // characters with C1, the Garden area (the sofa and the task buildings) and the gift bar's
-    // chest. The HopEnv build also gives the MapScene's HopEnvController the scene
-    // references Unity deserializes before its Awake (map camera, UI canvases).
+    // The prefab content the map's jobs run through beyond the Player's: the Garden area (the sofa
+    // and the task buildings) and the gift bar's chest. Declared after Start, which declares the
+    // Player's (empty) Garden, and before the map loads it.
     private static void DeclareMapPrefabs() {
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_in", go => go.AddComponent<CurveTemplate>());
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_out", go => go.AddComponent<CurveTemplate>());
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/HopEnv.prefab", go => {
-            go.AddComponent<MapManager>();
-            HopEnvController env = HopEnvController.Current;
-            GameObject cameraRoot = new GameObject("MapCamera");
-            cameraRoot.transform.SetParent(env.transform, false);
-            GameObject camera = new GameObject("Camera", typeof(Camera));
-            camera.transform.SetParent(cameraRoot.transform, false);
-            env.mapCamera = cameraRoot.AddComponent<MapCamera>();
-            env.mapCamera.camera = camera.GetComponent<Camera>();
-            camera.tag = "MainCamera";
-            env.uiRoot = Child(env.gameObject, "UIRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-            env.uiOverlayRoot = Child(env.gameObject, "UIOverlayRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-            Child(env.uiOverlayRoot.gameObject, "BlackBar", typeof(RectTransform), typeof(BlackBar));
-            Child(env.uiOverlayRoot.gameObject, "SkipButton", typeof(RectTransform), typeof(Button), typeof(UIElementEffect), typeof(SkipButton));
-        });
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Charactors.prefab", go => {
-            GameObject c1 = Child(go, "C1", typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(SkinnedMeshRenderer));
-            c1.AddComponent<MapCharactorObject>().skins = new[] { new Mesh() };
-        });
         EngineLoop.DeclarePrefab("UIRewardAnimation/Gift", go => {
             go.AddComponent<RectTransform>();
             RewardBoxConfig box = go.AddComponent<RewardBoxConfig>();

@@ -233,37 +233,9 @@ public class LevelBoostersTests {
         GamePlayer.Start();
         string userDb = Path.Combine(Application.persistentDataPath, "user.db");
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb)));
-        UserInfo info = UserInfo.Current;
-        info.heartView = Child<UIElementEffect>(info.gameObject, "Heart");
-        info.goldView = Child<UIElementEffect>(info.gameObject, "Gold");
-        info.starView = Child<UIElementEffect>(info.gameObject, "Star");
-        info.heartPlusView = Child<RectTransform>(info.gameObject, "HeartPlus").gameObject;
-        info.goldPlusView = Child<RectTransform>(info.gameObject, "GoldPlus").gameObject;
-        info.starIcon = Child<RectTransform>(info.gameObject, "StarIcon").gameObject;
-        info.goldIcon = Child<RectTransform>(info.gameObject, "GoldIcon").gameObject;
-        info.energyIcon = Child<RectTransform>(info.gameObject, "EnergyIcon").gameObject;
-        GameObject views = Child<RectTransform>(info.gameObject, "Properties").gameObject;
-        views.SetActive(false);
-        info.energyPropertyView = Child<EnergyPropertyView>(views, "EnergyProperty");
-        info.goldPropertyView = Child<GoldPropertyView>(views, "GoldProperty");
-        info.starPropertyView = Child<StarPropertyView>(views, "StarProperty");
-        info.starPropertyView.icon = info.starIcon.transform;
-        info.goldPropertyView.icon = info.goldIcon.transform;
-        LoadingTips tips = LoadingTips.Instance;
-        SetField(tips, "_uiCanvas", tips.gameObject.AddComponent<Canvas>());
-        ProgressBar bar = Child<ProgressBar>(tips.gameObject, "ProgressBar");
-        SetField(bar, "fillImage", Child<Image>(bar.gameObject, "Fill"));
-        SetField(bar, "progressText", Child<Text>(bar.gameObject, "Text"));
-        SetField(tips, "_progressBar", bar);
     }
 
     private static void DeclarePrefabs() {
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/HopEnv.prefab", env => env.AddComponent<MapManager>());
-        EngineLoop.DeclarePrefab("LoadingAnim", go => {
-            LoadingScreenAnim anim = go.AddComponent<LoadingScreenAnim>();
-            anim.background = Child<SkeletonGraphic>(go, "Background");
-            anim.MidPic = new[] { Child<SkeletonGraphic>(go, "Pic0"), Child<SkeletonGraphic>(go, "Pic1"), Child<SkeletonGraphic>(go, "Pic2") };
-        });
         EngineLoop.DeclarePrefab("Popup/Startbox", box => {
             LevelStart start = box.AddComponent<LevelStart>();
             start.levelTitle = LangText<UITextLanguage>(box, "LevelTitle");
@@ -356,7 +328,7 @@ public class LevelBoostersTests {
                 "GoldFlyCurve", "GoldFlyCurve1", "PopcornFlyCurve", "MusicBalloonFlyCurve", "ChandelierFlyCurve", "CandlelabraCurue" }) {
             EngineLoop.DeclarePrefab("Popup/" + curve, go => go.AddComponent<AnimCurveTemplate>());
         }
-        foreach (string curve in new[] { "popupJellyCurve_in", "popupJellyCurve_out", "YunSlideDown", "YunSlideUp" }) {
+        foreach (string curve in new[] { "YunSlideDown", "YunSlideUp" }) {
             EngineLoop.DeclarePrefab("CurveTemplate/" + curve, go => go.AddComponent<CurveTemplate>());
         }
         EngineLoop.DeclarePrefab("Level/Elements/SpineNewBomb", bomb => {

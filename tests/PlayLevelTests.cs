@@ -111,7 +111,6 @@ public class PlayLevelTests {
         DeclareLevelContent();
         GamePlayer.Start();
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance != null && GameManager.Instance.isMapScene()));
-        AddLoadingScreenContent();
         GameManager.Instance.GotoLevelScene(id);
         Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && LevelController.Current.PlayStep == LevelPlayStep.Start, 10));
         UnityEngine.Random.InitState(id);
@@ -145,16 +144,9 @@ public class PlayLevelTests {
         typeof(LevelController).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new object[] { new Vector2(col, row) });
     }
 
-    // Content that Unity keeps in scene and prefab files: the map's HopEnv, the loading screen's
-    // animation, the level scene's LevelController with its board and bars, and the prefabs the
+    // Content that Unity keeps in scene and prefab files: the level scene's LevelController with its board and bars, and the prefabs the
     // board and its effects load.
     private static void DeclareLevelContent() {
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/HopEnv.prefab", go => go.AddComponent<MapManager>());
-        EngineLoop.DeclarePrefab("LoadingAnim", go => {
-            LoadingScreenAnim anim = go.AddComponent<LoadingScreenAnim>();
-            anim.background = Child<SkeletonGraphic>(go, "background");
-            anim.MidPic = new[] { Child<SkeletonGraphic>(go, "pic1"), Child<SkeletonGraphic>(go, "pic2"), Child<SkeletonGraphic>(go, "pic3") };
-        });
         EngineLoop.DeclarePrefab("Level/Grid/Grid", go => {
             go.AddComponent<BoxCollider2D>();
             go.AddComponent<TouchSimulator>();
@@ -201,14 +193,6 @@ public class PlayLevelTests {
         foreach (string power in new[] { "Power_mini", "Power_med", "Power_high" }) {
             Child<Transform>(prefab, power).gameObject.SetActive(false);
         }
-    }
-
-    private static void AddLoadingScreenContent() {
-        LoadingTips tips = LoadingTips.Instance;
-        Set(tips, "_uiCanvas", Child<Canvas>(tips.gameObject, "Canvas"));
-        Set(tips, "_progressBar", Build<ProgressBar>(tips.gameObject, "ProgressBar", bar => Set(bar, "fillImage", Child<Image>(bar.gameObject, "Fill"))));
-        UserInfo.Current.heartPlusView = new GameObject("HeartPlus");
-        UserInfo.Current.goldPlusView = new GameObject("GoldPlus");
     }
 
     private static void BuildLevelScene() {

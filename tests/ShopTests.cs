@@ -207,9 +207,6 @@ public class ShopTests {
         string userDb = Path.Combine(Application.persistentDataPath, "user.db");
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance != null && GameManager.Instance.isLaunched
             && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb)));
-        BuildUserInfoCounters();
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_in", go => go.AddComponent<CurveTemplate>());
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_out", go => go.AddComponent<CurveTemplate>());
     }
 
     private static string FirstShopIapId() {
@@ -238,49 +235,6 @@ public class ShopTests {
         Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<DiamondShopBox>() != null, 10));
         GamePlayer.RunFrames(1);
         return Object.FindObjectOfType<DiamondShopBox>().items[0];
-    }
-
-    // The scene content of UserInfo (LauncherScene) that the scripts read: the lives, gold and star bars.
-    private static void BuildUserInfoCounters() {
-        UserInfo userInfo = UserInfo.Current;
-        GameObject holder = new GameObject("Bars");
-        holder.SetActive(false);
-        GameObject heart = Child(holder, "Heart", typeof(UIElementEffect));
-        userInfo.heartView = heart.GetComponent<UIElementEffect>();
-        userInfo.heartPlusView = Child(heart, "Plus");
-        userInfo.heartNum = Child(heart, "Num", typeof(Text)).GetComponent<Text>();
-        userInfo.heartCoolDown = Child(heart, "CoolDown", typeof(Text)).GetComponent<Text>();
-        EnergyPropertyView energyView = heart.AddComponent<EnergyPropertyView>();
-        energyView.text = userInfo.heartNum;
-        energyView.coolDown = userInfo.heartCoolDown;
-        energyView.fullView = Child(heart, "Full");
-        energyView.energyIcon = userInfo.energyIcon = Child(heart, "Icon");
-        energyView.unlimitedIcon = userInfo.unlimitedEnergyIcon = Child(heart, "Unlimited");
-        userInfo.energyPropertyView = energyView;
-
-        GameObject gold = Child(holder, "Gold", typeof(UIElementEffect));
-        userInfo.goldView = gold.GetComponent<UIElementEffect>();
-        userInfo.goldPlusView = Child(gold, "Plus");
-        GoldPropertyView goldView = gold.AddComponent<GoldPropertyView>();
-        goldView.text = Child(gold, "Num", typeof(Text)).GetComponent<Text>();
-        goldView.icon = Child(gold, "Anim", typeof(SkeletonGraphic)).transform;
-        userInfo.goldIcon = Child(gold, "Icon", typeof(Image));
-        SetField(goldView, "_iconUI", userInfo.goldIcon);
-        userInfo.goldPropertyView = goldView;
-
-        GameObject star = Child(holder, "Star", typeof(UIElementEffect));
-        userInfo.starView = star.GetComponent<UIElementEffect>();
-        StarPropertyView starView = star.AddComponent<StarPropertyView>();
-        starView.text = Child(star, "Num", typeof(Text)).GetComponent<Text>();
-        starView.decreaseNumEff = Child(star, "Decrease", typeof(Text)).GetComponent<Text>();
-        starView.icon = Child(star, "Anim", typeof(SkeletonGraphic)).transform;
-        SetField(starView, "_iconAnim", starView.icon.GetComponent<SkeletonGraphic>());
-        userInfo.starIcon = Child(star, "Icon", typeof(Image));
-        SetField(starView, "_iconUI", userInfo.starIcon);
-        userInfo.starPropertyView = starView;
-
-        holder.transform.SetParent(userInfo.transform, false);
-        holder.SetActive(true);
     }
 
     private static void DeclareShopPrefabs() {

@@ -299,34 +299,11 @@ public class SocialServerTests : IDisposable {
     // Starts the game as the given device (Tracker's id in PlayerPrefs) and waits until the map shows.
     private static void Launch() {
         PlayerPrefs.SetString("Tracker_TrackId", Environment.GetEnvironmentVariable("SOCIAL_DEV_ID"));
-        DeclareMapPrefabs();
-        EngineLoop.DeclarePrefab("LoadingAnim", go => {
-            LoadingScreenAnim anim = go.AddComponent<LoadingScreenAnim>();
-            anim.background = Child<SkeletonGraphic>(go, "Background");
-            anim.MidPic = new[] { Child<SkeletonGraphic>(go, "Pic0"), Child<SkeletonGraphic>(go, "Pic1"), Child<SkeletonGraphic>(go, "Pic2") };
-        });
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_in", go => go.AddComponent<CurveTemplate>());
-        EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_out", go => go.AddComponent<CurveTemplate>());
         GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => UserInfo.Current != null));
-        BuildUserInfoBars();
-        BuildLoadingTips();
         string userDb = Path.Combine(Application.persistentDataPath, "user.db");
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && File.Exists(userDb) && GameManager.Instance.IsActiveMapScene()
             && NetworkStatus.Instance.IsConnectivity));
         GamePlayer.RunFrames(5);
-    }
-
-    // LoadingTips' scene content (LauncherScene): its canvas and progress bar.
-    private static void BuildLoadingTips() {
-        LoadingTips tips = LoadingTips.Instance;
-        SetField(tips, "_uiCanvas", tips.gameObject.AddComponent<Canvas>());
-        GameObject barObject = Child(tips.gameObject, "ProgressBar", typeof(RectTransform));
-        barObject.SetActive(false);
-        ProgressBar bar = barObject.AddComponent<ProgressBar>();
-        SetField(bar, "fillImage", Child<Image>(barObject, "Fill"));
-        SetField(bar, "progressText", Child<Text>(barObject, "Text"));
-        SetField(tips, "_progressBar", bar);
     }
 
     // The app goes to the background and back, as the engine tells the scripts.
@@ -334,74 +311,6 @@ public class SocialServerTests : IDisposable {
         MethodInfo pause = typeof(GameManager).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic);
         pause.Invoke(GameManager.Instance, new object[] { true });
         pause.Invoke(GameManager.Instance, new object[] { false });
-    }
-
-    // The scene content of UserInfo (LauncherScene) that the map panels read: the lives, gold and
-    // star bars (the same content HomeMapTests builds).
-    private static void BuildUserInfoBars() {
-        UserInfo userInfo = UserInfo.Current;
-        GameObject holder = new GameObject("Bars");
-        holder.SetActive(false);
-        GameObject heart = Child(holder, "Heart", typeof(UIElementEffect));
-        userInfo.heartView = heart.GetComponent<UIElementEffect>();
-        userInfo.heartPlusView = Child(heart, "Plus");
-        userInfo.heartNum = Child(heart, "Num", typeof(Text)).GetComponent<Text>();
-        userInfo.heartCoolDown = Child(heart, "CoolDown", typeof(Text)).GetComponent<Text>();
-        EnergyPropertyView energyView = heart.AddComponent<EnergyPropertyView>();
-        energyView.text = userInfo.heartNum;
-        energyView.coolDown = userInfo.heartCoolDown;
-        energyView.fullView = Child(heart, "Full");
-        energyView.energyIcon = userInfo.energyIcon = Child(heart, "Icon");
-        energyView.unlimitedIcon = userInfo.unlimitedEnergyIcon = Child(heart, "Unlimited");
-        userInfo.energyPropertyView = energyView;
-
-        GameObject gold = Child(holder, "Gold", typeof(UIElementEffect));
-        userInfo.goldView = gold.GetComponent<UIElementEffect>();
-        userInfo.goldPlusView = Child(gold, "Plus");
-        GoldPropertyView goldView = gold.AddComponent<GoldPropertyView>();
-        goldView.text = Child(gold, "Num", typeof(Text)).GetComponent<Text>();
-        goldView.icon = Child(gold, "Anim", typeof(SkeletonGraphic)).transform;
-        userInfo.goldIcon = Child(gold, "Icon", typeof(Image));
-        SetField(goldView, "_iconUI", userInfo.goldIcon);
-        userInfo.goldPropertyView = goldView;
-
-        GameObject star = Child(holder, "Star", typeof(UIElementEffect));
-        userInfo.starView = star.GetComponent<UIElementEffect>();
-        StarPropertyView starView = star.AddComponent<StarPropertyView>();
-        starView.text = Child(star, "Num", typeof(Text)).GetComponent<Text>();
-        starView.decreaseNumEff = Child(star, "Decrease", typeof(Text)).GetComponent<Text>();
-        starView.icon = Child(star, "Anim", typeof(SkeletonGraphic)).transform;
-        SetField(starView, "_iconAnim", starView.icon.GetComponent<SkeletonGraphic>());
-        userInfo.starIcon = Child(star, "Icon", typeof(Image));
-        SetField(starView, "_iconUI", userInfo.starIcon);
-        userInfo.starPropertyView = starView;
-
-        holder.transform.SetParent(userInfo.transform, false);
-        holder.SetActive(true);
-    }
-
-    // The map's prefab content the scripts run through: the map with its MapManager, and the
-    // characters with C1. The HopEnv build also gives the MapScene's HopEnvController the scene
-    // references Unity deserializes before its Awake (map camera, UI canvases).
-    private static void DeclareMapPrefabs() {
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/HopEnv.prefab", go => {
-            go.AddComponent<MapManager>().visitMapCameraViewPoint = Child(go, "VisitViewPoint").AddComponent<MapCameraViewPoint>();
-            HopEnvController env = HopEnvController.Current;
-            GameObject cameraRoot = new GameObject("MapCamera");
-            cameraRoot.transform.SetParent(env.transform, false);
-            GameObject camera = new GameObject("Camera", typeof(Camera));
-            camera.tag = "MainCamera";
-            camera.transform.SetParent(cameraRoot.transform, false);
-            env.mapCamera = cameraRoot.AddComponent<MapCamera>();
-            env.mapCamera.camera = camera.GetComponent<Camera>();
-            env.uiRoot = Child(env.gameObject, "UIRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-            env.uiOverlayRoot = Child(env.gameObject, "UIOverlayRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-        });
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Charactors.prefab", go => {
-            GameObject c1 = Child(go, "C1", typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(SkinnedMeshRenderer));
-            c1.AddComponent<MapCharactorObject>().skins = new[] { new Mesh() };
-        });
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Areas/Garden/Garden.prefab", go => { });
     }
 
     private static void DeclareSyncBoxes() {
