@@ -125,7 +125,7 @@ public class SocialServerTests : IDisposable {
         Assert.True(GamePlayer.RunUntil(() => (request = FindMail(MailData.EMailType.FriendRequest)) != null));
         MailManager.current.Accept(request.ID);
         UserModel user = GameManager.Instance.User;
-        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null));
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null, 30, true));
         return user.GetFriendModel(peer);
     }
 
@@ -188,7 +188,7 @@ public class SocialServerTests : IDisposable {
         Launch();
         string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
         UserModel user = GameManager.Instance.User;
-        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null));
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null, 30, true));
         bool? asked = null;
         user.AskGift(new System.Collections.Generic.List<string> { peer }, SysteItemType.Energy, 0, SocialTrackSource.AskContacts, result => asked = result);
         Assert.True(GamePlayer.RunUntil(() => asked.HasValue));
@@ -237,7 +237,7 @@ public class SocialServerTests : IDisposable {
         FacebookHelper.Instance.LogIn(SocialTrackSource.SocialPanel, true);
         UserModel user = GameManager.Instance.User;
         string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
-        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null));
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null, 30, true));
         FriendModel friend = user.GetFriendModel(peer);
         Assert.Equal("fb-b", friend.FbId);
         Assert.True(friend.IsFbFriend);
