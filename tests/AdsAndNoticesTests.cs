@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneContent;
 
 public class AdsAndNoticesTests {
     [Fact]
@@ -163,9 +164,5 @@ public class AdsAndNoticesTests {
 
     private static object GetField(object target, string name) {
         return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
-
-    private static void SetField(object target, string name, object value) {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

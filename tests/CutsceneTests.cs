@@ -67,7 +67,7 @@ public class CutsceneTests {
     private static void DeliverMail() {
         EngineLoop.DeclarePrefab("Cutscenes/Mail", go => {
             go.AddComponent<Cutscene>();
-            NewLocalMailEvent mail = LevelEditorTests.Child(go, "Mail").AddComponent<NewLocalMailEvent>();
+            NewLocalMailEvent mail = SceneContent.Child(go, "Mail").AddComponent<NewLocalMailEvent>();
             mail.Firetime = 0.2f;
             mail.localMailID = "1.6.0";
             mail.StayTime = 1f;
@@ -100,7 +100,7 @@ public class CutsceneTests {
     }
 
     private static void StatusEvent(GameObject cutscene, string name, float firetime, HopEnvStatus status) {
-        HopEvncontrollerStatusEvent statusEvent = LevelEditorTests.Child(cutscene, name).AddComponent<HopEvncontrollerStatusEvent>();
+        HopEvncontrollerStatusEvent statusEvent = SceneContent.Child(cutscene, name).AddComponent<HopEvncontrollerStatusEvent>();
         statusEvent.Firetime = firetime;
         statusEvent.status = status;
     }

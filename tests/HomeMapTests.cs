@@ -1,10 +1,10 @@
 using System.IO;
-using System.Reflection;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneContent;
 
 public class HomeMapTests {
     [Fact]
@@ -296,19 +296,9 @@ public class HomeMapTests {
         return task;
     }
 
-    private static GameObject Child(GameObject parent, string name, params System.Type[] components) {
-        GameObject go = new GameObject(name, components);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     private static UITextLanguage Label(GameObject parent, string name) {
         UITextLanguage label = Child(parent, name, typeof(RectTransform), typeof(Text)).AddComponent<UITextLanguage>();
         label.checkStartKeys = new string[0];
         return label;
-    }
-
-    private static void SetField(object target, string name, object value) {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneContent;
 
 public class LevelBoostersTests {
     [Fact]
@@ -458,9 +459,5 @@ public class LevelBoostersTests {
         GameObject child = new GameObject(name);
         child.transform.SetParent(parent.transform, false);
         return child.AddComponent<T>();
-    }
-
-    private static void SetField(object target, string name, object value) {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

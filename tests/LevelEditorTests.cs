@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using LevelEditor;
 using QuabeRex.Utils;
 using Spine.Unity;
@@ -7,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneContent;
 
 public class LevelEditorTests {
     [Fact]
@@ -101,15 +101,5 @@ public class LevelEditorTests {
         GamePlayer.Start();
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && GameManager.Instance.IsActiveMapScene() && !SceneManager.GetSceneByName("LauncherScene").isLoaded));
         GamePlayer.RunFrames(5);
-    }
-
-    internal static GameObject Child(GameObject parent, string name, params System.Type[] components) {
-        GameObject go = new GameObject(name, components);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    internal static void SetField(object target, string name, object value) {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static SceneContent;
 
 public class PlayLevelTests {
     [Fact]
@@ -221,14 +222,14 @@ public class PlayLevelTests {
             });
             level.settingBar = Child<SettingsBar>(root, "SettingsBar");
             level.topBar = Build<LevelTopBar>(root, "TopBar", bar => {
-                Set(bar, "scoreSlider", Build<ProgressBar>(bar.gameObject, "Score", p => Set(p, "fillImage", Child<Image>(p.gameObject, "Fill"))));
-                Set(bar, "stepLeftLabel", Child<Text>(bar.gameObject, "StepLeft"));
-                Set(bar, "movesPanel", Build<TopBarMovesPanel>(bar.gameObject, "Moves", moves => {
-                    Set(moves, "onesSpine", Child<SkeletonGraphic>(moves.gameObject, "Ones"));
-                    Set(moves, "tensSpine", Child<SkeletonGraphic>(moves.gameObject, "Tens"));
+                SetField(bar, "scoreSlider", Build<ProgressBar>(bar.gameObject, "Score", p => SetField(p, "fillImage", Child<Image>(p.gameObject, "Fill"))));
+                SetField(bar, "stepLeftLabel", Child<Text>(bar.gameObject, "StepLeft"));
+                SetField(bar, "movesPanel", Build<TopBarMovesPanel>(bar.gameObject, "Moves", moves => {
+                    SetField(moves, "onesSpine", Child<SkeletonGraphic>(moves.gameObject, "Ones"));
+                    SetField(moves, "tensSpine", Child<SkeletonGraphic>(moves.gameObject, "Tens"));
                 }));
                 GameObject targets = Child<Transform>(bar.gameObject, "Targets").gameObject;
-                Set(bar, "requires", new[] { Require(targets), Require(targets), Require(targets) });
+                SetField(bar, "requires", new[] { Require(targets), Require(targets), Require(targets) });
                 bar.progressIcon = Child<SkeletonGraphic>(bar.gameObject, "ProgressIcon");
                 bar.CoinGO = Child<Transform>(bar.gameObject, "Coin");
             });
@@ -258,9 +259,5 @@ public class PlayLevelTests {
         fill(component);
         child.SetActive(true);
         return component;
-    }
-
-    private static void Set(object target, string field, object value) {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

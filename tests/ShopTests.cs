@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using QuabeRex.Purchase;
 using Spine.Unity;
 using UnityEngine;
@@ -12,6 +11,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static SceneContent;
 
 public class ShopTests {
     [Fact]
@@ -391,9 +391,5 @@ public class ShopTests {
         UITextLanguage label = Child(parent, name, typeof(Text), typeof(UITextLanguage)).GetComponent<UITextLanguage>();
         label.checkStartKeys = new string[0];
         return label;
-    }
-
-    private static void SetField(object target, string name, object value) {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

@@ -9,6 +9,7 @@ using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneContent;
 
 // Two users are two starts of the game against one stubs/GameServer; a user's id is its device id
 // (Tracker's id in PlayerPrefs), given by the test in env SOCIAL_DEV_ID, the other user's in SOCIAL_PEER_ID.
@@ -332,16 +333,6 @@ public class SocialServerTests : IDisposable {
     }
 
     private static T Child<T>(GameObject parent, string name) where T : Component {
-        return Child(parent, name, typeof(RectTransform), typeof(T)).GetComponent<T>();
-    }
-
-    private static GameObject Child(GameObject parent, string name, params Type[] components) {
-        GameObject go = new GameObject(name, components);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    private static void SetField(object target, string name, object value) {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        return SceneContent.Child(parent, name, typeof(RectTransform), typeof(T)).GetComponent<T>();
     }
 }
