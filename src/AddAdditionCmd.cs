@@ -9,7 +9,6 @@ public class AddAdditionCmd : BaseCommand
 {
     private AdditionModel _addition;
     private AdditionModel _originAddition;
-    private float _time;
 
     public AddAdditionCmd(AdditionModel addition, int hp, AdditionModel originAddition)
     {
@@ -40,11 +39,7 @@ public class AddAdditionCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 
     /// <summary>

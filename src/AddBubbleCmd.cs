@@ -10,7 +10,6 @@ public class AddBubbleCmd : BaseCommand
 {
     private CellModel _cell;
     private OutBubbleNozzleModel _nozzle;
-    private float _time;
 
     public AddBubbleCmd(CellModel cell, OutBubbleNozzleModel nozzle)
     {
@@ -33,10 +32,6 @@ public class AddBubbleCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -15,6 +15,7 @@ public class BaseCommand
     protected const float RECV_DELAY = 0.334f;
 
     private bool _isDone;
+    private float _elapsed;
 
     public event Action<BaseCommand> DoneEvent;
 
@@ -37,6 +38,30 @@ public class BaseCommand
         if (DoneEvent != null)
         {
             DoneEvent(this);
+        }
+    }
+
+    /// <summary>
+    /// Ends the command once the cleared cells' wait before refilling has passed since it started.
+    /// </summary>
+    protected void DoneAfterRecvDelay(float deltaTime)
+    {
+        _elapsed += deltaTime;
+        if (_elapsed >= RECV_DELAY)
+        {
+            Done();
+        }
+    }
+
+    /// <summary>
+    /// Shows the piece's view as its model now stands, where the piece has one.
+    /// </summary>
+    protected static void RefreshView(ElementModel element)
+    {
+        Element view = gridView.GetElement(element);
+        if (view != null)
+        {
+            view.UpdateView();
         }
     }
 

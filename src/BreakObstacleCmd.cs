@@ -6,7 +6,6 @@ public class BreakObstacleCmd : BaseCommand
 {
     private ObstacleModel _obstacle;
     private int _targetIndex;
-    private float _time;
 
     public BreakObstacleCmd(ObstacleModel obstacle, int targetIndex)
     {
@@ -32,10 +31,6 @@ public class BreakObstacleCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -5,7 +5,6 @@ public class ConvertColorCopierCmd : BaseCommand
 {
     private CellModel _cell;
     private ElementColor _color;
-    private float _time;
 
     public ConvertColorCopierCmd(CellModel cell, ElementColor color)
     {
@@ -32,10 +31,6 @@ public class ConvertColorCopierCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -6,7 +6,6 @@ public class CountDownClockCmd : BaseCommand
 {
     private CellModel[] _cells;
     private int _value;
-    private float _time;
 
     public CountDownClockCmd(CellModel[] cells, int value)
     {
@@ -30,21 +29,13 @@ public class CountDownClockCmd : BaseCommand
             {
                 LevelController.Current.LevelFailState = LevelFailReason.ClockTimeUp;
             }
-            Element view = gridView.GetElement(clock);
-            if (view != null)
-            {
-                view.UpdateView();
-            }
+            RefreshView(clock);
         }
     }
 
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -5,7 +5,6 @@ public class CountUpClockCmd : BaseCommand
 {
     private CellModel[] _cells;
     private int _value;
-    private float _time;
 
     public CountUpClockCmd(CellModel[] cells, int value)
     {
@@ -24,21 +23,13 @@ public class CountUpClockCmd : BaseCommand
                 continue;
             }
             clock.subType += _value;
-            Element view = gridView.GetElement(clock);
-            if (view != null)
-            {
-                view.UpdateView();
-            }
+            RefreshView(clock);
         }
     }
 
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -8,7 +8,6 @@ public class CrushAdditionCmd : BaseCommand
 {
     private AdditionModel _addition;
     private int _targetIndex;
-    private float _time;
 
     public CrushAdditionCmd(AdditionModel addition, int targetIndex)
     {
@@ -42,10 +41,6 @@ public class CrushAdditionCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -4,7 +4,6 @@
 public class DyeRugTakeEffectCmd : BaseCommand
 {
     private CellModel _cell;
-    private float _time;
 
     public DyeRugTakeEffectCmd(CellModel cell)
     {
@@ -20,20 +19,12 @@ public class DyeRugTakeEffectCmd : BaseCommand
             return;
         }
         element.color = _cell.dyeRug.color;
-        Element view = gridView.GetElement(element);
-        if (view != null)
-        {
-            view.UpdateView();
-        }
+        RefreshView(element);
     }
 
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -6,7 +6,6 @@ using UnityEngine;
 public class ElimBorderCmd : BaseCommand
 {
     private BorderModel _border;
-    private float _time;
 
     public ElimBorderCmd(BorderModel border)
     {
@@ -35,10 +34,6 @@ public class ElimBorderCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

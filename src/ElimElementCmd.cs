@@ -6,7 +6,6 @@
 public class ElimElementCmd : BaseCommand
 {
     protected ElementModel _element;
-    private float _time;
 
     public ElimElementCmd(ElementModel element, int targetIndex = -1)
     {
@@ -26,10 +25,6 @@ public class ElimElementCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -5,7 +5,6 @@
 public class ExitClimberCmd : BaseCommand
 {
     private CellModel _cell;
-    private float _time;
 
     public ExitClimberCmd(CellModel cell)
     {
@@ -32,10 +31,6 @@ public class ExitClimberCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -6,7 +6,6 @@ public class ExitElementCmd : BaseCommand
 {
     private ElementModel _element;
     private int _targetIndex;
-    private float _time;
 
     public ExitElementCmd(ElementModel element, int targetIndex)
     {
@@ -36,10 +35,6 @@ public class ExitElementCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

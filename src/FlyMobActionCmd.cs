@@ -7,7 +7,6 @@ public class FlyMobActionCmd : BaseCommand
     private ElementModel _flyMob;
     private CellModel _from;
     private CellModel _to;
-    private float _time;
 
     public FlyMobActionCmd(ElementModel flyMob, CellModel from, CellModel to)
     {
@@ -37,10 +36,6 @@ public class FlyMobActionCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -10,7 +10,6 @@ public class MatchCmd : BaseCommand
 {
     private MatchInfo _info;
     private int _score;
-    private float _time;
 
     public MatchCmd(MatchInfo info, int score)
     {
@@ -59,11 +58,7 @@ public class MatchCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 
     private void SetMirrorOff(ElementModel complex, CellModel jamSourceCell)

@@ -48,10 +48,6 @@ public class MouseMoveCmd : BaseCommand
 
     private static void UpdateBox(CellModel cell)
     {
-        Element view = gridView.GetElement(cell.element);
-        if (view != null)
-        {
-            view.UpdateView();
-        }
+        RefreshView(cell.element);
     }
 }

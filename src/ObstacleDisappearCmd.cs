@@ -5,7 +5,6 @@
 public class ObstacleDisappearCmd : BaseCommand
 {
     private ObstacleModel _obstacle;
-    private float _time;
 
     public ObstacleDisappearCmd(ObstacleModel obstacle)
     {
@@ -33,10 +32,6 @@ public class ObstacleDisappearCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -7,7 +7,6 @@ public class SplashHoneyCmd : BaseCommand
     private const int REACH = 4;
 
     private ElementModel _element;
-    private float _time;
 
     public SplashHoneyCmd(ElementModel element)
     {
@@ -32,10 +31,6 @@ public class SplashHoneyCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -5,7 +5,6 @@
 public class SprawlCottonCmd : BaseCommand
 {
     protected CellModel _cell;
-    private float _time;
 
     public SprawlCottonCmd(CellModel cell)
     {
@@ -29,11 +28,7 @@ public class SprawlCottonCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 
     protected virtual void ShowSpread(Element view)

@@ -5,7 +5,6 @@ public class SprayBubblesCmd : BaseCommand
 {
     private ElementModel _nozzle;
     private CellModel[] _targets;
-    private float _time;
 
     public SprayBubblesCmd(ElementModel nozzle, CellModel[] targets)
     {
@@ -30,11 +29,7 @@ public class SprayBubblesCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 
     /// <summary>

@@ -5,7 +5,6 @@
 public class SwitchAlternaterStateCmd : BaseCommand
 {
     private CellModel[] _cells;
-    private float _time;
 
     public SwitchAlternaterStateCmd(CellModel[] cells)
     {
@@ -24,21 +23,13 @@ public class SwitchAlternaterStateCmd : BaseCommand
             }
             alternater.subType = alternater.subType == 0 ? 1 : 0;
             alternater.ResetProperties();
-            Element view = gridView.GetElement(alternater);
-            if (view != null)
-            {
-                view.UpdateView();
-            }
+            RefreshView(alternater);
         }
     }
 
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }

@@ -110,11 +110,7 @@ public class TransferSpeicalPiecesCmd : BaseCommand
                 CellModel cell = _grid.GetActiveCellAt(row, col);
                 if (cell != null && cell.element != null && cell.element.isJelly)
                 {
-                    Element view = gridView.GetElement(cell.element);
-                    if (view != null)
-                    {
-                        view.UpdateView();
-                    }
+                    RefreshView(cell.element);
                 }
             }
         }

@@ -8,7 +8,6 @@ using UnityEngine;
 public class TriggerPopcornBucketCmd : BaseCommand
 {
     private List<CellModel> _buckets;
-    private float _time;
 
     public TriggerPopcornBucketCmd(List<CellModel> buckets)
     {
@@ -44,10 +43,6 @@ public class TriggerPopcornBucketCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        _time += deltaTime;
-        if (_time >= RECV_DELAY)
-        {
-            Done();
-        }
+        DoneAfterRecvDelay(deltaTime);
     }
 }
