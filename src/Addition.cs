@@ -1,15 +1,9 @@
-using UnityEngine;
-
 /// <summary>
-/// The view of a cell's addition. Masking by the grid applies to the pooled art under it.
+/// The view of a cell's addition.
 /// </summary>
-public class Addition : MonoBehaviour
+public class Addition : GridMaskedView
 {
     private AdditionModel _model;
-
-    private bool _isGridMasked;
-
-    private GameObject _pooledObj;
 
     public AdditionModel model
     {
@@ -20,41 +14,5 @@ public class Addition : MonoBehaviour
     public AdditionModel addition
     {
         get { return _model; }
-    }
-
-    public GameObject pooledObj
-    {
-        get { return _pooledObj; }
-        set
-        {
-            _pooledObj = value;
-            ApplyMask();
-        }
-    }
-
-    public bool isGridMasked
-    {
-        get { return _isGridMasked; }
-        set
-        {
-            _isGridMasked = value;
-            ApplyMask();
-        }
-    }
-
-    private void ApplyMask()
-    {
-        if (_pooledObj == null || LevelController.Current == null || LevelController.Current.gridMask == null)
-        {
-            return;
-        }
-        if (_isGridMasked)
-        {
-            LevelController.Current.gridMask.MaskGameObject(_pooledObj);
-        }
-        else
-        {
-            LevelController.Current.gridMask.UnmaskGameObject(_pooledObj);
-        }
     }
 }
