@@ -41,4 +41,22 @@ public class LaunchTests {
         Assert.False(GameManager.Instance.NewInstallUser);
         Assert.Equal(File.ReadAllText(Path.Combine(Application.persistentDataPath, "devId.txt")), GameManager.Instance.User.devId);
     }
+
+    [Fact]
+    public void Player_LastFrameQuitsAndSavesTheOnlineTime() {
+        string dataPath = GamePlayer.NewDataPath();
+        GamePlayer.Run(PlayerRunsOut, dataPath);
+        GamePlayer.Run(OnlineTimeSaved, dataPath);
+    }
+
+    private static void PlayerRunsOut() {
+        Assert.Equal(0, Program.Main(new[] { "90" }));
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    private static void OnlineTimeSaved() {
+        GamePlayer.Start();
+        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched));
+        Assert.True(GameManager.Instance.User.TodayOnlineTime > 0);
+    }
 }

@@ -1,6 +1,5 @@
-// Stand-in for the game's scene files: each scene of the build, in build-index order, with the root scripts it holds.
+// Stand-in for the game's scene files: each scene of the build, in build-index order, with the root scripts it holds; the areas' content and prefabs stand in the files beside it.
 using System.Reflection;
-using LevelEditor;
 using QuabeRex;
 using Spine.Unity;
 using UnityEngine;
@@ -17,17 +16,21 @@ public static class GameScenes {
         });
         EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Charactors.prefab", Charactors);
         EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Areas/Garden/Garden.prefab", garden => { });
+        LevelContent.Declare();
+        MapContent.Declare();
+        PopupContent.Declare();
+        CutsceneContent.Declare();
         EngineLoop.DeclareScene("LauncherLoaderScene", () => Root("LauncherLoader", typeof(LauncherLoader)));
         EngineLoop.DeclareScene("LauncherScene", () => {
             MainCamera();
             Root("Launcher", typeof(Launcher));
-            Root("HopPoolsManager", typeof(HopPoolsManager));
+            LevelContent.Pools(Root("HopPoolsManager", typeof(HopPoolsManager)));
             Root("PopupPanelManager", typeof(PopupPanelManager));
             UserInfo();
             Root("UIBoxOverlay", typeof(UIBoxOverlay));
             Root("PromptInfo", typeof(PromptInfo));
             Root("ConnectingServerCanvas", typeof(CanvasGroupFade), typeof(ConnectingServerCanvas));
-            Root("Cheat", typeof(Cheat));
+            MapContent.Cheat(Root("Cheat", typeof(Cheat)));
             LoadingTips();
             Root("Timmer", typeof(Timmer));
             Root("HopVideoAds", typeof(HopVideoAds));
@@ -35,15 +38,10 @@ public static class GameScenes {
         EngineLoop.DeclareScene("MapScene", () => {
             CutsceneManager(HopEnvController());
             Root("EventCutsceneTrigger", typeof(EventCutsceneTrigger));
+            MapContent.MapScene();
         });
-        EngineLoop.DeclareScene("LevelScene", () => {
-            MainCamera(typeof(CameraAdapter)).GetComponent<Camera>().orthographic = true;
-            Root("UI", typeof(RectTransform), typeof(Canvas));
-        });
-        EngineLoop.DeclareScene("LevelEditorScene", () => {
-            MainCamera();
-            Root("LevelEditor", typeof(LEAssets), typeof(LevelEditorController));
-        });
+        EngineLoop.DeclareScene("LevelScene", LevelContent.LevelScene);
+        EngineLoop.DeclareScene("LevelEditorScene", EditorContent.LevelEditorScene);
         EngineLoop.DeclareScene("LoadingScene", () => {
             MainCamera();
             Root("LoadingScene", typeof(LoadingScene));
@@ -54,7 +52,8 @@ public static class GameScenes {
     private static void UserInfo() {
         GameObject go = Inactive("UserInfo");
         UserInfo userInfo = go.AddComponent<UserInfo>();
-        GameObject heart = Child(go, "Heart", typeof(UIElementEffect));
+        GameObject heart = Child(go, "Heart", typeof(Button), typeof(UIElementEffect));
+        heart.GetComponent<Button>().onClick.AddListener(userInfo.OnHeartPlusClick);
         userInfo.heartView = heart.GetComponent<UIElementEffect>();
         userInfo.heartPlusView = Child(heart, "Plus");
         EnergyPropertyView energy = heart.AddComponent<EnergyPropertyView>();
@@ -64,7 +63,8 @@ public static class GameScenes {
         energy.energyIcon = userInfo.energyIcon = Child(heart, "Icon");
         energy.unlimitedIcon = userInfo.unlimitedEnergyIcon = Child(heart, "Unlimited");
         userInfo.energyPropertyView = energy;
-        GameObject gold = Child(go, "Gold", typeof(UIElementEffect));
+        GameObject gold = Child(go, "Gold", typeof(Button), typeof(UIElementEffect));
+        gold.GetComponent<Button>().onClick.AddListener(userInfo.OnGoldPlusClick);
         userInfo.goldView = gold.GetComponent<UIElementEffect>();
         userInfo.goldPlusView = Child(gold, "Plus");
         GoldPropertyView goldView = userInfo.goldPropertyView = gold.AddComponent<GoldPropertyView>();
@@ -131,14 +131,14 @@ public static class GameScenes {
         c1.AddComponent<MapCharactorObject>().skins = new[] { new Mesh() };
     }
 
-    private static GameObject Inactive(string name) {
+    public static GameObject Inactive(string name) {
         GameObject go = new GameObject(name);
         go.SetActive(false);
         return go;
     }
 
     // A child whose scripts wake with its (inactive) parent, after the references are set.
-    private static GameObject Child(GameObject parent, string name, params System.Type[] scripts) {
+    public static GameObject Child(GameObject parent, string name, params System.Type[] scripts) {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
         foreach (System.Type script in scripts) {
@@ -147,15 +147,15 @@ public static class GameScenes {
         return go;
     }
 
-    private static void Set(object target, string field, object value) {
+    public static void Set(object target, string field, object value) {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
-    private static GameObject Root(string name, params System.Type[] scripts) {
+    public static GameObject Root(string name, params System.Type[] scripts) {
         return new GameObject(name, scripts);
     }
 
-    private static GameObject MainCamera(params System.Type[] scripts) {
+    public static GameObject MainCamera(params System.Type[] scripts) {
         GameObject camera = Root("Main Camera", typeof(Camera));
         camera.tag = "MainCamera";
         foreach (System.Type script in scripts) {

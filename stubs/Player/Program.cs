@@ -1,4 +1,4 @@
-// Stand-in for the Unity player: loads build index 0 and runs frames at the engine's frame rate until Application.Quit, or for the number of frames given.
+// Stand-in for the Unity player: loads build index 0 and runs frames at the engine's frame rate until Application.Quit, or for the number of frames given and then quits as Application.Quit does.
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
@@ -17,6 +17,7 @@ public static class Program {
                 Thread.Sleep(ahead);
             }
         }
+        Application.Quit();
         return 0;
     }
 }

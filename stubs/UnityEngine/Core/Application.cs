@@ -17,7 +17,7 @@ namespace UnityEngine
             {
                 string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
                 if (string.IsNullOrEmpty(path))
-                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", "matchington");
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", "game");
                 Directory.CreateDirectory(path);
                 return path;
             }
@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public static string identifier
         {
-            get { return "com.matchington.mansion"; }
+            get { return "com.example.game"; }
         }
 
         public static SystemLanguage systemLanguage

@@ -80,6 +80,7 @@ namespace UnityEngine
             RunCoroutines(true);
             SceneManager.ProcessPending(true);
             RunDestroys();
+            Input.FrameEnded();
             _behaviours.RemoveAll(b => b.IsDestroyed);
             _engineComponents.RemoveAll(b => b.IsDestroyed);
         }

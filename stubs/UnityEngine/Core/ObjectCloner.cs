@@ -161,6 +161,9 @@ namespace UnityEngine
                 instance = RuntimeHelpers.GetUninitializedObject(runtimeType);
             }
             CopyFields(value, instance, runtimeType, typeof(object), map, depth + 1);
+            Events.UnityEventBase unityEvent = instance as Events.UnityEventBase;
+            if (unityEvent != null)
+                unityEvent.CopyCalls((Events.UnityEventBase)value, map);
             return instance;
         }
 

@@ -20,6 +20,18 @@ namespace UnityEngine.Events
             _listeners.RemoveAll(d => d.Equals(call));
         }
 
+        // Instantiate's copy keeps each listener that calls into the copied hierarchy, bound to its counterpart in the copy, as Unity's persistent calls do.
+        internal void CopyCalls(UnityEventBase from, IDictionary<Object, Object> map)
+        {
+            foreach (Delegate call in from._listeners)
+            {
+                Object target = call.Target as Object;
+                Object counterpart;
+                if (target != null && map.TryGetValue(target, out counterpart))
+                    _listeners.Add(Delegate.CreateDelegate(call.GetType(), counterpart, call.Method));
+            }
+        }
+
         public void RemoveAllListeners()
         {
             _listeners.Clear();
