@@ -50,6 +50,7 @@ namespace UnityEngine
             {
                 IEnumerator top = _stack.Peek();
                 bool more;
+                ScriptMessages.Running++;
                 try
                 {
                     more = top.MoveNext();
@@ -59,6 +60,10 @@ namespace UnityEngine
                     Debug.LogException(e);
                     Stop();
                     return;
+                }
+                finally
+                {
+                    ScriptMessages.Running--;
                 }
                 if (Done)
                     return;

@@ -10,6 +10,9 @@ namespace UnityEngine
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
 
+        // How many script calls (messages, coroutine steps, event listeners) are running now: what they do is the game's, not the scene file's.
+        internal static int Running;
+
         internal static MethodInfo Find(Type type, string name, int argCount = 0)
         {
             MethodInfo found;
@@ -46,6 +49,7 @@ namespace UnityEngine
                     ? args[i]
                     : (type.IsValueType ? Activator.CreateInstance(type) : null);
             }
+            Running++;
             try
             {
                 return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, actual, null);
@@ -54,6 +58,10 @@ namespace UnityEngine
             {
                 Debug.LogException(e);
                 return null;
+            }
+            finally
+            {
+                Running--;
             }
         }
     }
