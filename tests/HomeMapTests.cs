@@ -1,14 +1,12 @@
 using System.IO;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static SceneContent;
 
 public class HomeMapTests {
     [Fact]
-    public void Task_SpendStarsStartsBuild_TapWhenBuiltFinishesIt() {
+    public void Task_HomeSpendsStarsAndBuilds_TapWhenBuiltFinishesItAndOpensNext() {
         GamePlayer.Run(SpendStarsAndFinishBuild);
     }
 
@@ -16,9 +14,8 @@ public class HomeMapTests {
         LaunchToMap();
         UserModel user = GameManager.Instance.User;
         user.StarInfo.AddStar(3, TrackGotSource.PassLevel);
-        MapUITask task = BuildTaskPanel();
 
-        TapTask(task, "T_GardenSofa");
+        TapTask("T_GardenSofa");
         Assert.Equal(TaskStatus.Build, user.GetTaskInfo("T_GardenSofa").Status);
         Assert.Equal(2, user.StarInfo.Star);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
@@ -34,15 +31,10 @@ public class HomeMapTests {
     }
 
     private static void TapTaskWithoutStars() {
-        EngineLoop.DeclarePrefab("Popup/AddStarBox", go => {
-            go.AddComponent<RectTransform>();
-            go.AddComponent<AddStarBox>();
-        });
         LaunchToMap();
         UserModel user = GameManager.Instance.User;
-        MapUITask task = BuildTaskPanel();
 
-        TapTask(task, "T_GardenSofa");
+        TapTask("T_GardenSofa");
         Assert.NotNull(Object.FindObjectOfType<AddStarBox>());
         Assert.Equal(TaskStatus.Active, user.GetTaskInfo("T_GardenSofa").Status);
         Assert.Equal(0, user.StarInfo.StarSpent);
@@ -58,7 +50,7 @@ public class HomeMapTests {
     private static void StartBuildAndSave() {
         LaunchToMap();
         GameManager.Instance.User.StarInfo.AddStar(3, TrackGotSource.PassLevel);
-        TapTask(BuildTaskPanel(), "T_GardenSofa");
+        TapTask("T_GardenSofa");
         GameManager.Instance.SaveData();
     }
 
@@ -73,6 +65,28 @@ public class HomeMapTests {
     }
 
     [Fact]
+    public void Build_SpeedUpPaysDiamondsAndFinishes() {
+        GamePlayer.Run(SpeedUpBuild);
+    }
+
+    private static void SpeedUpBuild() {
+        LaunchToMap();
+        UserModel user = GameManager.Instance.User;
+        user.StarInfo.AddStar(1, TrackGotSource.PassLevel);
+        user.AddCash(100, TrackGotSource.IAP);
+        int cash = user.Cash;
+        TapTask("T_GardenSofa");
+
+        TapBuilding("T_GardenSofa");
+        Assert.True(GamePlayer.RunUntil(() => TimeSpeedUpBox.Current != null && !TimeSpeedUpBox.Current.IsShowOrHide(), 10));
+        int cost = int.Parse(TimeSpeedUpBox.Current.costText.text);
+        Assert.True(cost > 0);
+        Tap(TimeSpeedUpBox.Current.gameObject, "SpeedUp");
+        Assert.Equal(cash - cost, user.Cash);
+        Assert.Equal(TaskStatus.Finish, user.GetTaskInfo("T_GardenSofa").Status);
+    }
+
+    [Fact]
     public void GiftChest_OpensWhenSpentStarsReachItsCount() {
         GamePlayer.Run(OpenGiftChest);
     }
@@ -81,19 +95,18 @@ public class HomeMapTests {
         LaunchToMap();
         UserModel user = GameManager.Instance.User;
         user.StarInfo.AddStar(2, TrackGotSource.PassLevel);
-        MapUITask task = BuildTaskPanel();
         GiftListItem gift = GiftListConfig.Current.GetItem(0);
         int cash = user.Cash;
 
-        TapTask(task, "T_GardenSofa");
+        TapTask("T_GardenSofa");
         FinishBuild("T_GardenSofa");
-        OpenTaskTab();
+        OpenHome();
         GamePlayer.RunFrames(150);
         Assert.Equal(0, user.StarInfo.GiftIndex);
 
-        TapTask(task, "T_GardenLamp");
+        TapTask("T_GardenLamp");
         Assert.Equal(gift.star, user.StarInfo.ReduceCount);
-        OpenTaskTab();
+        OpenHome();
         GamePlayer.RunFrames(150);
         Assert.Equal(1, user.StarInfo.GiftIndex);
         Assert.Equal(0, user.StarInfo.ReduceCount);
@@ -138,24 +151,29 @@ public class HomeMapTests {
     }
 
     [Fact]
-    public void Skin_ChangePayingCoins() {
+    public void Skin_EditorOpensPanelAndSkinIsBoughtWithCoins() {
         GamePlayer.Run(ChangeSkinPayingCoins);
     }
 
     private static void ChangeSkinPayingCoins() {
         LaunchToMap();
         UserModel user = GameManager.Instance.User;
-        SkinCustomizePanel panel = BuildSkinPanel();
+        user.StarInfo.AddStar(1, TrackGotSource.PassLevel);
+        TapTask("T_GardenSofa");
+        FinishBuild("T_GardenSofa");
         SkinItem paid = SkinConfig.Current.GetItem("Sofa", 1);
         user.AddCash(paid.coinCost, TrackGotSource.IAP);
         int cash = user.Cash;
 
-        // The editor opens the panel for the tapped object's skin; a skin is picked and confirmed.
-        panel.Show("Sofa", true, SkinCustomizePanelEntry.Edit);
-        GamePlayer.RunFrames(2);
-        System.Array.Find(panel.GetComponentsInChildren<SkinChoiceItem>(), i => i.name == paid.index.ToString()).OnClick();
-        panel.OnClickConfirm();
-        GamePlayer.RunFrames(30);
+        // Editor mode shows the sofa's indicator; tapping it opens the skin panel.
+        TapMapUI("ButtonEditor");
+        Assert.Equal(HopEnvStatus.Editer, HopEnvController.Current.Status);
+        Object.FindObjectOfType<MapIndicatorObject>().GetComponent<EventTriggerListener>().OnPointerClick(null);
+        GamePlayer.RunFrames(5);
+        SkinCustomizePanel panel = SkinCustomizePanel.Current;
+        Assert.True(panel.IsShow);
+        Tap(panel.gameObject, paid.index.ToString());
+        Tap(panel.gameObject, "Confirm");
 
         SkinStatus status = user.GetSkinStatus("Sofa");
         Assert.Equal(cash - paid.coinCost, user.Cash);
@@ -165,46 +183,110 @@ public class HomeMapTests {
         Assert.False(panel.IsShow);
     }
 
-    // The map's skin panel (SkinCustomizePanel with its list of skin entries and details).
-    private static SkinCustomizePanel BuildSkinPanel() {
-        GameObject go = new GameObject("SkinCustomizePanel", typeof(RectTransform), typeof(ToggleGroup));
-        go.SetActive(false);
-        go.transform.SetParent(HopEnvController.Current.uiRoot.transform, false);
-        SkinCustomizePanel panel = go.AddComponent<SkinCustomizePanel>();
-        panel.buttonUIElementEffects = new[] { Child(go, "Confirm", typeof(RectTransform), typeof(UIElementEffect)).GetComponent<UIElementEffect>() };
-        panel.skinInfo = Child(go, "SkinInfo", typeof(RectTransform), typeof(UIElementEffect)).GetComponent<UIElementEffect>();
-        panel.scrollRect = Child(go, "Scroll", typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
-        panel.leftView = Child(go, "Left", typeof(RectTransform));
-        panel.rightView = Child(go, "Right", typeof(RectTransform));
-        panel.itemsHolder = Child(Child(panel.scrollRect.gameObject, "Mask", typeof(RectTransform)), "Items", typeof(RectTransform)).transform;
-        GameObject item = Child(panel.itemsHolder.gameObject, "Item", typeof(RectTransform));
-        SkinChoiceItem choice = item.AddComponent<SkinChoiceItem>();
-        choice.icon = Child(item, "Icon", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        SetField(choice, "_unselected", Child(item, "Unselected", typeof(RectTransform)));
-        SetField(choice, "_new", Child(item, "New", typeof(RectTransform)));
-        SetField(choice, "_selected", Child(item, "Selected", typeof(RectTransform)));
-        panel.items = new System.Collections.Generic.List<SkinChoiceItem> { choice };
-        SetField(panel, "_selected", Child(go, "Selected", typeof(RectTransform)).transform);
-        SetField(panel, "_owned", Child(go, "Owned", typeof(RectTransform)));
-        SetField(panel, "_nameOwned", Label(go, "NameOwned"));
-        SetField(panel, "_unowned", Child(go, "Unowned", typeof(RectTransform)));
-        SetField(panel, "_nameUnowned", Label(go, "NameUnowned"));
-        SetField(panel, "_coinNum", Child(go, "CoinNum", typeof(RectTransform), typeof(Text)).GetComponent<Text>());
-        SetField(panel, "_cancel", Child(go, "Cancel", typeof(RectTransform)));
-        go.SetActive(true);
-        return panel;
+    [Fact]
+    public void CharacterInfo_ShowsCharacterMetThroughTask() {
+        GamePlayer.Run(ShowKnownCharacter);
     }
 
-    // The map's home button opens the task tab; tapping a task's entry spends its stars.
-    private static void TapTask(MapUITask task, string taskId) {
-        OpenTaskTab();
-        Button entry = System.Array.Find(task.GetComponentsInChildren<Button>(), b => b.name == taskId);
-        entry.onClick.Invoke();
+    private static void ShowKnownCharacter() {
+        LaunchToMap();
+        GameManager.Instance.User.StarInfo.AddStar(1, TrackGotSource.PassLevel);
+        TapTask("T_GardenSofa");
+        FinishBuild("T_GardenSofa");
+
+        OpenHome();
+        MapUIInfo.Current.toggles[2].isOn = true;
+        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.CharacterInfo, 5));
+        GamePlayer.RunFrames(5);
+        CharacterInfoHeadIcon head = Object.FindObjectOfType<CharacterInfoHeadIcon>();
+        Assert.Equal("character.name.C1", head.GetComponentInChildren<UITextLanguage>().langKey);
+        head.GetComponent<Button>().onClick.Invoke();
+        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<CharacterInfoPanel>() != null, 5));
+        Assert.False(GameManager.Instance.User.KnownCharacters["C1"].NewInfoToCheck);
+    }
+
+    [Fact]
+    public void InputName_NamesPlayerAndRefusesEmptyName() {
+        GamePlayer.Run(NamePlayer);
+    }
+
+    private static void NamePlayer() {
+        LaunchToMap();
+        UserModel user = GameManager.Instance.User;
+        Assert.True(ObjectNameConfig.Current.IsUnlocked("P0", user));
+        MapManager.Current.SetObjectName("P0");
+        Assert.True(GamePlayer.RunUntil(() => InputNameBox.Current != null && !InputNameBox.Current.IsShowOrHide(), 5));
+        InputNameBox box = InputNameBox.Current;
+
+        Tap(box.gameObject, "OK");
+        Assert.False(user.HasObjectName("P0"));
+        Assert.True(box.gameObject.activeSelf);
+
+        box.input.text = "Ann";
+        Tap(box.gameObject, "OK");
+        Assert.Equal("Ann", user.PlayerName);
+    }
+
+    [Fact]
+    public void Characters_WalkToTheirIdlePoint() {
+        GamePlayer.Run(WalkToIdlePoint);
+    }
+
+    private static void WalkToIdlePoint() {
+        LaunchToMap();
+        Transform c1 = MapManager.Current.Charactors["C1"].transform;
+        Transform idle = MapManager.Current.GetPoint("P_GardenIdle").transform.Find("C1");
+        Transform rest = MapManager.Current.GetPoint("P_GardenRest").transform.Find("C1");
+        Transform next = c1.position == idle.position ? rest : idle;
+        Assert.True(GamePlayer.RunUntil(() => c1.position == next.position, 10));
+    }
+
+    [Fact]
+    public void MapCamera_OneFingerDragPans() {
+        GamePlayer.Run(DragMap);
+    }
+
+    private static void DragMap() {
+        LaunchToMap();
+        Transform camera = HopEnvController.Current.mapCamera.camera.transform;
+        Vector3 start = camera.localPosition;
+        Input.BeginTouch(0, new Vector2(500, 500));
+        GamePlayer.RunFrames(1);
+        Input.MoveTouch(0, new Vector2(400, 450));
+        GamePlayer.RunFrames(1);
+        Input.EndTouch(0);
+        GamePlayer.RunFrames(1);
+        Assert.True(camera.localPosition.x > start.x);
+        Assert.True(camera.localPosition.y > start.y);
+    }
+
+    private static void Tap(GameObject root, string name) {
+        System.Array.Find(root.GetComponentsInChildren<Button>(), b => b.name == name).onClick.Invoke();
         GamePlayer.RunFrames(30);
     }
 
-    private static void OpenTaskTab() {
-        HopEnvController.Current.Status = HopEnvStatus.Task;
+    private static void TapMapUI(string name) {
+        Tap(HopEnvController.Current.uiRoot.gameObject, name);
+    }
+
+    // The map's Home button opens the task tab.
+    private static void OpenHome() {
+        TapMapUI("ButtonHome");
+        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Task, 5));
+        GamePlayer.RunFrames(2);
+    }
+
+    // Tapping a task's entry in the task tab spends its stars.
+    private static void TapTask(string taskId) {
+        if (HopEnvController.Current.Status != HopEnvStatus.Task) {
+            OpenHome();
+        }
+        Tap(HopEnvController.Current.uiRoot.gameObject, taskId);
+    }
+
+    private static void TapBuilding(string taskId) {
+        MapBuildingInfoObject building = System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == taskId);
+        building.GetComponent<EventTriggerListener>().OnPointerClick(null);
         GamePlayer.RunFrames(2);
     }
 
@@ -212,93 +294,15 @@ public class HomeMapTests {
     private static void FinishBuild(string taskId) {
         GameManager.Instance.User.GetTaskInfo(taskId).SBuildTime -= TaskConfig.Current.GetItem(taskId).buildTime;
         GamePlayer.RunFrames(2);
-        MapBuildingInfoObject building = System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == taskId);
-        Assert.True(building.finished.activeSelf);
-        building.GetComponent<EventTriggerListener>().OnPointerClick(null);
-        GamePlayer.RunFrames(2);
+        Assert.True(System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == taskId).finished.activeSelf);
+        TapBuilding(taskId);
     }
 
     // Starts the game as the Player does and waits until the map is shown.
     private static void LaunchToMap() {
         GamePlayer.Start();
-        DeclareMapPrefabs();
         string userDb = Path.Combine(Application.persistentDataPath, "user.db");
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb) && GameManager.Instance.IsActiveMapScene()));
         GamePlayer.RunFrames(5);
-    }
-
-    // The prefab content the map's jobs run through beyond the Player's: the Garden area (the sofa
-    // and the task buildings) and the gift bar's chest. Declared after Start, which declares the
-    // Player's (empty) Garden, and before the map loads it.
-    private static void DeclareMapPrefabs() {
-        EngineLoop.DeclarePrefab("UIRewardAnimation/Gift", go => {
-            go.AddComponent<RectTransform>();
-            RewardBoxConfig box = go.AddComponent<RewardBoxConfig>();
-            box.image = Child(go, "Image", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-            box.anim = Child(go, "Anim", typeof(RectTransform), typeof(SkeletonGraphic)).GetComponent<SkeletonGraphic>();
-            box.rewardItemMoveBeginPos = go.transform;
-        });
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Areas/Garden/Garden.prefab", go => {
-            GameObject sofa = Child(go, "Sofa");
-            GameObject skins = Child(sofa, "Skins");
-            for (int i = 0; i < 3; i++) {
-                Child(skins, i.ToString());
-            }
-            sofa.AddComponent<MapEnviromentObject>();
-            foreach (string taskId in new[] { "T_GardenSofa", "T_GardenLamp" }) {
-                GameObject building = Child(go, taskId, typeof(RectTransform));
-                MapBuildingInfoObject info = building.AddComponent<MapBuildingInfoObject>();
-                info.finished = Child(building, "Finished", typeof(RectTransform));
-                info.building = Child(building, "Building", typeof(RectTransform));
-                Child(info.building, "Time", typeof(RectTransform), typeof(Text));
-            }
-        });
-    }
-
-    // The task tab of the map screen (MapUIInfo > MapUITask with its item template and gift bar).
-    private static MapUITask BuildTaskPanel() {
-        GameObject info = new GameObject("MapUIInfo", typeof(RectTransform));
-        info.SetActive(false);
-        info.transform.SetParent(HopEnvController.Current.uiRoot.transform, false);
-        MapUIInfo mapUIInfo = info.AddComponent<MapUIInfo>();
-        GameObject toggle = Child(info, "TaskToggle", typeof(RectTransform), typeof(Toggle), typeof(UIElementEffect));
-        toggle.GetComponent<Toggle>().graphic = Child(toggle, "On", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-
-        GameObject panel = Child(info, "MapUITask", typeof(RectTransform));
-        MapUITask task = panel.AddComponent<MapUITask>();
-        task.hopEnvStatus = HopEnvStatus.Task;
-        GameObject holder = Child(panel, "Items", typeof(RectTransform));
-        GameObject template = Child(panel, "Item", typeof(RectTransform), typeof(Button));
-        Child(template, "Icon", typeof(RectTransform), typeof(Image));
-        Child(template, "Star", typeof(RectTransform), typeof(Text));
-        Label(template, "Name");
-        SetField(task, "_itemsHolder", holder.transform);
-        SetField(task, "_itemTemplate", template);
-
-        GameObject giftView = Child(panel, "Gift", typeof(RectTransform), typeof(Canvas), typeof(UIElementEffect));
-        giftView.GetComponent<UIElementEffect>().showAction = giftView.AddComponent<UIElementEffectStableAction>();
-        MapUIGift gift = giftView.AddComponent<MapUIGift>();
-        gift.text = Child(giftView, "Text", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-        gift.image = Child(giftView, "Bar", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        gift.grayImg = Child(giftView, "Gray", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        gift.progressImg = gift.image;
-        gift.highlightMat = new Material();
-        gift.highlightMatGift = new Material();
-        gift.boxAnimationContainer = Child(giftView, "Box", typeof(RectTransform)).GetComponent<RectTransform>();
-        gift.flowLight = Child(Child(giftView, "Light", typeof(RectTransform)), "FlowLight", typeof(RectTransform)).transform;
-
-        mapUIInfo.backButton = Child(info, "Back", typeof(RectTransform), typeof(UIElementEffect)).GetComponent<UIElementEffect>();
-        mapUIInfo.toggles = new[] { toggle.GetComponent<Toggle>() };
-        mapUIInfo.mapUIs = new MapUIBase[] { task };
-        SetField(mapUIInfo, "_uiEventBlocker", Child(info, "Blocker", typeof(RectTransform), typeof(Hitbox)).GetComponent<Hitbox>());
-        info.SetActive(true);
-        HopEnvController.Current.Status = HopEnvStatus.Normal;
-        return task;
-    }
-
-    private static UITextLanguage Label(GameObject parent, string name) {
-        UITextLanguage label = Child(parent, name, typeof(RectTransform), typeof(Text)).AddComponent<UITextLanguage>();
-        label.checkStartKeys = new string[0];
-        return label;
     }
 }

@@ -11,16 +11,14 @@ public static class GameScenes {
         EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_in", curve => curve.AddComponent<CurveTemplate>());
         EngineLoop.DeclarePrefab("CurveTemplate/popupJellyCurve_out", curve => curve.AddComponent<CurveTemplate>());
         EngineLoop.DeclarePrefab("LoadingAnim", LoadingAnim);
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/HopEnv.prefab", env => {
-            env.AddComponent<MapManager>().visitMapCameraViewPoint = Child(env, "VisitViewPoint", typeof(MapCameraViewPoint)).GetComponent<MapCameraViewPoint>();
-        });
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Charactors.prefab", Charactors);
-        EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Areas/Garden/Garden.prefab", garden => { });
         LevelContent.Declare();
         MapContent.Declare();
         PopupContent.Declare();
         CutsceneContent.Declare();
-        EngineLoop.DeclareScene("LauncherLoaderScene", () => Root("LauncherLoader", typeof(LauncherLoader)));
+        EngineLoop.DeclareScene("LauncherLoaderScene", () => {
+            Root("LauncherLoader", typeof(LauncherLoader));
+            Root("HopHelpshift", typeof(HopHelpshift));
+        });
         EngineLoop.DeclareScene("LauncherScene", () => {
             MainCamera();
             Root("Launcher", typeof(Launcher));
@@ -124,11 +122,6 @@ public static class GameScenes {
         GameObject go = Inactive("CutsceneManager");
         Set(go.AddComponent<CutsceneManager>(), "_camera", mapCamera);
         go.SetActive(true);
-    }
-
-    private static void Charactors(GameObject go) {
-        GameObject c1 = Child(go, "C1", typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(SkinnedMeshRenderer));
-        c1.AddComponent<MapCharactorObject>().skins = new[] { new Mesh() };
     }
 
     public static GameObject Inactive(string name) {
