@@ -228,6 +228,34 @@ public class HomeMapTests {
     }
 
     [Fact]
+    public void WishingTree_ShowsRibbonsOfTapCountOnceItsTaskIsDone() {
+        GamePlayer.Run(ShowWishingTree);
+    }
+
+    private static void ShowWishingTree() {
+        LaunchToMap();
+        UserModel user = GameManager.Instance.User;
+        user.StarInfo.AddStar(3, TrackGotSource.PassLevel);
+        MapWishingTree tree = MapWishingTree.instance;
+        foreach (string taskId in new[] { "T_GardenSofa", "T_GardenLamp" }) {
+            TapTask(taskId);
+            FinishBuild(taskId);
+        }
+        user.WishingTreeTapsCount = 12;
+        Assert.Equal(-1, tree.CurrentSkinIndex);
+
+        TapTask("T_BedroomCleanWishtree");
+        FinishBuild("T_BedroomCleanWishtree");
+        // The server's count arrives as GameServerHelper sets it; the newest ribbon flies in.
+        user.WishingTreeTapsCount = 13;
+        Assert.Equal(1, tree.CurrentSkinIndex);
+        Assert.False(tree.CurTree.ribbons[2].gameObject.activeSelf);
+        Assert.True(GamePlayer.RunUntil(() => tree.CurTree.ribbons[2].gameObject.activeSelf, 5));
+        Assert.True(tree.CurTree.ribbons[1].gameObject.activeSelf);
+        Assert.False(tree.CurTree.ribbons[3].gameObject.activeSelf);
+    }
+
+    [Fact]
     public void Characters_WalkToTheirIdlePoint() {
         GamePlayer.Run(WalkToIdlePoint);
     }

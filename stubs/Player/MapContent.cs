@@ -16,10 +16,10 @@ public static class MapContent {
             EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/MapBird_" + type + ".prefab", bird => bird.AddComponent<MapBird>());
         }
         EngineLoop.DeclarePrefab("Assets/Art/AbResources/HopEnv/Default/MapButterfly.prefab", butterfly => butterfly.AddComponent<MapButterfly>());
-        foreach (string curve in new[] { "window2_in", "window2_out", "Dialog_in", "Dialog_out" }) {
+        foreach (string curve in new[] { "window2_in", "window2_out", "Dialog_in", "Dialog_out", "Sidai_flying" }) {
             EngineLoop.DeclarePrefab("CurveTemplate/" + curve, go => go.AddComponent<CurveTemplate>());
         }
-        foreach (string entry in new[] { "DailyBonus", "MailBox", "DiamondGift", "DownloadStatus" }) {
+        foreach (string entry in new[] { "DailyBonus", "MailBox" }) {
             EngineLoop.DeclarePrefab("MapUIEntryButton/" + entry, go => Ui(go, typeof(Button)));
         }
         EngineLoop.DeclarePrefab("UIRewardAnimation/Gift", Gift);
@@ -230,7 +230,8 @@ public static class MapContent {
         Button(go, "Back", visit.OnBackClick);
     }
 
-    // The side entry buttons: daily bonus, mail, diamond gift and download status, each loading its button prefab.
+    // The side entry buttons: daily bonus and mail load their button prefab; the diamond gift's and the
+    // download status' buttons hold the views their entries bind.
     private static void MapButtonEntries(GameObject ui) {
         GameObject go = Child(ui, "MapButtonEntry", typeof(RectTransform));
         MapButtonEntryContainer container = go.AddComponent<MapButtonEntryContainer>();
@@ -239,10 +240,10 @@ public static class MapContent {
         container.upCurveAction = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
         Child(go, "DailyBonus", typeof(RectTransform)).AddComponent<HopUIDailyBonusEntry>().buttonPrafebName = "DailyBonus";
         Child(go, "MailBox", typeof(RectTransform)).AddComponent<HopUIMailBoxEntry>().buttonPrafebName = "MailBox";
-        Child(go, "DiamondGift", typeof(RectTransform)).AddComponent<HopUIDiamondGiftEntry>().buttonPrafebName = "DiamondGift";
+        HopUIDiamondGiftEntry gift = Child(go, "DiamondGift", typeof(RectTransform)).AddComponent<HopUIDiamondGiftEntry>();
+        gift.text_time = Text(Button(gift.gameObject, "Content", gift.OnClick).gameObject, "Time");
         HopUIDownloadStatusBoxEntry download = Child(go, "DownloadStatus", typeof(RectTransform)).AddComponent<HopUIDownloadStatusBoxEntry>();
-        download.buttonPrafebName = "DownloadStatus";
-        GameObject status = Child(go, "DownloadStatusIcons", typeof(RectTransform));
+        GameObject status = Button(download.gameObject, "Content", download.OnClick).gameObject;
         download.connectStatus = Child(status, "Connect", typeof(RectTransform));
         download.disconnectStatus = Child(status, "Disconnect", typeof(RectTransform));
     }
@@ -307,8 +308,8 @@ public static class MapContent {
             info.building = Child(building, "Building", typeof(RectTransform));
             Text(info.building, "Time");
         }
-        IdlePoint(go, "P_GardenIdle", new Vector3(4, 0, 3));
-        IdlePoint(go, "P_GardenRest", new Vector3(-2, 0, 1));
+        IdlePoint(go, "P_GardenIdle", new Vector3(0, 0, 3));
+        IdlePoint(go, "P_GardenRest", new Vector3(0.5f, 0, -1));
     }
 
     // A point the characters idle at, with the spot each character walks to.
@@ -341,7 +342,9 @@ public static class MapContent {
         item.ribbons = new Transform[10];
         for (int i = 0; i < item.ribbons.Length; i++) {
             item.ribbons[i] = Child(tree, "Ribbon" + i).transform;
-            Child(item.ribbons[i].gameObject, "Ribbon", typeof(SpriteRenderer));
+            Sprite ribbon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            ribbon.name = "Ribbon" + i % 3;
+            Child(item.ribbons[i].gameObject, "Ribbon", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = ribbon;
         }
         go.AddComponent<MapWishingTree>();
     }
