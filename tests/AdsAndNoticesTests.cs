@@ -10,30 +10,33 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static SceneContent;
 
 public class AdsAndNoticesTests {
     [Fact]
-    public void AdsButtonEnergy_NoAdReady_ShowsNoAdsAndGivesNoLife() {
-        GamePlayer.Run(NoAdReady);
+    public void AdsButtonEnergy_AdGoneBeforeTheTap_ShowsNoAdsAndGivesNoLife() {
+        WithGameServer(new GameServer.GameStore(), () => GamePlayer.Run(NoAdReady));
     }
 
+    // The lives box shows its ad button while an ad is ready; the ad is gone by the tap.
     private static void NoAdReady() {
+        AppLovin.TestSetAdReady(true);
         Launch();
-        EngineLoop.DeclarePrefab("Popup/Alert_NoAds", box => box.AddComponent<AlertNoAds>());
         EnergyStatus lives = GameManager.Instance.User.EnergyStatus;
         lives.Energy = 3;
+        GameObject ads = OpenLivesBoxAdsButton();
+        AppLovin.TestSetAdReady(false);
 
-        NewEnergyAdsButton().GetComponent<Button>().onClick.Invoke();
+        Tap(ads);
 
-        Assert.True(GamePlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<AlertNoAds>() != null, 5));
+        Await<AlertNoAds>();
+        Assert.False(ads.activeSelf);
         GamePlayer.RunFrames(30);
         Assert.Equal(3, lives.Energy);
     }
 
     [Fact]
     public void AdsButtonEnergy_AdPlayed_GivesOneLife() {
-        GamePlayer.Run(AdPlayed);
+        WithGameServer(new GameServer.GameStore(), () => GamePlayer.Run(AdPlayed));
     }
 
     private static void AdPlayed() {
@@ -43,11 +46,31 @@ public class AdsAndNoticesTests {
         user.EnergyStatus.Energy = 3;
         int remainEnergyAds = user.videoAdsModel.remainCountEnergy;
 
-        NewEnergyAdsButton().GetComponent<Button>().onClick.Invoke();
+        Tap(OpenLivesBoxAdsButton());
 
         Assert.True(GamePlayer.RunUntil(() => user.EnergyStatus.Energy != 3, 5));
         Assert.Equal(4, user.EnergyStatus.Energy);
         Assert.Equal(remainEnergyAds - 1, user.videoAdsModel.remainCountEnergy);
+    }
+
+    // The top bar's heart opens the lives box. Ads show online, to players the game server marks as not paying
+    // (a new save is marked paying until the server answers), once the first look at an ad button has
+    // started the unlock clock (VideoAdsConfig's unlockDays: 0, so a second later).
+    private static GameObject OpenLivesBoxAdsButton() {
+        Assert.True(GamePlayer.RunUntil(() => NetworkStatus.Instance.IsConnectivity));
+        GameManager.Instance.User.adsPaid = false;
+        GameObject heart = GameObject.Find("UserInfo").transform.Find("Heart").gameObject;
+        Tap(heart);
+        EnergyBox box = Await<EnergyBox>();
+        Assert.False(box.transform.Find("Ads").gameObject.activeSelf);
+        Tap(box.transform.Find("Close").gameObject);
+        long firstLook = QuabeRex.Utils.TimeUtil.GetUTCTimestamp();
+        Assert.True(GamePlayer.RunUntil(() => box == null && QuabeRex.Utils.TimeUtil.GetUTCTimestamp() > firstLook, 5));
+
+        Tap(heart);
+        GameObject ads = Await<EnergyBox>().transform.Find("Ads").gameObject;
+        Assert.True(ads.activeSelf);
+        return ads;
     }
 
     [Fact]
@@ -71,17 +94,9 @@ public class AdsAndNoticesTests {
     }
 
     [Fact]
-    public void RatingFeedbackBox_Confirm_SendsTextToGameServer() {
-        int port = FreePort();
+    public void RatingFeedback_FromSettingsRate_SendsTextButNotEmptyText() {
         GameServer.GameStore store = new GameServer.GameStore();
-        HttpListener listener = StartGameServer(port, store);
-        try {
-            Environment.SetEnvironmentVariable("UNITY_HOSTS", "hop-api.gamesvc.example=127.0.0.1:" + port);
-            GamePlayer.Run(RatingFeedback);
-        } finally {
-            Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
-            listener.Close();
-        }
+        WithGameServer(store, () => GamePlayer.Run(RatingFeedback));
         List<JsonObject> feedback = (List<JsonObject>)GetField(store, "_feedback");
         JsonObject sent = Assert.Single(feedback);
         Assert.Equal("The lives come back too slowly", (string)sent["content"]);
@@ -89,31 +104,71 @@ public class AdsAndNoticesTests {
     }
 
     private static void RatingFeedback() {
-        EngineLoop.DeclarePrefab("Popup/RatingGameFeedbackBox", box => {
-            RatingGameFeedbackBox feedbackBox = box.AddComponent<RatingGameFeedbackBox>();
-            feedbackBox._input = new GameObject("Input", typeof(RectTransform), typeof(InputField)).GetComponent<InputField>();
-            feedbackBox._input.transform.SetParent(box.transform, false);
-            feedbackBox._inputContent = new GameObject("InputContent", typeof(RectTransform));
-            feedbackBox._inputContent.transform.SetParent(box.transform, false);
-            feedbackBox._endHolder = new GameObject("EndHolder", typeof(RectTransform)).transform;
-            feedbackBox._endHolder.SetParent(box.transform, false);
-        });
         Launch();
-        RatingGameFeedbackBox.ratingStars = 2;
         ConfirmFeedback(string.Empty);
         ConfirmFeedback("The lives come back too slowly");
 
         Assert.True(GamePlayer.RunUntil(() => ((System.Collections.IList)GetField(GameServerHelper.Instance, "_offlineQueue")).Count == 0, 10));
     }
 
+    // Settings' rate button opens the rating box; two stars of five lead to the feedback box.
+    // The star toggles call OnStarClick with their count, which the prefab can't wire (an argument).
     private static void ConfirmFeedback(string text) {
-        PopupPanelManager.Current.ShowRatingGameFeedbackBox();
-        RatingGameFeedbackBox feedbackBox = null;
-        Assert.True(GamePlayer.RunUntil(() => (feedbackBox = UnityEngine.Object.FindObjectOfType<RatingGameFeedbackBox>()) != null, 5));
+        Tap(OpenSettings().transform.Find("Rate").gameObject);
+        Await<EvaluationBox>().OnStarClick(2);
+        RatingGameFeedbackBox feedbackBox = Await<RatingGameFeedbackBox>();
         GamePlayer.RunFrames(30);
         feedbackBox._input.text = text;
-        feedbackBox.OnConfirm();
+        Tap(feedbackBox._inputContent.transform.Find("Confirm").gameObject);
         Assert.True(GamePlayer.RunUntil(() => feedbackBox == null, 5));
+        if (text.Length > 0) {
+            Tap(Await<Alert>().transform.Find("OK").gameObject);
+        }
+        GamePlayer.RunFrames(30);
+    }
+
+    [Fact]
+    public void Settings_TogglesMusicAndSoundAndOpensSupportsUnreadConversation() {
+        GamePlayer.Run(ChangeSettings);
+    }
+
+    private static void ChangeSettings() {
+        Helpshift.HelpshiftSdk.TestSetUnreadCount(1);
+        Launch();
+        UserModel user = GameManager.Instance.User;
+        SettingBox box = OpenSettings();
+        Assert.True(box.musicToggle.isOn && box.soundToggle.isOn);
+        Assert.True(box.newSupportCautionAnim.gameObject.activeSelf);
+
+        box.musicToggle.isOn = false;
+        box.soundToggle.isOn = false;
+        Tap(box.transform.Find("Support").gameObject);
+        GamePlayer.RunFrames(1);
+
+        Assert.False(user.MusicEnabled);
+        Assert.False(user.SoundEnabled);
+        Assert.False(HopHelpshift.Instance.hasNewMessage);
+        Assert.False(box.newSupportCautionAnim.gameObject.activeSelf);
+    }
+
+    // MapUINormal's setting button (OnSettingClick) opens the settings.
+    private static SettingBox OpenSettings() {
+        PopupPanelManager.Current.ShowSettingBox();
+        return Await<SettingBox>();
+    }
+
+    [Fact]
+    public void QuitGame_QuitBoxsQuitButtonEndsTheGame() {
+        GamePlayer.Run(QuitGame);
+    }
+
+    // The call that UIManager makes on the back key in the map (which also needs the map's TutorialManager).
+    private static void QuitGame() {
+        Launch();
+        PopupPanelManager.Current.ShowQuitGameConfirmBox();
+        Tap(Await<GameQuitComfirmBox>().transform.Find("Quit").gameObject);
+
+        Assert.True(EngineLoop.QuitRequested);
     }
 
     private static void Launch() {
@@ -122,16 +177,27 @@ public class AdsAndNoticesTests {
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb)));
     }
 
-    // The energy box's ad button, as the box's prefab holds it: a Button with the script and the life icon that flies.
-    private static AdsButtonEnergy NewEnergyAdsButton() {
-        GameObject buttonObject = new GameObject("AdsButton", typeof(RectTransform), typeof(Button));
-        GameObject icon = new GameObject("FlyProp", typeof(RectTransform));
-        icon.transform.SetParent(buttonObject.transform, false);
-        FlyProp flyProp = icon.AddComponent<FlyProp>();
-        flyProp.item = new SystemAwardItem(SysteItemType.Energy, null, 1);
-        AdsButtonEnergy button = buttonObject.AddComponent<AdsButtonEnergy>();
-        SetField(button, "flyProp", flyProp);
-        return button;
+    private static T Await<T>() where T : UnityEngine.Object {
+        T found = null;
+        Assert.True(GamePlayer.RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null, 10));
+        return found;
+    }
+
+    private static void Tap(GameObject button) {
+        button.GetComponent<Button>().onClick.Invoke();
+    }
+
+    // The game server answers the game's requests and its clock, which the ad buttons need to be online.
+    private static void WithGameServer(GameServer.GameStore store, Action run) {
+        int port = FreePort();
+        HttpListener listener = StartGameServer(port, store);
+        try {
+            Environment.SetEnvironmentVariable("UNITY_HOSTS", "hop-api.gamesvc.example=127.0.0.1:" + port + ",time-api.example=127.0.0.1:" + port);
+            run();
+        } finally {
+            Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
+            listener.Close();
+        }
     }
 
     private static HttpListener StartGameServer(int port, GameServer.GameStore store) {
