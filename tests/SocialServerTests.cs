@@ -5,11 +5,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static SceneContent;
 
 // Two users are two starts of the game against one stubs/GameServer; a user's id is its device id
 // (Tracker's id in PlayerPrefs), given by the test in env SOCIAL_DEV_ID, the other user's in SOCIAL_PEER_ID.
@@ -69,24 +67,21 @@ public class SocialServerTests : IDisposable {
     }
 
     private static void ReinstallAndChooseServerData() {
-        DeclareSyncBoxes();
         Launch();
         UserModel user = GameManager.Instance.User;
         Assert.True(GameManager.Instance.NewInstallUser);
         int fresh = user.Cash;
         PauseAndResume();
-        Assert.True(GamePlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserSyncChooseBox>() != null));
-        UserSyncChooseBox choose = UnityEngine.Object.FindObjectOfType<UserSyncChooseBox>();
+        UserSyncChooseBox choose = Await<UserSyncChooseBox>();
         Assert.Equal((fresh + 777).ToString(), choose.serverGoldNum.text);
         Assert.Equal(fresh.ToString(), choose.localGoldNum.text);
 
-        choose.OnServer();
-        Assert.True(GamePlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<UserSyncConfirmBox>() != null));
-        UserSyncConfirmBox confirm = UnityEngine.Object.FindObjectOfType<UserSyncConfirmBox>();
+        Tap(choose, "Server");
+        UserSyncConfirmBox confirm = Await<UserSyncConfirmBox>();
+        Assert.False(confirm.okButton.interactable);
         confirm.input.text = "ok";
-        confirm.OnValueChanged(confirm.input.text);
         Assert.True(confirm.okButton.interactable);
-        confirm.OnOK();
+        Tap(confirm, "OK");
         Assert.Equal(fresh + 777, GameManager.Instance.User.Cash);
     }
 
@@ -112,10 +107,21 @@ public class SocialServerTests : IDisposable {
         Assert.True(GamePlayer.RunUntil(() => OfflineQueueEmpty()));
     }
 
+    // With full lives, the lives box offers to send lives to friends.
     private static void AcceptFriendAndSendLife() {
         FriendModel friend = AcceptFriendRequest();
-        GameManager.Instance.User.SendGift(friend, SysteItemType.Energy, 0, SocialTrackSource.SocialPanel);
+        Tap(OpenLivesBox(), "Full/Send");
+        SendMessageBox box = Await<SendMessageBox>();
+        GamePlayer.RunFrames(1);
+        Assert.Equal(friend, Assert.Single(box.endlessItemsVisible).info.friendModel);
+        Tap(box, "Send");
         Assert.True(GamePlayer.RunUntil(() => friend.GiftSended));
+    }
+
+    // The top bar's heart opens the lives box.
+    private static EnergyBox OpenLivesBox() {
+        GameObject.Find("UserInfo").transform.Find("Heart").GetComponent<Button>().onClick.Invoke();
+        return Await<EnergyBox>();
     }
 
     // The friend request in the mailbox is accepted; the peer then shows in the friend list.
@@ -184,17 +190,16 @@ public class SocialServerTests : IDisposable {
         AcceptFriendRequest();
     }
 
-    // SendMessageBox's ask button asks the chosen friends for a life.
+    // Short of lives, the lives box's ask button opens the send box, whose ask button asks the chosen friends.
     private static void AskForLife() {
         Launch();
         string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
         UserModel user = GameManager.Instance.User;
         Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null, 30, true));
-        bool? asked = null;
-        user.AskGift(new System.Collections.Generic.List<string> { peer }, SysteItemType.Energy, 0, SocialTrackSource.AskContacts, result => asked = result);
-        Assert.True(GamePlayer.RunUntil(() => asked.HasValue));
-        Assert.True(asked.Value);
-        Assert.True(user.GetFriendModel(peer).GiftAsked);
+        user.EnergyStatus.ReduceEnergy(1);
+        Tap(OpenLivesBox(), "CountDown/Ask");
+        Tap(Await<SendMessageBox>(), "Ask");
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer).GiftAsked && OfflineQueueEmpty()));
     }
 
     private static void AcceptAsk() {
@@ -314,25 +319,14 @@ public class SocialServerTests : IDisposable {
         pause.Invoke(GameManager.Instance, new object[] { false });
     }
 
-    private static void DeclareSyncBoxes() {
-        EngineLoop.DeclarePrefab("Popup/UserSyncChooseBox", box => {
-            UserSyncChooseBox choose = box.AddComponent<UserSyncChooseBox>();
-            choose.serverLevelNum = Child<Text>(box, "ServerLevel");
-            choose.serverGoldNum = Child<Text>(box, "ServerGold");
-            choose.serverStarNum = Child<Text>(box, "ServerStar");
-            choose.localLevelNum = Child<Text>(box, "LocalLevel");
-            choose.localGoldNum = Child<Text>(box, "LocalGold");
-            choose.localStarNum = Child<Text>(box, "LocalStar");
-        });
-        EngineLoop.DeclarePrefab("Popup/UserSyncConfirmBox", box => {
-            UserSyncConfirmBox confirm = box.AddComponent<UserSyncConfirmBox>();
-            confirm.okButton = Child<Button>(box, "OK");
-            confirm.serverLevel = Child<Text>(box, "ServerLevel");
-            confirm.input = Child<InputField>(box, "Input");
-        });
+    private static T Await<T>() where T : UnityEngine.Object {
+        T found = null;
+        Assert.True(GamePlayer.RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null));
+        return found;
     }
 
-    private static T Child<T>(GameObject parent, string name) where T : Component {
-        return SceneContent.Child(parent, name, typeof(RectTransform), typeof(T)).GetComponent<T>();
+    // A tap on the button at the path under the box.
+    private static void Tap(Component box, string path) {
+        box.transform.Find(path).GetComponent<Button>().onClick.Invoke();
     }
 }
