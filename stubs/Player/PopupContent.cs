@@ -18,6 +18,8 @@ public static class PopupContent {
             EngineLoop.DeclarePrefab("IconPrefabs/" + icon, go => go.AddComponent<Image>().sprite = new Sprite());
         }
         EngineLoop.DeclarePrefab("Popup/PurchasePromptBox", PurchasePromptBox);
+        // The top bar's effect as the diamonds that the boxes fly arrive.
+        EngineLoop.DeclarePrefab("Effects/Particle/Gold/Gold_arrived", go => { });
         EngineLoop.DeclarePrefab("Popup/CoinScaleGiftBox", CoinScaleGiftBox);
         EngineLoop.DeclarePrefab("Popup/DailyBonus", DailyBonus);
         EngineLoop.DeclarePrefab("UIRewardAnimation/DailyBonusBox", DailyBonusBox);
@@ -183,6 +185,10 @@ public static class PopupContent {
         go.AddComponent<RectTransform>();
         RewardBoxConfig config = go.AddComponent<RewardBoxConfig>();
         config.anim = Part<SkeletonGraphic>(go, "Spine");
+        // Its opening animation ("shou") reveals the awards at its event.
+        SkeletonDataAsset chest = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+        chest.GetSkeletonData(false).Animations.Add(new Spine.Animation("shou", 1f, new Spine.Event(0.5f, new Spine.EventData("open"))));
+        config.anim.skeletonDataAsset = chest;
         config.rewardItemMoveBeginPos = Part<RectTransform>(go, "ItemsBegin");
         config.sourceType = RewardBoxSourceType.DailyBonus;
     }
