@@ -32,7 +32,6 @@ public static class GameScenes {
             LoadingTips();
             Root("Timmer", typeof(Timmer));
             Root("HopVideoAds", typeof(HopVideoAds));
-            Root("HopHelpshift", typeof(HopHelpshift));
         });
         EngineLoop.DeclareScene("MapScene", () => {
             CutsceneManager(HopEnvController());

@@ -19,7 +19,6 @@ public static class PopupContent {
         }
         EngineLoop.DeclarePrefab("Popup/PurchasePromptBox", PurchasePromptBox);
         // The top bar's effect as the diamonds that the boxes fly arrive.
-        EngineLoop.DeclarePrefab("Effects/Particle/Gold/Gold_arrived", go => { });
         EngineLoop.DeclarePrefab("Popup/CoinScaleGiftBox", CoinScaleGiftBox);
         EngineLoop.DeclarePrefab("Popup/DailyBonus", DailyBonus);
         EngineLoop.DeclarePrefab("UIRewardAnimation/DailyBonusBox", DailyBonusBox);
