@@ -79,7 +79,7 @@ namespace UnityEngine
             }
             GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(path));
             prefab.transform.SetParent(_prefabHolder.transform, false);
-            build(prefab);
+            ScriptMessages.BuildFile(() => build(prefab));
             return prefab;
         }
 

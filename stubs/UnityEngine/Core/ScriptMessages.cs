@@ -13,6 +13,21 @@ namespace UnityEngine
         // How many script calls (messages, coroutine steps, event listeners) are running now: what they do is the game's, not the scene file's.
         internal static int Running;
 
+        // Builds a scene's or prefab's content: what it wires is the file's, even when a running script's load asks for it.
+        internal static void BuildFile(Action build)
+        {
+            int running = Running;
+            Running = 0;
+            try
+            {
+                build();
+            }
+            finally
+            {
+                Running = running;
+            }
+        }
+
         internal static MethodInfo Find(Type type, string name, int argCount = 0)
         {
             MethodInfo found;

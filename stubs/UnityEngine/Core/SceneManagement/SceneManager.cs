@@ -219,7 +219,8 @@ namespace UnityEngine.SceneManagement
             EngineLoop.BeginDefer();
             try
             {
-                _declared[index].Value?.Invoke();
+                if (_declared[index].Value != null)
+                    ScriptMessages.BuildFile(_declared[index].Value);
             }
             catch (Exception e)
             {
