@@ -1,55 +1,94 @@
 using System.IO;
 using LevelEditor;
 using QuabeRex.Utils;
-using Spine.Unity;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static SceneContent;
 
 public class LevelEditorTests {
     [Fact]
-    public void EditLevel_ChangedCellSavedAndReadBackAsLevelConfig() {
+    public void EditLevel_ChosenFromListPaintedThroughPaletteSavedAndReadBack() {
         GamePlayer.Run(EditLevel);
     }
 
     private static void EditLevel() {
-        LevelEditorController editor = OpenLevelInEditor(1);
-        PaintCell(editor, 2, 3, ElementColor.Purple);
-        editor.OnButtonSaveClick();
-        GamePlayer.RunFrames(2);
+        LevelEditorController editor = OpenEditor(1);
+        Tap("LevelListPanel/PullAll");
+        Assert.True(LEAlertPanel.current.gameObject.activeSelf);
+        Tap("AlertPanel/OK");
+        GamePlayer.RunFrames(5);
+        Assert.Equal(new[] { 1, 2, 100001 }, LevelEditorController.db.GetAllLevelIds());
+        Tap("LevelListPanel/LevelScroller/LevelItems/Level_2");
+        Tap("LevelListPanel/Edit");
+        Assert.Equal(2, LevelEditorController.model.id);
+        Assert.Equal(ElementColor.Green, CellColor(editor, 2, 3));
 
-        CellConfig cell = ReadSavedLevel(1).seeds[0].grids[0].cells[2][3];
-        Assert.Equal(ElementType.Jelly, cell.element.type);
-        Assert.Equal(ElementColor.Purple, cell.element.color);
+        Tap("Palette/Jelly_Purple");
+        TapCell(editor, 2, 3);
+        Assert.Equal("Element", PropertyViewManager.Current.content.GetChild(0).GetComponentInChildren<Text>().text);
+        Tap("Toolbar/Save");
+        GamePlayer.RunFrames(2);
+        Assert.Equal(ElementColor.Purple, SavedCell(2, 3).element.color);
+
+        Tap("Toolbar/Levels");
+        Tap("LevelListPanel/LevelScroller/LevelItems/Level_1");
+        Tap("LevelListPanel/Edit");
+        Assert.Equal(ElementColor.Blue, CellColor(editor, 2, 3));
+        Tap("Toolbar/Levels");
+        Tap("LevelListPanel/LevelScroller/LevelItems/Level_2");
+        Tap("LevelListPanel/Edit");
+        Assert.Equal(ElementColor.Purple, CellColor(editor, 2, 3));
     }
 
     [Fact]
-    public void ResetLevel_ConfirmedResetPutsServerCopyBack() {
+    public void ResetLevel_CancelKeepsEdit_ConfirmPutsStoredCopyBack() {
         GamePlayer.Run(ResetLevel);
     }
 
     private static void ResetLevel() {
-        LevelEditorController editor = OpenLevelInEditor(1);
-        GameObject alert = new GameObject("LEAlertPanel");
-        alert.AddComponent<LEAlertPanel>();
-        LEAlertPanel.current.textMessage = Child(alert, "Message", typeof(Text)).GetComponent<Text>();
-        LEAlertPanel.current.buttonCancel = Child(alert, "Cancel");
-        PaintCell(editor, 2, 3, ElementColor.Purple);
-        editor.OnButtonSaveClick();
+        LevelEditorController editor = OpenEditor(1);
+        Tap("Palette/Jelly_Purple");
+        TapCell(editor, 2, 3);
+        Tap("Toolbar/Save");
         Assert.True(LevelEditorController.IsLevelDataChanged(LevelEditorController.db.ReadLevelMetaData(1)));
 
-        bool? reset = null;
-        editor.ResetLevel(1, done => reset = done);
-        Assert.True(alert.activeSelf);
-        LEAlertPanel.current.OnButtonOKClick();
-        GamePlayer.RunFrames(2);
+        Tap("Toolbar/Levels");
+        Tap("LevelListPanel/Reset");
+        Assert.Equal("Do you really want to reset level 1 to the server's copy?", LEAlertPanel.current.textMessage.text);
+        Tap("AlertPanel/Cancel");
+        Assert.False(LEAlertPanel.current.gameObject.activeSelf);
+        Assert.Equal(ElementColor.Purple, SavedCell(2, 3).element.color);
 
-        Assert.True(reset);
-        Assert.Equal(ElementColor.Blue, ReadSavedLevel(1).seeds[0].grids[0].cells[2][3].element.color);
+        Tap("LevelListPanel/Reset");
+        Tap("AlertPanel/OK");
+        GamePlayer.RunFrames(2);
+        Assert.Equal(ElementColor.Blue, SavedCell(2, 3).element.color);
         Assert.False(LevelEditorController.IsLevelDataChanged(LevelEditorController.db.ReadLevelMetaData(1)));
-        Assert.Equal(ElementColor.Blue, (ElementColor)editor.grid.GetCell(2, 3).model.data["element"].GetInt("color"));
+        Assert.Equal(ElementColor.Blue, CellColor(editor, 2, 3));
+    }
+
+    [Fact]
+    public void NewLevel_TakenIdRefused_FreeIdAddsEmptyLevelToList() {
+        GamePlayer.Run(NewLevel);
+    }
+
+    private static void NewLevel() {
+        OpenEditor(1);
+        Tap("LevelListPanel/New");
+        InputField input = LECommonInputPanel.current.inputValue;
+        Assert.Equal("2", input.text);
+        input.text = "1";
+        Tap("CommonInputPanel/Content/OK");
+        Assert.Equal("Level 1 already exists.", LEAlertPanel.current.textMessage.text);
+        Tap("AlertPanel/OK");
+        Assert.Equal(new[] { 1 }, LevelEditorController.db.GetAllLevelIds());
+
+        Tap("LevelListPanel/New");
+        Tap("CommonInputPanel/Content/OK");
+        Assert.Equal(new[] { 1, 2 }, LevelEditorController.db.GetAllLevelIds());
+        Assert.NotNull(GameObject.Find("/EditorUI/LevelListPanel/LevelScroller/LevelItems/Level_2"));
     }
 
     [Fact]
@@ -58,23 +97,24 @@ public class LevelEditorTests {
     }
 
     private static void TestPlay() {
-        LevelEditorController editor = OpenLevelInEditor(1);
-        PaintCell(editor, 2, 3, ElementColor.Purple);
-        editor.OnButtonTestClick();
-        Assert.Equal(ElementColor.Purple, LevelEditorController.testLevelConf.seeds[0].grids[0].cells[2][3].element.color);
-        Assert.True(GamePlayer.RunUntil(() => SceneManager.GetSceneByName("LevelScene").isLoaded && !GameManager.Instance.HasLoadingScene(), 20));
+        LevelEditorController editor = OpenEditor(1);
+        Tap("Palette/Jelly_Purple");
+        TapCell(editor, 2, 3);
+        Tap("Toolbar/Test");
+        Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && !GameManager.Instance.HasLoadingScene(), 20));
         Assert.Equal(1, GameManager.Instance.currLevel);
+        Assert.Equal(ElementColor.Purple, LevelController.Current.level.currentGrid.GetCellAt(2, 3).element.color);
 
         GameManager.Instance.GotoMapScene();
         Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current != null && SceneManager.GetSceneByName("LevelEditorScene").isLoaded, 20));
         GamePlayer.RunFrames(2);
         Assert.Null(LevelEditorController.testLevelConf);
-        Assert.Equal(ElementColor.Purple, (ElementColor)LevelEditorController.current.grid.GetCell(2, 3).model.data["element"].GetInt("color"));
-        Assert.Equal(ElementColor.Blue, ReadSavedLevel(1).seeds[0].grids[0].cells[2][3].element.color);
+        Assert.Equal(ElementColor.Purple, CellColor(LevelEditorController.current, 2, 3));
+        Assert.Equal(ElementColor.Blue, SavedCell(2, 3).element.color);
     }
 
-    // From the map, as the cheat panel's button does once cheats are granted.
-    private static LevelEditorController OpenLevelInEditor(int level) {
+    // From the map, as the cheat panel's button does once cheats are granted; the editor opens the level of the game's config.
+    private static LevelEditorController OpenEditor(int level) {
         LaunchToMap();
         GameManager.Instance.GotoLevelEditorScene(level);
         Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current != null && LevelEditorController.model != null, 20));
@@ -83,23 +123,27 @@ public class LevelEditorTests {
         return LevelEditorController.current;
     }
 
-    // A click on the cell with a piece of the colour as the brush.
-    private static void PaintCell(LevelEditorController editor, int row, int col, ElementColor color) {
-        LEElement brush = (LEElement)LECellView.CreateProperty(typeof(LEElement));
-        brush.SetData(ElementType.Jelly, 0, color);
-        editor.SetBrush(brush);
-        editor.OnCellClick(editor.grid.GetCell(row, col).gameObject);
-    }
-
-    private static LevelConfig ReadSavedLevel(int level) {
-        string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "LevelEditor", "levels", level + ".json"));
-        return new LevelConfig(MTJSON.Deserialize(saved, true).dict);
-    }
-
     // Starts the game as the Player does and waits until the map is shown.
     internal static void LaunchToMap() {
         GamePlayer.Start();
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && GameManager.Instance.IsActiveMapScene() && !SceneManager.GetSceneByName("LauncherScene").isLoaded));
         GamePlayer.RunFrames(5);
+    }
+
+    private static void Tap(string path) {
+        GameObject.Find("/EditorUI/" + path).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+    }
+
+    private static void TapCell(LevelEditorController editor, int row, int col) {
+        editor.grid.GetCell(row, col).GetComponent<EventTriggerListener>().OnPointerClick(new PointerEventData(null));
+    }
+
+    private static ElementColor CellColor(LevelEditorController editor, int row, int col) {
+        return (ElementColor)editor.grid.GetCell(row, col).model.data["element"].GetInt("color");
+    }
+
+    private static CellConfig SavedCell(int row, int col) {
+        string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "LevelEditor", "levels", LevelEditorController.model.id + ".json"));
+        return new LevelConfig(MTJSON.Deserialize(saved, true).dict).seeds[0].grids[0].cells[row][col];
     }
 }

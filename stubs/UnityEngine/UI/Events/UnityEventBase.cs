@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEventBase: the listener list shared by every UnityEvent; listeners fire in order and one that throws is logged without stopping the rest.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -20,11 +21,44 @@ namespace UnityEngine.Events
             _listeners.RemoveAll(d => d.Equals(call));
         }
 
+        // A scene file's call whose method takes an object argument fixed in the file.
+        private class ArgumentCall
+        {
+            public Delegate call;
+            public Object argument;
+
+            public void Invoke()
+            {
+                call.Method.Invoke(call.Target, BindingFlags.DoNotWrapExceptions, null, new object[] { argument }, null);
+            }
+
+            // A copy keeps the call, with its target and argument taken to their counterparts where they are in the copied hierarchy.
+            public Action CopyFor(IDictionary<Object, Object> map)
+            {
+                Object target = (Object)call.Target;
+                Object mapped;
+                ArgumentCall copy = new ArgumentCall { argument = argument != null && map.TryGetValue(argument, out mapped) ? mapped : argument };
+                copy.call = map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method) : call;
+                return copy.Invoke;
+            }
+        }
+
+        internal void AddArgumentCall(Delegate call, Object argument)
+        {
+            _listeners.Add(new Action(new ArgumentCall { call = call, argument = argument }.Invoke));
+        }
+
         // Instantiate's copy keeps each listener that calls into the copied hierarchy, bound to its counterpart in the copy, as Unity's persistent calls do.
         internal void CopyCalls(UnityEventBase from, IDictionary<Object, Object> map)
         {
             foreach (Delegate call in from._listeners)
             {
+                ArgumentCall argumentCall = call.Target as ArgumentCall;
+                if (argumentCall != null)
+                {
+                    _listeners.Add(argumentCall.CopyFor(map));
+                    continue;
+                }
                 Object target = call.Target as Object;
                 Object counterpart;
                 if (target != null && map.TryGetValue(target, out counterpart))
@@ -43,7 +77,11 @@ namespace UnityEngine.Events
             {
                 try
                 {
-                    invoke(listener);
+                    Action argumentCall = listener as Action;
+                    if (argumentCall != null)
+                        argumentCall();
+                    else
+                        invoke(listener);
                 }
                 catch (Exception e)
                 {
