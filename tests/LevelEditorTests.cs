@@ -15,6 +15,7 @@ public class LevelEditorTests {
 
     private static void EditLevel() {
         LevelEditorController editor = OpenEditor(1);
+        Tap("Toolbar/Levels");
         Tap("LevelListPanel/PullAll");
         Assert.True(LEAlertPanel.current.gameObject.activeSelf);
         Tap("AlertPanel/OK");
@@ -40,6 +41,35 @@ public class LevelEditorTests {
         Tap("LevelListPanel/LevelScroller/LevelItems/Level_2");
         Tap("LevelListPanel/Edit");
         Assert.Equal(ElementColor.Purple, CellColor(editor, 2, 3));
+    }
+
+    [Fact]
+    public void LevelList_TagsAddedToChosenLevelFilterTheList_TagDeleted() {
+        GamePlayer.Run(TagLevels);
+    }
+
+    private static void TagLevels() {
+        OpenEditor(1);
+        Tap("Toolbar/Levels");
+        Tap("LevelListPanel/PullAll");
+        Tap("AlertPanel/OK");
+        GamePlayer.RunFrames(5);
+        Tap("LevelListPanel/LevelScroller/LevelItems/Level_2");
+        InputField newTag = LELevelListPanel.current.tagItems.Find("InputNewTag").GetComponent<InputField>();
+        newTag.ActivateInputField();
+        newTag.text = "draft,boss";
+        newTag.DeactivateInputField();
+        Assert.Equal("draft,boss", LevelEditorController.db.ReadLevelMetaData(2)["currUserTags"].s);
+
+        LELevelListPanel.current.inputTag.text = "draft";
+        Tap("LevelListPanel/Go");
+        RectTransform items = LELevelListPanel.current.levelItems;
+        Assert.Equal("Level_2", items.GetChild(0).name);
+        Assert.False(items.GetChild(1).gameObject.activeSelf);
+
+        Tap("LevelListPanel/TagScroller/TagItems/Tag_1/Delete");
+        Assert.Equal("draft", LevelEditorController.db.ReadLevelMetaData(2)["currUserTags"].s);
+        Assert.False(LELevelListPanel.current.tagItems.Find("TagItem").gameObject.activeSelf);
     }
 
     [Fact]
