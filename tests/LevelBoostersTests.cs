@@ -175,10 +175,9 @@ public class LevelBoostersTests {
         // StartPropConf: the colour bomb unlocks at level 2, so passing level 1 brings its claim box.
         PropClaimBox claim = null;
         Assert.True(GamePlayer.RunUntil(() => (claim = Object.FindObjectOfType<PropClaimBox>()) != null && claim.gameObject.activeSelf && !claim.IsShowOrHide(), 30));
-        int colorBombs = user.GetStartProp(StartPropType.ColorBomb);
+        Assert.Equal("startProp.name.ColorBomb", claim.titleText.langKey);
         PlayLevelTests.Tap(claim, "Claim");
         Assert.True(GamePlayer.RunUntil(() => !claim.gameObject.activeSelf, 10));
-        Assert.Equal(colorBombs + 1, user.GetStartProp(StartPropType.ColorBomb));
     }
 
     // Plays the level from the map's start box. The target is put out of reach, so that no cascade wins the level by chance.

@@ -60,9 +60,9 @@ public class PlayLevelTests {
         GamePlayer.Run(PlayPretzelLevel);
     }
 
-    // Level 2 asks for its four pretzels; its tutorial is set passed so that it doesn't hold the board.
+    // Level 2 asks for its four pretzels; its tutorial is passed, so that it doesn't hold the board.
     private static void PlayPretzelLevel() {
-        LevelController controller = EnterLevel(2);
+        LevelController controller = EnterLevel(2, 2, 1, 2, 3);
         Assert.Equal(4, controller.level.targets[0].GetRemainNum());
         while (controller.PlayStep == LevelPlayStep.Playing) {
             PlayHint();
@@ -98,19 +98,37 @@ public class PlayLevelTests {
         GamePlayer.Run(QuitLevel);
     }
 
+    // A player at level 5, from which the game lets a level be quit, plays level 1 again.
     private static void QuitLevel() {
-        EnterLevel(1);
+        EnterLevel(1, 5);
+        Assert.True(GamePlayer.RunUntil(() => LevelController.Current.CheckQuitLevel() && UIManager.Instance.backBlockTime <= 0, 10));
+        Input.PressKey(KeyCode.Escape);
+        GamePlayer.RunFrames(1);
+        Input.ReleaseKey(KeyCode.Escape);
         LevelQuit quit = null;
-        Assert.True(GamePlayer.RunUntil(() => {
-            Input.PressKey(KeyCode.Escape);
-            GamePlayer.RunFrames(1);
-            Input.ReleaseKey(KeyCode.Escape);
-            return (quit = Object.FindObjectOfType<LevelQuit>()) != null;
-        }, 20));
-        Assert.True(GamePlayer.RunUntil(() => quit.gameObject.activeSelf && !quit.IsShowOrHide(), 10));
+        Assert.True(GamePlayer.RunUntil(() => (quit = Object.FindObjectOfType<LevelQuit>()) != null && quit.gameObject.activeSelf && !quit.IsShowOrHide(), 10));
         Tap(quit, "Quit");
         Assert.Equal(GameResult.Quit, GameManager.Instance.GameResult);
         Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !quit.gameObject.activeSelf, 20));
+    }
+
+    [Fact]
+    public void Tutorial_Level2ShowsItsOverlayAndATapGoesOnToTheSwapStep() {
+        GamePlayer.Run(Level2Tutorial);
+    }
+
+    // tutoConf: level 2's moves step shows in the overlay when play starts; a tap on it (after its touch delay) brings the swap step with its picture.
+    private static void Level2Tutorial() {
+        EnterLevel(2, 2, 1);
+        tutoBtn view = null;
+        Assert.True(GamePlayer.RunUntil(() => (view = Object.FindObjectOfType<tutoBtn>()) != null, 10));
+        Assert.Equal("tutor.desc.2", view.npcViews[0].text.langKey);
+        Assert.True(TutorManager.isTutorAct());
+        GamePlayer.RunFrames(30);
+        view.GetComponent<EventTriggerListener>().OnPointerClick(null);
+        Assert.True(GamePlayer.RunUntil(() => (view = Object.FindObjectOfType<tutoBtn>()) != null && view.npcViews[0].text.langKey == "tutor.desc.3", 10));
+        Assert.NotNull(view.SourceImge.GetComponent<Image>().sprite);
+        Assert.True(GameManager.Instance.User.IsTutorPassed(2));
     }
 
     [Fact]
@@ -150,13 +168,21 @@ public class PlayLevelTests {
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance != null && GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && System.IO.File.Exists(userDb)));
     }
 
-    // From the map: the start box's Play, then the level through the loading scene until the target preview has slid away.
-    internal static LevelController EnterLevel(int id) {
+    // A player who has come as far as the level (or the level reached, past the tutorial steps given) plays it from the map: the start box's Play, then the
+    // level through the loading scene until the target preview has slid away. The bonus level opens from the map's bonus branch instead.
+    internal static LevelController EnterLevel(int id, int reached = 0, params int[] passedTutors) {
         Launch();
-        GameManager.Instance.User.SetTutorPassed(2);
-        PopupPanelManager.Current.ShowStartBox(id, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
-        LevelStart.Current.buttonPlay.onClick.Invoke();
+        foreach (int tutor in passedTutors) {
+            GameManager.Instance.User.SetTutorPassed(tutor);
+        }
+        if (id > 100000) {
+            GameManager.Instance.GotoLevelScene(id);
+        } else {
+            GameManager.Instance.User.LevelStatus.Reset(System.Math.Max(id, reached));
+            PopupPanelManager.Current.ShowStartBox(id, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
+            Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
+            LevelStart.Current.buttonPlay.onClick.Invoke();
+        }
         Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && LevelController.Current.IsOperatable(), 30));
         UnityEngine.Random.InitState(id);
         return LevelController.Current;
@@ -166,10 +192,11 @@ public class PlayLevelTests {
         box.transform.Find(button).GetComponent<Button>().onClick.Invoke();
     }
 
-    // Plays the plainest swap of two plain pieces that the game can hint (hints come heaviest first).
+    // Plays a swap of two plain pieces that the game can hint: one whose match breaks an obstacle, else the plainest (hints come heaviest first).
     private static void PlayHint() {
-        List<SwapablePair> hints = Engine.Instance.GetAllSwapablePairs(LevelController.Current.level.currentGrid.activeRange);
-        SwapablePair hint = hints.FindLast(pair => pair.type == SwapType.Normal);
+        List<SwapablePair> hints = Engine.Instance.GetAllSwapablePairs(LevelController.Current.level.currentGrid.activeRange).FindAll(pair => pair.type == SwapType.Normal);
+        SwapablePair hint = hints.Find(pair => new[] { pair.activeMatchInfo, pair.passiveMatchInfo }.Any(match => match != null && match.matchCells.Exists(cell => cell.HasObstacle())))
+            ?? hints[hints.Count - 1];
         SwapAndSettle(hint.activeCell.row, hint.activeCell.col, hint.passiveCell.row, hint.passiveCell.col);
     }
 

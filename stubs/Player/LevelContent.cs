@@ -9,17 +9,21 @@ using static GameScenes;
 public static class LevelContent {
     public static void Declare() {
         Popups();
+        EngineLoop.DeclarePrefab("Tutorial/tutoBtn", TutorialOverlay);
+        EngineLoop.DeclarePrefab("Tutorial/tuto_switch_2", picture => picture.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(), new Rect(0, 0, 1, 1), Vector2.zero));
         EngineLoop.DeclarePrefab("Level/Grid/Grid", grid => {
             grid.AddComponent<BoxCollider2D>();
             grid.AddComponent<TouchSimulator>();
             grid.AddComponent<Grid>();
         });
-        foreach (string spine in new[] { "Level/Elements/SpineBrick", "Level/Grid/SpineSelect", "Level/Grid/SpineCombo", "Level/Obstacles/Pretzel", "Effects/Spine/SpecialEffect/SpineColorLaser" }) {
+        foreach (string spine in new[] { "Level/Elements/SpineBrick", "Level/Grid/SpineSelect", "Level/Grid/SpineCombo", "Level/Obstacles/Pretzel", "Effects/Spine/Bomb/SpineZhaSquare",
+                "Effects/Spine/Bomb/SpineZhaShizi", "Effects/Spine/SpecialEffect/ColorBomb_ColorBomb", "Effects/Spine/SpecialEffect/ColorBomb_zha", "Effects/Spine/SpecialEffect/ColorBomb_yuansu" }) {
             EngineLoop.DeclarePrefab(spine, go => {
                 go.AddComponent<MeshRenderer>();
                 go.AddComponent<SkeletonAnimation>();
             });
         }
+        EngineLoop.DeclarePrefab("Effects/Spine/SpecialEffect/SpineColorLaser", laser => laser.AddComponent<QuabeRex.Effects.SpineColorLaser>());
         // A striped or square bomb: six cells the bomb's shape lights, sparkles to light them with.
         EngineLoop.DeclarePrefab("Level/Elements/SpineNewBomb", bomb => {
             bomb.AddComponent<MeshRenderer>();
@@ -37,18 +41,44 @@ public static class LevelContent {
         }
         foreach (string effect in new[] { "Particle/bomb/bomb", "Particle/bomb_still/bomb_lead", "Particle/item_highlight/item_highlight", "Particle/number/fly_number",
                 "Particle/number/arrived_number", "Particle/Gold/Gold_arrived", "Particle/Gold/Star_flying_y", "Particle/Gold/Gold_flying_y", "Spine/Gold2",
-                "Spine/Bomb/SpineZhaSquare", "Spine/Bomb/SpineZhaShizi", "Particle/explode_striped_hop/zha_shu", "Particle/explode_striped_hop/zha_heng",
+                "Particle/explode_striped_hop/zha_shu", "Particle/explode_striped_hop/zha_heng", "Particle/explode_striped_hop/zha_shizi", "Particle/explode_striped_hop/zha_5x5_z",
+                "Particle/explode_striped/brick1_northEast", "Particle/explode_striped/brick1_northWest", "Particle/move_combination/move_combination_1",
                 "Particle/progressUI/progress_flying_hua", "Particle/progressUI/progress_hua", "Particle/brick_change/brick_move", "Particle/brick_change/brick_move_0", "Particle/Pretzel/pretzel_break" }) {
             EngineLoop.DeclarePrefab("Effects/" + effect, go => { });
         }
+        foreach (string effect in new[] { "ColorBomb_ColorBomb_1_a", "ColorBomb_ColorBomb_1_b", "ColorBomb_ColorBomb_2", "ColorBomb_yuansu_1_a", "ColorBomb_yuansu_1_b", "ColorBomb_yuansu_2",
+                "ColorBomb_yuansu_3", "ColorBomb_yuansu_4", "ColorBomb_zhadan_1_a", "ColorBomb_zhadan_1_b", "ColorBomb_zhadan_4" }) {
+            EngineLoop.DeclarePrefab("Effects/Particle/Color_ColorBomb_hop/" + effect, go => { });
+        }
         for (int color = 1; color <= 6; color++) {
-            foreach (string effect in new[] { "brick_eliminate/brick{0}_eliminate", "explode_square/brick{0}_square" }) {
+            foreach (string effect in new[] { "brick_eliminate/brick{0}_eliminate", "explode_square/brick{0}_square", "explode_striped/brick{0}_horizontal", "explode_striped/brick{0}_vertical" }) {
                 EngineLoop.DeclarePrefab("Effects/Particle/" + string.Format(effect, color), go => { });
             }
         }
         foreach (string color in new[] { "red", "orange", "yellow", "green", "blue", "purple" }) {
             EngineLoop.DeclarePrefab("Effects/Particle/" + color + "_score/" + color + "_score", ScorePopup);
         }
+    }
+
+    // The tutorial overlay that TutorLayer shows a step in: the NPC and its text, the panels, the mask, the arrow and the hand.
+    private static void TutorialOverlay(GameObject go) {
+        tutoBtn view = go.AddComponent<tutoBtn>();
+        view.TitleObject = LangText<UITextLanguage>(go, "Title");
+        view.npcViews = new[] { new NPCView { npc = Child(go, "Npc"), text = LangText<UITextLanguage>(go, "NpcText") } };
+        view.BottomPanel = Child(go, "BottomPanel", typeof(RectTransform), typeof(PopupPanel));
+        view.CenterPanel = Child(go, "CenterPanel", typeof(RectTransform), typeof(PopupPanel));
+        view.MaskLayer = Child(go, "MaskLayer", typeof(RectTransform));
+        TutorMaskHelper mask = view.MaskLayer.AddComponent<TutorMaskHelper>();
+        mask.maskedMain = Child(view.MaskLayer, "Dim", typeof(Image)).GetComponent<Image>();
+        mask.maskHolder = Child(view.MaskLayer, "Lifted").transform;
+        view.Arrow = Child(go, "Arrow");
+        Child(view.Arrow, "Icon", typeof(RectTransform), typeof(Image));
+        view.ActiveLayer = Child(go, "ActiveLayer");
+        view.Hand = Child(go, "Hand", typeof(SpriteRenderer));
+        view.SourceImge = Child(go, "Picture", typeof(Image));
+        view.OverBox = Child(go, "OverBox");
+        view._continueText = Child(go, "Continue", typeof(Text)).GetComponent<Text>();
+        view._debugCurrentMaxLv = Child(go, "MaxLevel", typeof(Text)).GetComponent<Text>();
     }
 
     // An element's score: the number and the three strengths of its glow.
