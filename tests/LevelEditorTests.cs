@@ -126,16 +126,23 @@ public class LevelEditorTests {
         GamePlayer.Run(TestPlay);
     }
 
+    // A player at level 5, from which the game lets a level be quit, quits the played level by the Back key's quit box.
     private static void TestPlay() {
         LevelEditorController editor = OpenEditor(1);
+        GameManager.Instance.User.LevelStatus.Reset(5);
         Tap("Palette/Jelly_Purple");
         TapCell(editor, 2, 3);
         Tap("Toolbar/Test");
-        Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && !GameManager.Instance.HasLoadingScene(), 20));
+        Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && LevelController.Current.CheckQuitLevel() && UIManager.Instance.backBlockTime <= 0, 20));
         Assert.Equal(1, GameManager.Instance.currLevel);
         Assert.Equal(ElementColor.Purple, LevelController.Current.level.currentGrid.GetCellAt(2, 3).element.color);
 
-        GameManager.Instance.GotoMapScene();
+        Input.PressKey(KeyCode.Escape);
+        GamePlayer.RunFrames(1);
+        Input.ReleaseKey(KeyCode.Escape);
+        LevelQuit quit = null;
+        Assert.True(GamePlayer.RunUntil(() => (quit = Object.FindObjectOfType<LevelQuit>()) != null && quit.gameObject.activeSelf && !quit.IsShowOrHide(), 10));
+        quit.transform.Find("Quit").GetComponent<Button>().OnPointerClick(new PointerEventData(null));
         Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current != null && SceneManager.GetSceneByName("LevelEditorScene").isLoaded, 20));
         GamePlayer.RunFrames(2);
         Assert.Null(LevelEditorController.testLevelConf);
