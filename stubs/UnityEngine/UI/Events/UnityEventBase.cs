@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEventBase: the listener list shared by every UnityEvent; listeners fire in order and one that throws is logged without stopping the rest.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -26,16 +27,50 @@ namespace UnityEngine.Events
             _persistent.RemoveAll(d => d.Equals(call));
         }
 
+        // A scene file's call whose method takes an object argument fixed in the file.
+        private class ArgumentCall
+        {
+            public Delegate call;
+            public Object argument;
+
+            public void Invoke()
+            {
+                call.Method.Invoke(call.Target, BindingFlags.DoNotWrapExceptions, null, new object[] { argument }, null);
+            }
+
+            // A copy keeps the call, with its target and argument taken to their counterparts where they are in the copied hierarchy.
+            public Action CopyFor(IDictionary<Object, Object> map)
+            {
+                Object target = (Object)call.Target;
+                Object mapped;
+                ArgumentCall copy = new ArgumentCall { argument = argument != null && map.TryGetValue(argument, out mapped) ? mapped : argument };
+                copy.call = map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method) : call;
+                return copy.Invoke;
+            }
+        }
+
+        internal void AddArgumentCall(Delegate call, Object argument)
+        {
+            Action invoke = new ArgumentCall { call = call, argument = argument }.Invoke;
+            _listeners.Add(invoke);
+            _persistent.Add(invoke);
+        }
+
         // Instantiate's copy keeps each persistent listener that calls into the copied hierarchy, bound to its counterpart in the copy, as Unity does.
         internal void CopyCalls(UnityEventBase from, IDictionary<Object, Object> map)
         {
             foreach (Delegate call in from._persistent)
             {
+                ArgumentCall argumentCall = call.Target as ArgumentCall;
                 Object target = call.Target as Object;
                 Object counterpart;
-                if (target != null && map.TryGetValue(target, out counterpart))
+                Delegate copy = null;
+                if (argumentCall != null)
+                    copy = argumentCall.CopyFor(map);
+                else if (target != null && map.TryGetValue(target, out counterpart))
+                    copy = Delegate.CreateDelegate(call.GetType(), counterpart, call.Method);
+                if (copy != null)
                 {
-                    Delegate copy = Delegate.CreateDelegate(call.GetType(), counterpart, call.Method);
                     _listeners.Add(copy);
                     _persistent.Add(copy);
                 }
@@ -55,7 +90,11 @@ namespace UnityEngine.Events
                 ScriptMessages.Running++;
                 try
                 {
-                    invoke(listener);
+                    Action argumentCall = listener as Action;
+                    if (argumentCall != null && listener.Target is ArgumentCall)
+                        argumentCall();
+                    else
+                        invoke(listener);
                 }
                 catch (Exception e)
                 {
