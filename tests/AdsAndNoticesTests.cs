@@ -112,10 +112,9 @@ public class AdsAndNoticesTests {
     }
 
     // Settings' rate button opens the rating box; two stars of five lead to the feedback box.
-    // The star toggles call OnStarClick with their count, which the prefab can't wire (an argument).
     private static void ConfirmFeedback(string text) {
         Tap(OpenSettings().transform.Find("Rate").gameObject);
-        Await<EvaluationBox>().OnStarClick(2);
+        Tap(Await<EvaluationBox>().transform.Find("Star2").gameObject);
         RatingGameFeedbackBox feedbackBox = Await<RatingGameFeedbackBox>();
         GamePlayer.RunFrames(30);
         feedbackBox._input.text = text;

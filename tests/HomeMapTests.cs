@@ -213,8 +213,10 @@ public class HomeMapTests {
     private static void NamePlayer() {
         LaunchToMap();
         UserModel user = GameManager.Instance.User;
-        Assert.True(ObjectNameConfig.Current.IsUnlocked("P0", user));
-        MapManager.Current.SetObjectName("P0");
+        TapMapUI("ButtonSetting");
+        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<SettingBox>() != null, 5));
+        GamePlayer.RunFrames(30);
+        Tap(Object.FindObjectOfType<SettingBox>().gameObject.transform.Find("NameP0").gameObject, "Unlock");
         Assert.True(GamePlayer.RunUntil(() => InputNameBox.Current != null && !InputNameBox.Current.IsShowOrHide(), 5));
         InputNameBox box = InputNameBox.Current;
 

@@ -1,5 +1,6 @@
 // Stand-in for the popup prefab files that PopupPanelManager loads.
 using Spine.Unity;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -269,10 +270,16 @@ public static class PopupContent {
         return head;
     }
 
-    // The name buttons (OnChangeName with the item's index) are left out: they carry an argument.
     private static void SettingBox(GameObject go) {
         SettingBox box = Box<SettingBox>(go);
-        box.nameItems = new NameItem[0];
+        box.nameItems = new NameItem[] { new NameItem { name = "P0" }, new NameItem { name = "C1" } };
+        for (int i = 0; i < box.nameItems.Length; i++) {
+            GameObject item = Child(go, "Name" + box.nameItems[i].name, typeof(RectTransform));
+            box.nameItems[i].lockView = Child(item, "Lock", typeof(RectTransform));
+            Button unlock = Button(item, "Unlock", null);
+            UnityEventTools.AddIntPersistentListener(unlock.onClick, box.OnChangeName, i);
+            box.nameItems[i].unlockView = unlock.gameObject;
+        }
         box.facebookDisconnectedButton = Button(go, "Connect", box.ConnectFaceBook).gameObject;
         box.facebookConnectedButton = Button(go, "Disconnect", box.DisConnectFaceBook).gameObject;
         box.rateButton = Button(go, "Rate", box.OnRate).gameObject;
@@ -330,13 +337,14 @@ public static class PopupContent {
         Set(box, "_coinImg", Child(go, "CoinImage", typeof(RectTransform), typeof(Image)));
     }
 
-    // EvaluationBox: the star toggles call OnStarClick with their count, an argument that is left out here.
+    // EvaluationBox: a tap on a star calls OnStarClick with its count.
     private static void MapUIRatingGame(GameObject go) {
         EvaluationBox box = Box<EvaluationBox>(go);
         go.AddComponent<CanvasGroup>();
         Toggle[] stars = new Toggle[5];
         for (int i = 0; i < stars.Length; i++) {
             stars[i] = Part<Toggle>(go, "Star" + (i + 1));
+            UnityEventTools.AddIntPersistentListener(stars[i].gameObject.AddComponent<Button>().onClick, box.OnStarClick, i + 1);
         }
         Set(box, "stars", stars);
         Button(go, "Confirm", box.OnConfirm);

@@ -27,11 +27,11 @@ namespace UnityEngine.Events
             _persistent.RemoveAll(d => d.Equals(call));
         }
 
-        // A scene file's call whose method takes an object argument fixed in the file.
+        // A scene file's call whose method takes an argument fixed in the file.
         private class ArgumentCall
         {
             public Delegate call;
-            public Object argument;
+            public object argument;
 
             public void Invoke()
             {
@@ -43,13 +43,14 @@ namespace UnityEngine.Events
             {
                 Object target = (Object)call.Target;
                 Object mapped;
-                ArgumentCall copy = new ArgumentCall { argument = argument != null && map.TryGetValue(argument, out mapped) ? mapped : argument };
+                Object objectArgument = argument as Object;
+                ArgumentCall copy = new ArgumentCall { argument = objectArgument != null && map.TryGetValue(objectArgument, out mapped) ? mapped : argument };
                 copy.call = map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method) : call;
                 return copy.Invoke;
             }
         }
 
-        internal void AddArgumentCall(Delegate call, Object argument)
+        internal void AddArgumentCall(Delegate call, object argument)
         {
             Action invoke = new ArgumentCall { call = call, argument = argument }.Invoke;
             _listeners.Add(invoke);
