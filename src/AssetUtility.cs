@@ -125,6 +125,9 @@ public class AssetUtility
 		}
 		if (cutsceneObj != null)
 		{
+			// Fault mended: the copy kept the name "<name>(Clone)", so neither the Find above nor
+			// CutsceneManager.Get(name) found the cutscene by its name.
+			cutsceneObj.name = name;
 			cutscene = cutsceneObj.GetComponent<Cutscene>();
 		}
 		return cutscene;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using CinemaDirector;
 using QuabeRex;
 using UnityEngine;
@@ -7,106 +8,103 @@ using Xunit;
 
 public class CutsceneTests {
     [Fact]
-    public void PlayCutscene_EventsRunInOrderAndCallerHearsFinish() {
-        GamePlayer.Run(PlayStory);
+    public void FinishLastGardenTask_BuildCutsceneThenRoomCompleteBoxThenMail() {
+        GamePlayer.Run(FinishGarden);
     }
 
-    private static void PlayStory() {
-        DeclareStory();
+    // The lamp's building is tapped once built: the task finishes and its end-build cutscene plays
+    // (MapBuildingInfoObject.OnClick); the Garden's event follows it.
+    private static void FinishGarden() {
+        List<string> started = RecordStarts();
         LevelEditorTests.LaunchToMap();
-        BlackBar blackBar = BuildCutsceneUI();
-        List<HopEnvStatus> statuses = new List<HopEnvStatus>();
-        EventManager.RegisterEvent<HopEnvStatus>(HopEnvController.StatusUpdateEvent, statuses.Add);
-        List<CutsceneStartType> finishes = new List<CutsceneStartType>();
-        EventManager.RegisterEvent<Cutscene, CutsceneStartType>(CutsceneManager.CutsceneFinishEvent, (cutscene, startType) => finishes.Add(startType));
+        UserModel user = GameManager.Instance.User;
+        user.GetTaskInfo("T_GardenSofa").SetStatus(TaskStatus.Finish);
+        user.GetTaskInfo("T_GardenLamp").SetStatus(TaskStatus.Finish);
+        CutsceneManager.Current.Play(TaskConfig.Current.GetItem("T_GardenLamp").eBuildCutsceneId, CutsceneStartType.Task, true);
 
-        Cutscene story = CutsceneManager.Current.Play("Story", CutsceneStartType.Event, true);
-        bool finished = false;
-        story.CutsceneFinished += (sender, e) => finished = true;
-        Assert.True(blackBar.IsShow);
-        Assert.Same(story, CutsceneManager.Current.Get(CutsceneStartType.Block));
+        Assert.True(GamePlayer.RunUntil(() => RoomCompeleteBox.Current != null && RoomCompeleteBox.Current.gameObject.activeSelf && !RoomCompeleteBox.Current.IsShowOrHide(), 10));
+        Assert.Equal(new[] { "Done_GardenLamp", "Event_GardenDone" }, started.GetRange(started.Count - 2, 2));
+        Assert.Equal(HopEnvStatus.Cutscene, HopEnvController.Current.Status);
+        Assert.Null(MailManager.current.GetMailData("mail_garden"));
 
-        Assert.True(GamePlayer.RunUntil(() => finished, 10));
-        Assert.Equal(new[] { HopEnvStatus.Cutscene, HopEnvStatus.Task, HopEnvStatus.Cutscene, HopEnvStatus.Normal }, statuses);
-        Assert.Equal(new[] { CutsceneStartType.Event }, finishes);
-        Assert.False(blackBar.IsShow);
-        Assert.False(CutsceneManager.Current.Has(CutsceneStartType.Block));
-        GamePlayer.RunFrames(1);
-        Assert.True(story == null);
+        RoomCompeleteBox.Current.close.GetComponent<Button>().onClick.Invoke();
+        Assert.True(GamePlayer.RunUntil(() => MailManager.current.GetMailData("mail_garden") != null, 10));
+        Assert.Equal("Mail_GardenDone", started[started.Count - 1]);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
     }
 
     [Fact]
-    public void SkipButton_SkipsBlockingCutsceneToItsEnd() {
+    public void MapFeedback_EnteringMapAndTappingSofaPlayTheirCutscenes() {
+        GamePlayer.Run(PlayMapFeedback);
+    }
+
+    private static void PlayMapFeedback() {
+        List<string> started = RecordStarts();
+        LevelEditorTests.LaunchToMap();
+        Assert.Equal(new[] { "EnterMap_Welcome" }, started);
+
+        MapManager.Current.ClickObject("Sofa");
+        Cutscene feedback = CutsceneManager.Current.Get(CutsceneStartType.Feedback);
+        Assert.Equal("Click_Sofa", feedback.name);
+        Assert.True(GamePlayer.RunUntil(() => feedback == null, 10));
+        // The Sofa's feedback answers only the first tap of a run.
+        MapManager.Current.ClickObject("Sofa");
+        Assert.False(CutsceneManager.Current.Has(CutsceneStartType.Feedback));
+    }
+
+    [Fact]
+    public void SkipButton_SkipsStoryToItsEnd() {
         GamePlayer.Run(SkipStory);
     }
 
     private static void SkipStory() {
-        DeclareStory();
         LevelEditorTests.LaunchToMap();
-        BlackBar blackBar = BuildCutsceneUI();
         Cutscene story = CutsceneManager.Current.Play("Story", CutsceneStartType.Event, true);
         bool finished = false;
         story.CutsceneFinished += (sender, e) => finished = true;
         GamePlayer.RunFrames(3);
+        Assert.True(BlackBar.Current.IsShow);
         Assert.True(SkipButton.Current.IsShow);
-        List<HopEnvStatus> statuses = new List<HopEnvStatus>();
-        EventManager.RegisterEvent<HopEnvStatus>(HopEnvController.StatusUpdateEvent, statuses.Add);
 
-        SkipButton.Current.OnClick();
+        SkipButton.Current.GetComponent<Button>().onClick.Invoke();
         Assert.True(finished);
-        Assert.Equal(new[] { HopEnvStatus.Task, HopEnvStatus.Cutscene, HopEnvStatus.Normal }, statuses);
-        Assert.False(blackBar.IsShow);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+        Assert.False(BlackBar.Current.IsShow);
         Assert.False(SkipButton.Current.IsShow);
     }
 
     [Fact]
-    public void MailEvent_DeliversMailAndHoldsCutsceneForItsStay() {
-        GamePlayer.Run(DeliverMail);
+    public void BonusEnter_PlaysBirdCutsceneAndClosesBox() {
+        string dataPath = GamePlayer.NewDataPath();
+        GamePlayer.Run(PassLastLevel, dataPath);
+        GamePlayer.Run(EnterBonus, dataPath);
     }
 
-    private static void DeliverMail() {
-        EngineLoop.DeclarePrefab("Cutscenes/Mail", go => {
-            go.AddComponent<Cutscene>();
-            NewLocalMailEvent mail = SceneContent.Child(go, "Mail").AddComponent<NewLocalMailEvent>();
-            mail.Firetime = 0.2f;
-            mail.localMailID = "1.6.0";
-            mail.StayTime = 1f;
-            StatusEvent(go, "ShowTask", 0.3f, HopEnvStatus.Task);
-        });
+    private static void PassLastLevel() {
         LevelEditorTests.LaunchToMap();
-        BuildCutsceneUI();
-        Assert.Null(MailManager.current.GetMailData("1.6.0"));
-        Cutscene cutscene = CutsceneManager.Current.Play("Mail", CutsceneStartType.Event, true);
-        bool finished = false;
-        cutscene.CutsceneFinished += (sender, e) => finished = true;
-
-        GamePlayer.RunFrames(15);
-        Assert.NotNull(MailManager.current.GetMailData("1.6.0"));
-        Assert.Equal(HopEnvStatus.Cutscene, HopEnvController.Current.Status);
-        GamePlayer.RunFrames(15);
-        Assert.False(finished);
-        Assert.True(GamePlayer.RunUntil(() => finished, 10));
-        Assert.Equal(HopEnvStatus.Task, HopEnvController.Current.Status);
+        List<int> levels = GameConfig.Instance.levelIdList;
+        GameManager.Instance.User.LevelStatus.Reset(levels[levels.Count - 1]);
+        GameManager.Instance.User.LevelStatus.IsPass = true;
+        GameManager.Instance.SaveData();
     }
 
-    // The cutscene prefab: the story puts the map in task mode, then back in cutscene mode. The
-    // later event comes first under the cutscene, so only the firetimes give the order.
-    private static void DeclareStory() {
-        EngineLoop.DeclarePrefab("Cutscenes/Story", go => {
-            go.AddComponent<Cutscene>();
-            StatusEvent(go, "BackToCutscene", 1f, HopEnvStatus.Cutscene);
-            StatusEvent(go, "ShowTask", 0.5f, HopEnvStatus.Task);
-        });
+    private static void EnterBonus() {
+        LevelEditorTests.LaunchToMap();
+        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<GameBonusBox>() != null, 10));
+        GameBonusBox box = Object.FindObjectOfType<GameBonusBox>();
+        GamePlayer.RunFrames(30);
+
+        box.transform.Find("Enter").GetComponent<Button>().onClick.Invoke();
+        Cutscene bird = CutsceneManager.Current.Get("Activity_Bird");
+        Assert.Same(bird, CutsceneManager.Current.Get(CutsceneStartType.Block));
+        Assert.True(GamePlayer.RunUntil(() => box == null && bird == null, 10));
+        Assert.Equal(2, BonusDataManager.Instance.GameBonusBoxState);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
     }
 
-    private static void StatusEvent(GameObject cutscene, string name, float firetime, HopEnvStatus status) {
-        HopEvncontrollerStatusEvent statusEvent = SceneContent.Child(cutscene, name).AddComponent<HopEvncontrollerStatusEvent>();
-        statusEvent.Firetime = firetime;
-        statusEvent.status = status;
-    }
-
-    // The map scene's black bars (the Player's).
-    private static BlackBar BuildCutsceneUI() {
-        return HopEnvController.Current.uiOverlayRoot.GetComponentInChildren<BlackBar>(true);
+    private static List<string> RecordStarts() {
+        List<string> started = new List<string>();
+        EventManager.RegisterEvent<Cutscene, CutsceneStartType>(CutsceneManager.CutsceneStartEvent, (cutscene, type) => started.Add(cutscene.name));
+        return started;
     }
 }

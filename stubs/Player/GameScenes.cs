@@ -115,7 +115,8 @@ public static class GameScenes {
         env.uiRoot = Child(go, "UIRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
         env.uiOverlayRoot = Child(go, "UIOverlayRoot", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
         Child(env.uiOverlayRoot.gameObject, "BlackBar", typeof(RectTransform), typeof(BlackBar));
-        Child(env.uiOverlayRoot.gameObject, "SkipButton", typeof(RectTransform), typeof(Button), typeof(UIElementEffect), typeof(SkipButton));
+        GameObject skip = Child(env.uiOverlayRoot.gameObject, "SkipButton", typeof(RectTransform), typeof(Button), typeof(UIElementEffect), typeof(SkipButton));
+        skip.GetComponent<Button>().onClick.AddListener(skip.GetComponent<SkipButton>().OnClick);
         go.SetActive(true);
         return env.mapCamera;
     }
