@@ -53,6 +53,20 @@ public class CutsceneTests {
     }
 
     [Fact]
+    public void MapFeedback_BackFromWonLevelPlaysWinFeedback() {
+        GamePlayer.Run(BackFromWin);
+    }
+
+    private static void BackFromWin() {
+        List<string> started = RecordStarts();
+        LevelEditorTests.LaunchToMap();
+        GameManager.Instance.GameResult = GameResult.Win;
+        GameManager.Instance.GotoMapScene();
+        Assert.True(GamePlayer.RunUntil(() => started.Count > 1, 20));
+        Assert.Equal(new[] { "EnterMap_Welcome", "LevelWin_Cheer" }, started);
+    }
+
+    [Fact]
     public void SkipButton_SkipsStoryToItsEnd() {
         GamePlayer.Run(SkipStory);
     }
