@@ -43,13 +43,20 @@ public class CutsceneTests {
         LevelEditorTests.LaunchToMap();
         Assert.Equal(new[] { "EnterMap_Welcome" }, started);
 
-        MapManager.Current.ClickObject("Sofa");
+        TapSofa();
         Cutscene feedback = CutsceneManager.Current.Get(CutsceneStartType.Feedback);
         Assert.Equal("Click_Sofa", feedback.name);
         Assert.True(GamePlayer.RunUntil(() => feedback == null, 10));
         // The Sofa's feedback answers only the first tap of a run.
-        MapManager.Current.ClickObject("Sofa");
+        TapSofa();
         Assert.False(CutsceneManager.Current.Has(CutsceneStartType.Feedback));
+    }
+
+    private static void TapSofa() {
+        EventTriggerListener sofa = MapManager.Current.Environments["Sofa"].GetComponent<EventTriggerListener>();
+        sofa.OnPointerDown(null);
+        GamePlayer.RunFrames(1);
+        sofa.OnPointerUp(null);
     }
 
     [Fact]
@@ -64,6 +71,34 @@ public class CutsceneTests {
         GameManager.Instance.GotoMapScene();
         Assert.True(GamePlayer.RunUntil(() => started.Count > 1, 20));
         Assert.Equal(new[] { "EnterMap_Welcome", "LevelWin_Cheer" }, started);
+    }
+
+    [Fact]
+    public void Story_ShowsBubbleThenLetterWithSubtitle() {
+        GamePlayer.Run(PlayStory);
+    }
+
+    private static void PlayStory() {
+        LevelEditorTests.LaunchToMap();
+        GameObject head = MapManager.Current.Charactors["C1"].headRoot;
+        Text subtitle = Letter.Current.GetComponentInChildren<SubtitlePlayer>(true).GetComponentInChildren<Text>(true);
+        Cutscene story = CutsceneManager.Current.Play("Story", CutsceneStartType.Event, true);
+        bool finished = false;
+        story.CutsceneFinished += (sender, e) => finished = true;
+
+        Assert.True(GamePlayer.RunUntil(() => Bubble() != null && Bubble().target == head, 5));
+        Assert.True(GamePlayer.RunUntil(() => Bubble() == null, 5));
+        Assert.True(GamePlayer.RunUntil(() => subtitle.text == "The house is yours now.", 10));
+        Assert.True(SkipButton.Current.IsShow);
+        Assert.False(finished);
+        Assert.True(GamePlayer.RunUntil(() => finished, 10));
+        Assert.True(Letter.Current == null);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+    }
+
+    private static ImaginationBubble Bubble() {
+        ImaginationBubble bubble = Object.FindObjectOfType<ImaginationBubble>();
+        return bubble != null && bubble.content.activeInHierarchy ? bubble : null;
     }
 
     [Fact]

@@ -263,6 +263,8 @@ public class HomeMapTests {
     private static void Tap(GameObject root, string name) {
         System.Array.Find(root.GetComponentsInChildren<Button>(), b => b.name == name).onClick.Invoke();
         GamePlayer.RunFrames(30);
+        // The task's build cutscene plays once the task panel has closed.
+        GamePlayer.RunUntil(() => !CutsceneManager.Current.Has(CutsceneStartType.Block), 5);
     }
 
     private static void TapMapUI(string name) {

@@ -1,6 +1,5 @@
 // Stand-in for the cutscene and map-tutorial prefab files: the cutscenes that the configs and the code name, the tutorials, and the boxes that cutscenes open.
 using CinemaDirector;
-using Spine;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,14 +8,14 @@ using static GameScenes;
 public static class CutsceneContent {
     public static void Declare() {
         foreach (string task in new[] { "GardenSofa", "GardenLamp" }) {
-            EngineLoop.DeclarePrefab("Assets/Art/AbResources/Cutscence/Garden/Build_" + task + ".prefab", go => Sound(go, "Hammering"));
-            EngineLoop.DeclarePrefab("Assets/Art/AbResources/Cutscence/Garden/Done_" + task + ".prefab", go => Sound(go, "TaskComplete"));
+            EngineLoop.DeclarePrefab("Assets/Art/AbResources/Cutscence/Garden/Build_" + task + ".prefab", go => Sound(go, "Hammering", 0f));
+            EngineLoop.DeclarePrefab("Assets/Art/AbResources/Cutscence/Garden/Done_" + task + ".prefab", go => Sound(go, "TaskComplete", 0.05f));
         }
         EngineLoop.DeclarePrefab("Cutscenes/Event_GardenDone", GardenDone);
-        EngineLoop.DeclarePrefab("Cutscenes/Click_Sofa", go => Sound(go, "Sofa"));
-        EngineLoop.DeclarePrefab("Cutscenes/EnterMap_Welcome", go => Sound(go, "Welcome"));
-        EngineLoop.DeclarePrefab("Cutscenes/LevelWin_Cheer", go => Sound(go, "Cheer"));
-        EngineLoop.DeclarePrefab("Cutscenes/LevelFailed_Sigh", go => Sound(go, "Sigh"));
+        EngineLoop.DeclarePrefab("Cutscenes/Click_Sofa", go => Sound(go, "Sofa", 0.2f));
+        EngineLoop.DeclarePrefab("Cutscenes/EnterMap_Welcome", go => Sound(go, "Welcome", 0.2f));
+        EngineLoop.DeclarePrefab("Cutscenes/LevelWin_Cheer", go => Sound(go, "Cheer", 0.2f));
+        EngineLoop.DeclarePrefab("Cutscenes/LevelFailed_Sigh", go => Sound(go, "Sigh", 0.2f));
         EngineLoop.DeclarePrefab("Cutscenes/Story", Story);
         EngineLoop.DeclarePrefab("Cutscenes/Mail_GardenDone", MailGardenDone);
         EngineLoop.DeclarePrefab("Cutscenes/Activity_Bird", go => CameraMove(go, new Vector3(0, 0, -10)));
@@ -38,8 +37,8 @@ public static class CutsceneContent {
         return item;
     }
 
-    private static void Sound(GameObject cutscene, string sound) {
-        Item<SoundManagerPlaySound>(cutscene, "Sound", 0.2f).name = sound;
+    private static void Sound(GameObject cutscene, string sound, float firetime) {
+        Item<SoundManagerPlaySound>(cutscene, "Sound", firetime).name = sound;
     }
 
     private static void CameraMove(GameObject cutscene, Vector3 position) {
@@ -64,9 +63,7 @@ public static class CutsceneContent {
         Item<CloseBubbleEvent>(c1.gameObject, "CloseBubble", 1f);
         LetterEvent letter = Item<LetterEvent>(go, "Letter", 1.2f);
         letter.spine = Child(letter.gameObject, "Spine").AddComponent<SkeletonAnimation>();
-        SkeletonData data = new SkeletonData();
-        data.Animations.Add(new Spine.Animation("animation", 5f));
-        letter.spine.skeleton = new Skeleton(data);
+        letter.spine.timeScale = 0.2f;
         letter.spine.gameObject.SetActive(false);
     }
 

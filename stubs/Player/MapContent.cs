@@ -260,6 +260,7 @@ public static class MapContent {
         Set(letter, "_spineAnchoredObj", Child(nodes, "SpineAnchor").transform);
         Set(letter, "_spineParent", Child(nodes.transform.Find("SpineAnchor").gameObject, "Spine").transform);
         Set(letter, "nodes", new[] { nodes });
+        Child(nodes, "FadeIn", typeof(RectTransform), typeof(Image), typeof(FullScreenFadeIn));
     }
 
     // The map's world: MapManager with the visit view point and the animal area (birds and butterflies) of the Garden.
@@ -284,7 +285,9 @@ public static class MapContent {
 
     private static void Charactors(GameObject go) {
         GameObject c1 = Child(go, "C1", typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(SkinnedMeshRenderer));
-        c1.AddComponent<MapCharactorObject>().skins = new[] { new Mesh() };
+        MapCharactorObject charactor = c1.AddComponent<MapCharactorObject>();
+        charactor.skins = new[] { new Mesh() };
+        charactor.headRoot = Child(c1, "HeadRoot");
     }
 
     // The Garden area: the objects ObjectConfig names with their skins, the skin indicator, the wishing
