@@ -8,7 +8,7 @@ using Xunit;
 
 public class CutsceneTests {
     [Fact]
-    public void FinishLastGardenTask_BuildCutsceneThenRoomCompleteBoxThenMail() {
+    public void FinishLastGardenTask_BuildCutsceneThenRoomCompleteBoxThenMailAndItsTutorial() {
         GamePlayer.Run(FinishGarden);
     }
 
@@ -31,6 +31,16 @@ public class CutsceneTests {
         Assert.True(GamePlayer.RunUntil(() => MailManager.current.GetMailData("mail_garden") != null, 10));
         Assert.Equal("Mail_GardenDone", started[started.Count - 1]);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+
+        // The mail's cutscene then shows the mail tutorial and waits until it is tapped away.
+        Assert.True(GamePlayer.RunUntil(() => TutorialManager.Current.Tutorial != null, 10));
+        Assert.Equal("1.Mail", TutorialManager.Current.Tutorial.name);
+        GamePlayer.RunFrames(30);
+        Assert.True(CutsceneManager.Current.Has("Mail_GardenDone"));
+        TutorialManager.Current.Tutorial.GetComponent<EventTriggerListener>().OnPointerClick(null);
+        Assert.Null(TutorialManager.Current.Tutorial);
+        Assert.Equal("1.Mail", TutorialManager.Current.LastTutorialId);
+        Assert.True(GamePlayer.RunUntil(() => !CutsceneManager.Current.Has("Mail_GardenDone"), 5));
     }
 
     [Fact]

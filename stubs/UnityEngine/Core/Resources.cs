@@ -77,7 +77,8 @@ namespace UnityEngine
                 _prefabHolder.SetActive(false);
                 Object.DontDestroyOnLoad(_prefabHolder);
             }
-            GameObject prefab = new GameObject(Path.GetFileNameWithoutExtension(path));
+            // A Resources path has no extension ("Tutorials/1.Mail" is named "1.Mail"); an asset path ends in ".prefab".
+            GameObject prefab = new GameObject(path.EndsWith(".prefab") ? Path.GetFileNameWithoutExtension(path) : Path.GetFileName(path));
             prefab.transform.SetParent(_prefabHolder.transform, false);
             build(prefab);
             return prefab;
