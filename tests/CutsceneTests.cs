@@ -133,7 +133,7 @@ public class CutsceneTests {
     }
 
     [Fact]
-    public void BonusEnter_PlaysBirdCutsceneAndClosesBox() {
+    public void BonusEnter_PlaysBirdCutsceneClosesBox_BonusPlayOpensStartBox() {
         string dataPath = GamePlayer.NewDataPath();
         GamePlayer.Run(PassLastLevel, dataPath);
         GamePlayer.Run(EnterBonus, dataPath);
@@ -159,6 +159,10 @@ public class CutsceneTests {
         Assert.True(GamePlayer.RunUntil(() => box == null && bird == null, 10));
         Assert.Equal(2, BonusDataManager.Instance.GameBonusBoxState);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+
+        System.Array.Find(HopEnvController.Current.uiRoot.GetComponentsInChildren<Button>(), b => b.name == "ButtonPlayBonus").onClick.Invoke();
+        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 10));
+        Assert.Null(Object.FindObjectOfType<GameBonusBox>());
     }
 
     private static List<string> RecordStarts() {
