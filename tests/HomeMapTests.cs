@@ -134,11 +134,6 @@ public class HomeMapTests {
     // The next start opens the bonus: its box comes up on the map, and entering it makes the
     // map's play button start a bonus level.
     private static void EnterBonus() {
-        EngineLoop.DeclarePrefab("Popup/GameBonusBox", go => {
-            go.AddComponent<RectTransform>();
-            go.AddComponent<GameBonusBox>();
-        });
-        EngineLoop.DeclarePrefab("Cutscenes/Activity_Bird", go => go.AddComponent<CinemaDirector.Cutscene>());
         LaunchToMap();
         Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<GameBonusBox>() != null, 10));
         Assert.Equal(1, BonusDataManager.Instance.GameBonusBoxState);
@@ -241,6 +236,9 @@ public class HomeMapTests {
             TapTask(taskId);
             FinishBuild(taskId);
         }
+        // The Garden's event shows the room-complete box, which is closed.
+        Assert.True(GamePlayer.RunUntil(() => RoomCompeleteBox.Current != null && !RoomCompeleteBox.Current.IsShowOrHide(), 10));
+        Tap(RoomCompeleteBox.Current.gameObject, "Close");
         user.WishingTreeTapsCount = 12;
         Assert.Equal(-1, tree.CurrentSkinIndex);
 
