@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -26,6 +27,34 @@ public class LevelBoostersTests {
         Assert.True(GamePlayer.RunUntil(() => user.GetStartProp(StartPropType.Stripe) == stripes - 1, 20));
         GamePlayer.RunFrames(30);
         Assert.Equal(new List<int> { (int)BombType.Horizontal, (int)BombType.Vertical }, Bombs());
+
+        // Swapped along its row, the horizontal stripe clears the row.
+        CellModel bomb = Cells().Find(cell => cell.HasElement() && cell.element.type == ElementType.Bomb && cell.element.subType == (int)BombType.Horizontal);
+        GridModel grid = LevelController.Current.level.currentGrid;
+        CellModel next = grid.GetActiveCellAt(bomb.row, bomb.col + 1) ?? grid.GetActiveCellAt(bomb.row, bomb.col - 1);
+        List<ElementModel> row = Cells().FindAll(cell => cell.row == bomb.row).ConvertAll(cell => cell.element);
+        PlayLevelTests.Drag(bomb, next);
+        Assert.True(GamePlayer.RunUntil(() => LevelController.Current.IsOperatable(), 20));
+        Assert.DoesNotContain(Cells(), cell => cell.row == bomb.row && row.Contains(cell.element));
+    }
+
+    [Fact]
+    public void Booster_ColourBombSwappedClearsEveryPieceOfTheOtherColour() {
+        GamePlayer.Run(ColourBomb);
+    }
+
+    // StartPropConf: the colour bomb is a start booster from level 2. A piece under a pretzel breaks the pretzel instead.
+    private static void ColourBomb() {
+        PlayLevelTests.EnterLevel(2, 2, new[] { 1, 2, 3 }, 2);
+        Assert.True(GamePlayer.RunUntil(() => Bombs().Contains((int)BombType.Color) && LevelController.Current.IsOperatable(), 20));
+        CellModel bomb = Cells().Find(cell => cell.HasElement() && cell.element.subType == (int)BombType.Color);
+        GridModel grid = LevelController.Current.level.currentGrid;
+        CellModel next = grid.GetActiveCellAt(bomb.row, bomb.col + 1) ?? grid.GetActiveCellAt(bomb.row, bomb.col - 1);
+        List<ElementModel> colour = Cells().FindAll(cell => cell.HasElement() && !cell.HasObstacle() && cell.element.color == next.element.color).ConvertAll(cell => cell.element);
+        PlayLevelTests.Drag(bomb, next);
+        Assert.True(GamePlayer.RunUntil(() => LevelController.Current.IsOperatable(), 20));
+        Assert.DoesNotContain(Cells(), cell => colour.Contains(cell.element));
+        Assert.DoesNotContain((int)BombType.Color, Bombs());
     }
 
     [Fact]
@@ -188,16 +217,13 @@ public class LevelBoostersTests {
 
     // The subtypes of the bombs on the board, in order.
     private static List<int> Bombs() {
-        List<int> bombs = new List<int>();
-        foreach (List<CellModel> row in LevelController.Current.level.currentGrid.cells) {
-            foreach (CellModel cell in row) {
-                if (cell != null && cell.HasElement() && cell.element.type == ElementType.Bomb) {
-                    bombs.Add(cell.element.subType);
-                }
-            }
-        }
+        List<int> bombs = Cells().FindAll(cell => cell.HasElement() && cell.element.type == ElementType.Bomb).ConvertAll(cell => cell.element.subType);
         bombs.Sort();
         return bombs;
+    }
+
+    private static List<CellModel> Cells() {
+        return LevelController.Current.level.currentGrid.cells.SelectMany(row => row).Where(cell => cell != null).ToList();
     }
 
     // A drag that swaps two plain pieces into a match that makes no special piece.

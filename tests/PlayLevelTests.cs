@@ -62,7 +62,7 @@ public class PlayLevelTests {
 
     // Level 2 asks for its four pretzels; its tutorial is passed, so that it doesn't hold the board.
     private static void PlayPretzelLevel() {
-        LevelController controller = EnterLevel(2, 2, 1, 2, 3);
+        LevelController controller = EnterLevel(2, 2, new[] { 1, 2, 3 });
         Assert.Equal(4, controller.level.targets[0].GetRemainNum());
         while (controller.PlayStep == LevelPlayStep.Playing) {
             PlayHint();
@@ -85,12 +85,34 @@ public class PlayLevelTests {
         Assert.Equal(0, level.moves);
         Assert.False(level.isComplete);
         Assert.Equal(LevelPlayStep.Ended, controller.PlayStep);
-        AddFiveStep add = null;
-        Assert.True(GamePlayer.RunUntil(() => (add = Object.FindObjectOfType<AddFiveStep>()) != null && add.gameObject.activeSelf && !add.IsShowOrHide(), 20));
-        Tap(add, "Close");
+        Tap(Shown<AddFiveStep>(), "Close");
         Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 20));
         Assert.Equal(GameResult.Fail, GameManager.Instance.GameResult);
         Assert.True(LevelStart.IsRetry);
+    }
+
+    [Fact]
+    public void PlayLevel_FourthLossOffersABoosterToBuyBeforeTheStartBox() {
+        GamePlayer.Run(FourthLoss);
+    }
+
+    private static void FourthLoss() {
+        LevelController controller = EnterLevel(1);
+        GameManager.Instance.CurrLevelStatus.PlayCount = 3;
+        controller.level.targets[0].AddNumReq(1000);
+        controller.level.moves = 1;
+        PlayHint();
+        Tap(Shown<AddFiveStep>(), "Close");
+        Tap(Shown<MorePropBuyPanel>(), "Close");
+        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 20));
+        Assert.Equal(4, GameManager.Instance.CurrLevelStatus.PlayCount);
+    }
+
+    // Waits for the popup to be up.
+    internal static T Shown<T>() where T : PopupPanel {
+        T box = null;
+        Assert.True(GamePlayer.RunUntil(() => (box = Object.FindObjectOfType<T>()) != null && box.gameObject.activeSelf && !box.IsShowOrHide(), 20));
+        return box;
     }
 
     [Fact]
@@ -119,7 +141,7 @@ public class PlayLevelTests {
 
     // tutoConf: level 2's moves step shows in the overlay when play starts; a tap on it (after its touch delay) brings the swap step with its picture.
     private static void Level2Tutorial() {
-        EnterLevel(2, 2, 1);
+        EnterLevel(2, 2, new[] { 1 });
         tutoBtn view = null;
         Assert.True(GamePlayer.RunUntil(() => (view = Object.FindObjectOfType<tutoBtn>()) != null, 10));
         Assert.Equal("tutor.desc.2", view.npcViews[0].text.langKey);
@@ -168,11 +190,11 @@ public class PlayLevelTests {
         Assert.True(GamePlayer.RunUntil(() => GameManager.Instance != null && GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && System.IO.File.Exists(userDb)));
     }
 
-    // A player who has come as far as the level (or the level reached, past the tutorial steps given) plays it from the map: the start box's Play, then the
+    // A player who has come as far as the level (or the level reached, past the tutorial steps given) plays it from the map: the start box (with the start booster given) and its Play, then the
     // level through the loading scene until the target preview has slid away. The bonus level opens from the map's bonus branch instead.
-    internal static LevelController EnterLevel(int id, int reached = 0, params int[] passedTutors) {
+    internal static LevelController EnterLevel(int id, int reached = 0, int[] passedTutors = null, int startBooster = -1) {
         Launch();
-        foreach (int tutor in passedTutors) {
+        foreach (int tutor in passedTutors ?? new int[0]) {
             GameManager.Instance.User.SetTutorPassed(tutor);
         }
         if (id > 100000) {
@@ -181,6 +203,10 @@ public class PlayLevelTests {
             GameManager.Instance.User.LevelStatus.Reset(System.Math.Max(id, reached));
             PopupPanelManager.Current.ShowStartBox(id, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
             Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
+            if (startBooster >= 0) {
+                GamePlayer.RunFrames(1);
+                LevelStart.Current.props[startBooster].GetComponent<Button>().onClick.Invoke();
+            }
             LevelStart.Current.buttonPlay.onClick.Invoke();
         }
         Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && LevelController.Current.IsOperatable(), 30));
