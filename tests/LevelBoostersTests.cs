@@ -93,8 +93,7 @@ public class LevelBoostersTests {
         GamePlayer.RunFrames(1);
 
         LevelStart.Current.props[0].GetComponent<Button>().onClick.Invoke();
-        PropBuyBox box = null;
-        Assert.True(GamePlayer.RunUntil(() => (box = Object.FindObjectOfType<PropBuyBox>()) != null && box.gameObject.activeSelf && !box.IsShowOrHide(), 10));
+        PropBuyBox box = PlayLevelTests.Shown<PropBuyBox>();
         Assert.False(LevelStart.Current.gameObject.activeSelf);
         PlayLevelTests.Tap(box, "Buy");
         // PropPay row 1: three stripes for 30 diamonds.
@@ -171,9 +170,7 @@ public class LevelBoostersTests {
     private static AddFiveStep RunOutOfMoves() {
         LevelController.Current.level.moves = 1;
         Swap();
-        AddFiveStep box = null;
-        Assert.True(GamePlayer.RunUntil(() => (box = Object.FindObjectOfType<AddFiveStep>()) != null && box.gameObject.activeSelf && !box.IsShowOrHide(), 20));
-        return box;
+        return PlayLevelTests.Shown<AddFiveStep>();
     }
 
     [Fact]
@@ -202,8 +199,7 @@ public class LevelBoostersTests {
         Assert.True(GamePlayer.RunUntil(() => { reward.OnClick(reward.gameObject); return GameManager.Instance.isMapScene(); }, 30));
 
         // StartPropConf: the colour bomb unlocks at level 2, so passing level 1 brings its claim box.
-        PropClaimBox claim = null;
-        Assert.True(GamePlayer.RunUntil(() => (claim = Object.FindObjectOfType<PropClaimBox>()) != null && claim.gameObject.activeSelf && !claim.IsShowOrHide(), 30));
+        PropClaimBox claim = PlayLevelTests.Shown<PropClaimBox>();
         Assert.Equal("startProp.name.ColorBomb", claim.titleText.langKey);
         PlayLevelTests.Tap(claim, "Claim");
         Assert.True(GamePlayer.RunUntil(() => !claim.gameObject.activeSelf, 10));

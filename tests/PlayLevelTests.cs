@@ -111,7 +111,7 @@ public class PlayLevelTests {
     // Waits for the popup to be up.
     internal static T Shown<T>() where T : PopupPanel {
         T box = null;
-        Assert.True(GamePlayer.RunUntil(() => (box = Object.FindObjectOfType<T>()) != null && box.gameObject.activeSelf && !box.IsShowOrHide(), 20));
+        Assert.True(GamePlayer.RunUntil(() => (box = Object.FindObjectOfType<T>()) != null && box.gameObject.activeSelf && !box.IsShowOrHide(), 30));
         return box;
     }
 
@@ -127,8 +127,7 @@ public class PlayLevelTests {
         Input.PressKey(KeyCode.Escape);
         GamePlayer.RunFrames(1);
         Input.ReleaseKey(KeyCode.Escape);
-        LevelQuit quit = null;
-        Assert.True(GamePlayer.RunUntil(() => (quit = Object.FindObjectOfType<LevelQuit>()) != null && quit.gameObject.activeSelf && !quit.IsShowOrHide(), 10));
+        LevelQuit quit = Shown<LevelQuit>();
         Tap(quit, "Quit");
         Assert.Equal(GameResult.Quit, GameManager.Instance.GameResult);
         Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !quit.gameObject.activeSelf, 20));
