@@ -55,6 +55,7 @@ public static class CutsceneContent {
     }
 
     // The story: C1's thought bubble, then the letter with its skeleton, which the map's Letter plays with its subtitle.
+    // The bubble's actor is the map's C1, bound as the story is first loaded on the map.
     private static void Story(GameObject go) {
         CharacterTrackGroup c1 = Child(go, "C1").AddComponent<CharacterTrackGroup>();
         c1.Actor = MapManager.Current.Charactors["C1"].transform;
