@@ -76,15 +76,16 @@ public static class CutsceneContent {
         Item<TutorialEvent>(go, "Tutorial", 0.5f).tutorialID = "1.Mail";
     }
 
-    // A map tutorial: a dialog over the map, finished by a tap on it.
+    // The mail tutorial: a dialog over the map and an arrow at the map's mail entry, finished by a tap on it.
     private static void Tutorial(GameObject go) {
         go.AddComponent<RectTransform>();
         Child(go, global::Tutorial.DialogView, typeof(RectTransform), typeof(Text));
+        Child(go, global::Tutorial.ArrowImage, typeof(RectTransform), typeof(Image));
         Tutorial tutorial = go.AddComponent<Tutorial>();
         Set(tutorial, "_targetPath", string.Empty);
         Set(tutorial, "_unvisibleTargetPaths", new string[0]);
         Set(tutorial, "_clickTargetPath", string.Empty);
-        Set(tutorial, "_arrowPostionObjPath", string.Empty);
+        Set(tutorial, "_arrowPostionObjPath", "MapButtonEntry/MailBox");
     }
 
     private static void RoomCompeleteBox(GameObject go) {
