@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using CinemaDirector;
 using QuabeRex;
 using UnityEngine;
@@ -12,15 +11,18 @@ public class CutsceneTests {
         GamePlayer.Run(FinishGarden);
     }
 
-    // The lamp's building is tapped once built: the task finishes and its end-build cutscene plays
-    // (MapBuildingInfoObject.OnClick); the Garden's event follows it.
+    // The sofa is done and the lamp's build time has run out: tapping the lamp's building finishes
+    // the Garden's last task, and its end-build cutscene and the Garden's event follow.
     private static void FinishGarden() {
         List<string> started = RecordStarts();
         LevelEditorTests.LaunchToMap();
         UserModel user = GameManager.Instance.User;
         user.GetTaskInfo("T_GardenSofa").SetStatus(TaskStatus.Finish);
-        user.GetTaskInfo("T_GardenLamp").SetStatus(TaskStatus.Finish);
-        CutsceneManager.Current.Play(TaskConfig.Current.GetItem("T_GardenLamp").eBuildCutsceneId, CutsceneStartType.Task, true);
+        TaskInfo lamp = user.GetTaskInfo("T_GardenLamp");
+        lamp.SBuildTime = QuabeRex.Utils.TimeUtil.GetUTCTimestamp() - TaskConfig.Current.GetItem("T_GardenLamp").buildTime;
+        lamp.SetStatus(TaskStatus.Build);
+        GamePlayer.RunFrames(2);
+        System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == "T_GardenLamp").GetComponent<EventTriggerListener>().OnPointerClick(null);
 
         Assert.True(GamePlayer.RunUntil(() => RoomCompeleteBox.Current != null && RoomCompeleteBox.Current.gameObject.activeSelf && !RoomCompeleteBox.Current.IsShowOrHide(), 10));
         Assert.Equal(new[] { "Done_GardenLamp", "Event_GardenDone" }, started.GetRange(started.Count - 2, 2));
