@@ -41,7 +41,7 @@ public class CutsceneTests {
         Assert.True(CutsceneManager.Current.Has("Mail_GardenDone"));
         TutorialManager.Current.Tutorial.GetComponent<EventTriggerListener>().OnPointerClick(null);
         Assert.Null(TutorialManager.Current.Tutorial);
-        Assert.Equal("1.Mail", TutorialManager.Current.LastTutorialId);
+        Assert.True(user.IsCompletedTutorialId(1));
         Assert.True(GamePlayer.RunUntil(() => !CutsceneManager.Current.Has("Mail_GardenDone"), 5));
     }
 

@@ -52,6 +52,9 @@ public static class MapContent {
         TutorialManager manager = tutorials.AddComponent<TutorialManager>();
         manager.tutorialIdsHolder = Child(tutorials, "TutorialIds");
         manager.tutorialTriggersHolder = Child(tutorials, "TutorialTriggers");
+        TutorialId mailTutorial = Child(manager.tutorialIdsHolder, "1.Mail").AddComponent<TutorialId>();
+        mailTutorial.completeEventInfo.eventType = TutorialManagerTiggerEventType.TutorialFinishd;
+        mailTutorial.completeEventInfo.stringParam = "1.Mail";
         tutorials.SetActive(true);
     }
 
