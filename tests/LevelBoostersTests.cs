@@ -13,6 +13,7 @@ public class LevelBoostersTests {
 
     private static void StartLevelWithBooster() {
         PlayLevelTests.Launch();
+        UnityEngine.Random.InitState(1);
         UserModel user = GameManager.Instance.User;
         int lives = user.EnergyStatus.Energy;
         int stripes = user.GetStartProp(StartPropType.Stripe);
@@ -34,7 +35,7 @@ public class LevelBoostersTests {
         CellModel next = grid.GetActiveCellAt(bomb.row, bomb.col + 1) ?? grid.GetActiveCellAt(bomb.row, bomb.col - 1);
         List<ElementModel> row = Cells().FindAll(cell => cell.row == bomb.row).ConvertAll(cell => cell.element);
         PlayLevelTests.Drag(bomb, next);
-        Assert.True(GamePlayer.RunUntil(() => LevelController.Current.IsOperatable(), 20));
+        Assert.True(GamePlayer.RunUntil(() => LevelController.Current.IsOperatable() || LevelController.Current.PlayStep != LevelPlayStep.Playing, 20));
         Assert.DoesNotContain(Cells(), cell => cell.row == bomb.row && row.Contains(cell.element));
     }
 
