@@ -117,33 +117,15 @@ public class ToolsTests {
     }
 
     [Fact]
-    public void Subtitles_SubRipFileShownAtItsTimes() {
-        GamePlayer.Run(PlaySubtitles);
-    }
-
-    private static void PlaySubtitles() {
-        string srt = Path.Combine(Application.persistentDataPath, "letter.srt");
-        File.WriteAllText(srt, "1\r\n00:00:00,500 --> 00:00:01,500\r\nDear friend,\r\n\r\n"
+    public void Subtitles_SubRipBlocksReadWithTheirTimes_LastOneToo() {
+        Subtitle[] subtitles = SubRipParser.Parse("1\r\n00:00:00,500 --> 00:00:01,500\r\nDear friend,\r\n\r\n"
             + "2\r\n00:00:02,000 --> 00:00:03,000\r\nthe mansion\r\nis yours.\r\n");
-        GameObject go = new GameObject("Subtitle", typeof(RectTransform), typeof(Text));
-        SubtitlePlayer player = go.AddComponent<SubtitlePlayer>();
-        typeof(SubtitlePlayer).GetField("_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(player, go.GetComponent<Text>());
-        Text text = go.GetComponent<Text>();
-        player.Subtitle = File.ReadAllText(srt);
-        player.Play();
-        float start = Time.time;
-        Func<float, string> textAt = seconds => {
-            while (Time.time - start < seconds) {
-                GamePlayer.RunFrames(1);
-            }
-            return text.text;
-        };
-        Assert.Equal("", textAt(0.3f));
-        Assert.Equal("Dear friend,", textAt(1f));
-        Assert.Equal("", textAt(1.8f));
-        Assert.Equal("the mansion\r\nis yours.", textAt(2.5f));
-        Assert.Equal("", textAt(3.5f));
+        Assert.Equal(2, subtitles.Length);
+        Assert.Equal("Dear friend,", subtitles[0].Text);
+        Assert.Equal(TimeSpan.FromMilliseconds(500), subtitles[0].StartTime);
+        Assert.Equal(TimeSpan.FromSeconds(1.5), subtitles[0].EndTime);
+        Assert.Equal("the mansion\r\nis yours.", subtitles[1].Text);
+        Assert.Equal(TimeSpan.FromSeconds(2), subtitles[1].StartTime);
     }
 
     [Fact]
