@@ -7,7 +7,6 @@ using QuabeRex;
 using QuabeRex.Net;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class ToolsTests {
