@@ -125,8 +125,7 @@ public class AssetUtility
 		}
 		if (cutsceneObj != null)
 		{
-			// Fault mended: the copy kept the name "<name>(Clone)", so neither the Find above nor
-			// CutsceneManager.Get(name) found the cutscene by its name.
+			// Named as the Find above and CutsceneManager.Get look it up.
 			cutsceneObj.name = name;
 			cutscene = cutsceneObj.GetComponent<Cutscene>();
 		}
