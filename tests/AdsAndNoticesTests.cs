@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static GamePlayer;
 
 public class AdsAndNoticesTests {
     [Fact]
@@ -26,7 +24,7 @@ public class AdsAndNoticesTests {
         GameObject ads = OpenLivesBoxAdsButton();
         AppLovin.TestSetAdReady(false);
 
-        Tap(ads);
+        ads.GetComponent<Button>().onClick.Invoke();
 
         Await<AlertNoAds>();
         Assert.False(ads.activeSelf);
@@ -46,7 +44,7 @@ public class AdsAndNoticesTests {
         user.EnergyStatus.Energy = 3;
         int remainEnergyAds = user.videoAdsModel.remainCountEnergy;
 
-        Tap(OpenLivesBoxAdsButton());
+        OpenLivesBoxAdsButton().GetComponent<Button>().onClick.Invoke();
 
         Assert.True(GamePlayer.RunUntil(() => user.EnergyStatus.Energy != 3, 5));
         Assert.Equal(4, user.EnergyStatus.Energy);
@@ -54,20 +52,21 @@ public class AdsAndNoticesTests {
     }
 
     // The top bar's heart opens the lives box. Ads show online, to players the game server marks as not paying
-    // (a new save is marked paying until the server answers), once the first look at an ad button has
-    // started the unlock clock (VideoAdsConfig's unlockDays: 0, so a second later).
+    // (a new save is marked paying until the server answers), once the unlock time is past (VideoAdsConfig's
+    // unlockDays: 0 from the install). It is put a second ahead, so that the first look, however long the start
+    // took, comes before it.
     private static GameObject OpenLivesBoxAdsButton() {
         Assert.True(GamePlayer.RunUntil(() => NetworkStatus.Instance.IsConnectivity));
         GameManager.Instance.User.adsPaid = false;
-        GameObject heart = GameObject.Find("UserInfo").transform.Find("Heart").gameObject;
-        Tap(heart);
+        GameManager.Instance.User.videoAdsModel._nextUnlockTimeGlobal = (int)QuabeRex.Utils.TimeUtil.GetUTCTimestamp() + 1;
+        Tap(GameObject.Find("UserInfo"), "Heart");
         EnergyBox box = Await<EnergyBox>();
         Assert.False(box.transform.Find("Ads").gameObject.activeSelf);
-        Tap(box.transform.Find("Close").gameObject);
+        Tap(box, "Close");
         long firstLook = QuabeRex.Utils.TimeUtil.GetUTCTimestamp();
         Assert.True(GamePlayer.RunUntil(() => box == null && QuabeRex.Utils.TimeUtil.GetUTCTimestamp() > firstLook, 5));
 
-        Tap(heart);
+        Tap(GameObject.Find("UserInfo"), "Heart");
         GameObject ads = Await<EnergyBox>().transform.Find("Ads").gameObject;
         Assert.True(ads.activeSelf);
         return ads;
@@ -113,15 +112,15 @@ public class AdsAndNoticesTests {
 
     // Settings' rate button opens the rating box; two stars of five lead to the feedback box.
     private static void ConfirmFeedback(string text) {
-        Tap(OpenSettings().transform.Find("Rate").gameObject);
-        Tap(Await<EvaluationBox>().transform.Find("Star2").gameObject);
+        Tap(OpenSettings(), "Rate");
+        Tap(Await<EvaluationBox>(), "Star2");
         RatingGameFeedbackBox feedbackBox = Await<RatingGameFeedbackBox>();
         GamePlayer.RunFrames(30);
         feedbackBox._input.text = text;
-        Tap(feedbackBox._inputContent.transform.Find("Confirm").gameObject);
+        Tap(feedbackBox._inputContent, "Confirm");
         Assert.True(GamePlayer.RunUntil(() => feedbackBox == null, 5));
         if (text.Length > 0) {
-            Tap(Await<Alert>().transform.Find("OK").gameObject);
+            Tap(Await<Alert>(), "OK");
         }
         GamePlayer.RunFrames(30);
     }
@@ -141,7 +140,7 @@ public class AdsAndNoticesTests {
 
         box.musicToggle.isOn = false;
         box.soundToggle.isOn = false;
-        Tap(box.transform.Find("Support").gameObject);
+        Tap(box, "Support");
         GamePlayer.RunFrames(1);
 
         Assert.False(user.MusicEnabled);
@@ -165,38 +164,14 @@ public class AdsAndNoticesTests {
     private static void QuitGame() {
         Launch();
         PopupPanelManager.Current.ShowQuitGameConfirmBox();
-        Tap(Await<GameQuitComfirmBox>().transform.Find("Quit").gameObject);
+        Tap(Await<GameQuitComfirmBox>(), "Quit");
 
         Assert.True(EngineLoop.QuitRequested);
     }
 
-    private static void Launch() {
-        GamePlayer.Start();
-        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb)));
-    }
-
-    private static T Await<T>() where T : UnityEngine.Object {
-        T found = null;
-        Assert.True(GamePlayer.RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null, 10));
-        return found;
-    }
-
-    private static void Tap(GameObject button) {
-        button.GetComponent<Button>().onClick.Invoke();
-    }
-
     // The game server answers the game's requests and its clock, which the ad buttons need to be online.
     private static void WithGameServer(GameServer.GameStore store, Action run) {
-        int port = FreePort();
-        HttpListener listener = StartGameServer(port, store);
-        try {
-            Environment.SetEnvironmentVariable("UNITY_HOSTS", "hop-api.gamesvc.example=127.0.0.1:" + port + ",time-api.example=127.0.0.1:" + port);
-            run();
-        } finally {
-            Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
-            listener.Close();
-        }
+        LocalServer.With(port => StartGameServer(port, store), run, "hop-api.gamesvc.example", "time-api.example");
     }
 
     private static HttpListener StartGameServer(int port, GameServer.GameStore store) {
@@ -217,17 +192,5 @@ public class AdsAndNoticesTests {
             }
         }) { IsBackground = true }.Start();
         return listener;
-    }
-
-    private static int FreePort() {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
-
-    private static object GetField(object target, string name) {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 }

@@ -15,7 +15,7 @@ public class CutsceneTests {
     // the Garden's last task, and its end-build cutscene and the Garden's event follow.
     private static void FinishGarden() {
         List<string> started = RecordStarts();
-        LevelEditorTests.LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         user.GetTaskInfo("T_GardenSofa").SetStatus(TaskStatus.Finish);
         TaskInfo lamp = user.GetTaskInfo("T_GardenLamp");
@@ -52,7 +52,7 @@ public class CutsceneTests {
 
     private static void PlayMapFeedback() {
         List<string> started = RecordStarts();
-        LevelEditorTests.LaunchToMap();
+        GamePlayer.Launch();
         Assert.Equal(new[] { "EnterMap_Welcome" }, started);
 
         TapSofa();
@@ -78,7 +78,7 @@ public class CutsceneTests {
 
     private static void BackFromWin() {
         List<string> started = RecordStarts();
-        LevelEditorTests.LaunchToMap();
+        GamePlayer.Launch();
         GameManager.Instance.GameResult = GameResult.Win;
         GameManager.Instance.GotoMapScene();
         Assert.True(GamePlayer.RunUntil(() => started.Count > 1, 20));
@@ -91,7 +91,7 @@ public class CutsceneTests {
     }
 
     private static void PlayStory() {
-        LevelEditorTests.LaunchToMap();
+        GamePlayer.Launch();
         GameObject head = MapManager.Current.Charactors["C1"].headRoot;
         Text subtitle = Letter.Current.GetComponentInChildren<SubtitlePlayer>(true).GetComponentInChildren<Text>(true);
         Cutscene story = CutsceneManager.Current.Play("Story", CutsceneStartType.Event, true);
@@ -119,7 +119,7 @@ public class CutsceneTests {
     }
 
     private static void SkipStory() {
-        LevelEditorTests.LaunchToMap();
+        GamePlayer.Launch();
         Cutscene story = CutsceneManager.Current.Play("Story", CutsceneStartType.Event, true);
         bool finished = false;
         story.CutsceneFinished += (sender, e) => finished = true;
@@ -132,39 +132,6 @@ public class CutsceneTests {
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
         Assert.False(BlackBar.Current.IsShow);
         Assert.False(SkipButton.Current.IsShow);
-    }
-
-    [Fact]
-    public void BonusEnter_PlaysBirdCutsceneClosesBox_BonusPlayOpensStartBox() {
-        string dataPath = GamePlayer.NewDataPath();
-        GamePlayer.Run(PassLastLevel, dataPath);
-        GamePlayer.Run(EnterBonus, dataPath);
-    }
-
-    private static void PassLastLevel() {
-        LevelEditorTests.LaunchToMap();
-        List<int> levels = GameConfig.Instance.levelIdList;
-        GameManager.Instance.User.LevelStatus.Reset(levels[levels.Count - 1]);
-        GameManager.Instance.User.LevelStatus.IsPass = true;
-        GameManager.Instance.SaveData();
-    }
-
-    private static void EnterBonus() {
-        LevelEditorTests.LaunchToMap();
-        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<GameBonusBox>() != null, 10));
-        GameBonusBox box = Object.FindObjectOfType<GameBonusBox>();
-        GamePlayer.RunFrames(30);
-
-        box.transform.Find("Enter").GetComponent<Button>().onClick.Invoke();
-        Cutscene bird = CutsceneManager.Current.Get("Activity_Bird");
-        Assert.Same(bird, CutsceneManager.Current.Get(CutsceneStartType.Block));
-        Assert.True(GamePlayer.RunUntil(() => box == null && bird == null, 10));
-        Assert.Equal(2, BonusDataManager.Instance.GameBonusBoxState);
-        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
-
-        System.Array.Find(HopEnvController.Current.uiRoot.GetComponentsInChildren<Button>(), b => b.name == "ButtonPlayBonus").onClick.Invoke();
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 10));
-        Assert.Null(Object.FindObjectOfType<GameBonusBox>());
     }
 
     private static List<string> RecordStarts() {

@@ -6,6 +6,7 @@ using System.Runtime.Loader;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -31,12 +32,21 @@ public static class GamePlayer {
 
     // Runs a static scenario method of the tests in a fresh start of the game.
     public static void Run(Action scenario, string dataPath = null) {
+        Run(scenario.Method, null, dataPath);
+    }
+
+    // The same, with a value of a system type (the game's types differ from start to start) for the scenario.
+    public static void Run<T>(Action<T> scenario, T value, string dataPath = null) {
+        Run(scenario.Method, new object[] { value }, dataPath);
+    }
+
+    private static void Run(MethodInfo scenario, object[] values, string dataPath) {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath ?? NewDataPath());
         GameContext context = new GameContext();
         try {
             Module tests = context.LoadFromAssemblyName(new AssemblyName("Tests")).ManifestModule;
             using (context.EnterContextualReflection()) {
-                tests.ResolveMethod(scenario.Method.MetadataToken).Invoke(null, null);
+                tests.ResolveMethod(scenario.MetadataToken).Invoke(null, values);
             }
         } catch (TargetInvocationException e) {
             System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
@@ -57,6 +67,14 @@ public static class GamePlayer {
         SceneManager.LoadScene(0);
     }
 
+    // Starts the game and waits until it is launched and the map shows over the saved user.
+    public static void Launch() {
+        Start();
+        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
+        Assert.True(RunUntil(() => GameManager.Instance != null && GameManager.Instance.isLaunched && GameManager.Instance.IsActiveMapScene()
+            && SceneManager.GetSceneByName("MapScene").isLoaded && !SceneManager.GetSceneByName("LauncherScene").isLoaded && File.Exists(userDb)));
+    }
+
     public static void RunFrames(int count) {
         for (int i = 0; i < count; i++) {
             EngineLoop.RunFrame();
@@ -75,5 +93,37 @@ public static class GamePlayer {
             Thread.Sleep(paced ? 1000 / 30 : 1);
         }
         return true;
+    }
+
+    // Waits for an object of the type to be there.
+    public static T Await<T>() where T : UnityEngine.Object {
+        T found = null;
+        Assert.True(RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null));
+        return found;
+    }
+
+    // Waits for the popup to be up.
+    public static T Shown<T>() where T : PopupPanel {
+        T box = null;
+        Assert.True(RunUntil(() => (box = UnityEngine.Object.FindObjectOfType<T>()) != null && box.gameObject.activeSelf && !box.IsShowOrHide()));
+        return box;
+    }
+
+    // A tap on the button at the path under the holder.
+    public static void Tap(Component holder, string path) {
+        Tap(holder.gameObject, path);
+    }
+
+    public static void Tap(GameObject holder, string path) {
+        holder.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    // A field, public or private, of the game's object.
+    public static object GetField(object target, string name) {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+
+    public static void SetField(object target, string name, object value) {
+        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 }

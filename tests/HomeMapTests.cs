@@ -1,6 +1,5 @@
-using System.IO;
+using CinemaDirector;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -11,7 +10,7 @@ public class HomeMapTests {
     }
 
     private static void SpendStarsAndFinishBuild() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         user.StarInfo.AddStar(3, TrackGotSource.PassLevel);
 
@@ -31,7 +30,7 @@ public class HomeMapTests {
     }
 
     private static void TapTaskWithoutStars() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
 
         TapTask("T_GardenSofa");
@@ -48,14 +47,14 @@ public class HomeMapTests {
     }
 
     private static void StartBuildAndSave() {
-        LaunchToMap();
+        GamePlayer.Launch();
         GameManager.Instance.User.StarInfo.AddStar(3, TrackGotSource.PassLevel);
         TapTask("T_GardenSofa");
         GameManager.Instance.SaveData();
     }
 
     private static void CheckBuildAfterRestart() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         Assert.Equal(TaskStatus.Build, user.GetTaskInfo("T_GardenSofa").Status);
         Assert.Equal(2, user.StarInfo.Star);
@@ -70,7 +69,7 @@ public class HomeMapTests {
     }
 
     private static void SpeedUpBuild() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         user.StarInfo.AddStar(1, TrackGotSource.PassLevel);
         user.AddCash(100, TrackGotSource.IAP);
@@ -92,7 +91,7 @@ public class HomeMapTests {
     }
 
     private static void OpenGiftChest() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         user.StarInfo.AddStar(2, TrackGotSource.PassLevel);
         GiftListItem gift = GiftListConfig.Current.GetItem(0);
@@ -114,7 +113,7 @@ public class HomeMapTests {
     }
 
     [Fact]
-    public void BonusLevel_OpensAfterLastLevelPassed() {
+    public void BonusLevel_OpensAfterLastLevelPassed_EnterPlaysBirdCutsceneAndPlayOpensStartBox() {
         string dataPath = GamePlayer.NewDataPath();
         GamePlayer.Run(PassLastLevel, dataPath);
         GamePlayer.Run(EnterBonus, dataPath);
@@ -122,7 +121,7 @@ public class HomeMapTests {
 
     // The player wins the last shipped level, as a level's win records it, and the game saves.
     private static void PassLastLevel() {
-        LaunchToMap();
+        GamePlayer.Launch();
         Assert.False(BonusDataManager.Instance.isBonus);
         System.Collections.Generic.List<int> levels = GameConfig.Instance.levelIdList;
         LevelStatus status = GameManager.Instance.User.LevelStatus;
@@ -131,18 +130,26 @@ public class HomeMapTests {
         GameManager.Instance.SaveData();
     }
 
-    // The next start opens the bonus: its box comes up on the map, and entering it makes the
-    // map's play button start a bonus level.
+    // The next start opens the bonus: its box comes up on the map, and its Enter plays the bird's cutscene and
+    // closes the box; the map's bonus play button then opens the start box of a bonus level.
     private static void EnterBonus() {
-        LaunchToMap();
-        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<GameBonusBox>() != null, 10));
+        GamePlayer.Launch();
+        GameBonusBox box = GamePlayer.Await<GameBonusBox>();
         Assert.Equal(1, BonusDataManager.Instance.GameBonusBoxState);
-
-        Object.FindObjectOfType<GameBonusBox>().ConfirmEnter();
         GamePlayer.RunFrames(30);
+
+        GamePlayer.Tap(box, "Enter");
+        Cutscene bird = CutsceneManager.Current.Get("Activity_Bird");
+        Assert.Same(bird, CutsceneManager.Current.Get(CutsceneStartType.Block));
+        Assert.True(GamePlayer.RunUntil(() => box == null && bird == null, 10));
         Assert.Equal(2, BonusDataManager.Instance.GameBonusBoxState);
         Assert.True(BonusDataManager.Instance.isBonus);
         Assert.Equal(GameConfig.Instance.GetBonusLevelList()[0].id, BonusDataManager.Instance.BonusLevelStatus.Level);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+
+        TapMapUI("ButtonPlayBonus");
+        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 10));
+        Assert.Null(Object.FindObjectOfType<GameBonusBox>());
     }
 
     [Fact]
@@ -151,7 +158,7 @@ public class HomeMapTests {
     }
 
     private static void ChangeSkinPayingCoins() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         user.StarInfo.AddStar(1, TrackGotSource.PassLevel);
         TapTask("T_GardenSofa");
@@ -184,7 +191,7 @@ public class HomeMapTests {
     }
 
     private static void ShowKnownCharacter() {
-        LaunchToMap();
+        GamePlayer.Launch();
         GameManager.Instance.User.StarInfo.AddStar(1, TrackGotSource.PassLevel);
         TapTask("T_GardenSofa");
         FinishBuild("T_GardenSofa");
@@ -206,7 +213,7 @@ public class HomeMapTests {
     }
 
     private static void NamePlayer() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         TapMapUI("ButtonSetting");
         Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<SettingBox>() != null, 5));
@@ -230,7 +237,7 @@ public class HomeMapTests {
     }
 
     private static void ShowWishingTree() {
-        LaunchToMap();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         user.StarInfo.AddStar(3, TrackGotSource.PassLevel);
         MapWishingTree tree = MapWishingTree.instance;
@@ -261,7 +268,7 @@ public class HomeMapTests {
     }
 
     private static void WalkToIdlePoint() {
-        LaunchToMap();
+        GamePlayer.Launch();
         Transform c1 = MapManager.Current.Charactors["C1"].transform;
         Transform idle = MapManager.Current.GetPoint("P_GardenIdle").transform.Find("C1");
         Transform rest = MapManager.Current.GetPoint("P_GardenRest").transform.Find("C1");
@@ -275,7 +282,7 @@ public class HomeMapTests {
     }
 
     private static void DragMap() {
-        LaunchToMap();
+        GamePlayer.Launch();
         Transform camera = HopEnvController.Current.mapCamera.camera.transform;
         Vector3 start = camera.localPosition;
         Input.BeginTouch(0, new Vector2(500, 500));
@@ -326,13 +333,5 @@ public class HomeMapTests {
         GamePlayer.RunFrames(2);
         Assert.True(System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == taskId).finished.activeSelf);
         TapBuilding(taskId);
-    }
-
-    // Starts the game as the Player does and waits until the map is shown.
-    private static void LaunchToMap() {
-        GamePlayer.Start();
-        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb) && GameManager.Instance.IsActiveMapScene()));
-        GamePlayer.RunFrames(5);
     }
 }

@@ -27,17 +27,14 @@ public class LaunchTests {
     }
 
     private static void FirstStart() {
-        GamePlayer.Start();
-        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
-        Assert.True(GamePlayer.RunUntil(() => SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb)));
+        GamePlayer.Launch();
         Assert.True(GameManager.Instance.NewInstallUser);
         Assert.False(string.IsNullOrEmpty(GameManager.Instance.User.devId));
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "devId.txt"), GameManager.Instance.User.devId);
     }
 
     private static void SecondStart() {
-        GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched));
+        GamePlayer.Launch();
         Assert.False(GameManager.Instance.NewInstallUser);
         Assert.Equal(File.ReadAllText(Path.Combine(Application.persistentDataPath, "devId.txt")), GameManager.Instance.User.devId);
     }
@@ -55,8 +52,7 @@ public class LaunchTests {
     }
 
     private static void OnlineTimeSaved() {
-        GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched));
+        GamePlayer.Launch();
         Assert.True(GameManager.Instance.User.TodayOnlineTime > 0);
     }
 }

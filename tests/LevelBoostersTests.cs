@@ -12,14 +12,13 @@ public class LevelBoostersTests {
     }
 
     private static void StartLevelWithBooster() {
-        PlayLevelTests.Launch();
+        GamePlayer.Launch();
         UnityEngine.Random.InitState(1);
         UserModel user = GameManager.Instance.User;
         int lives = user.EnergyStatus.Energy;
         int stripes = user.GetStartProp(StartPropType.Stripe);
 
-        PopupPanelManager.Current.ShowStartBox(1, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
+        PlayLevelTests.OpenStartBox(1);
         GamePlayer.RunFrames(1);
         LevelStart.Current.props[0].GetComponent<Button>().onClick.Invoke();
         LevelStart.Current.buttonPlay.onClick.Invoke();
@@ -64,11 +63,10 @@ public class LevelBoostersTests {
     }
 
     private static void StartLevelWithoutLives() {
-        PlayLevelTests.Launch();
+        GamePlayer.Launch();
         EnergyStatus lives = GameManager.Instance.User.EnergyStatus;
         lives.ReduceEnergy(lives.Energy);
-        PopupPanelManager.Current.ShowStartBox(1, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
+        PlayLevelTests.OpenStartBox(1);
 
         LevelStart.Current.buttonPlay.onClick.Invoke();
         EnergyBox box = null;
@@ -85,18 +83,17 @@ public class LevelBoostersTests {
     }
 
     private static void BuyStartBooster() {
-        PlayLevelTests.Launch();
+        GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         user.ReduceStartProp(StartPropType.Stripe, user.GetStartProp(StartPropType.Stripe), TrackGotSource.none);
         int cash = user.Cash;
-        PopupPanelManager.Current.ShowStartBox(1, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
+        PlayLevelTests.OpenStartBox(1);
         GamePlayer.RunFrames(1);
 
         LevelStart.Current.props[0].GetComponent<Button>().onClick.Invoke();
-        PropBuyBox box = PlayLevelTests.Shown<PropBuyBox>();
+        PropBuyBox box = GamePlayer.Shown<PropBuyBox>();
         Assert.False(LevelStart.Current.gameObject.activeSelf);
-        PlayLevelTests.Tap(box, "Buy");
+        GamePlayer.Tap(box, "Buy");
         // PropPay row 1: three stripes for 30 diamonds.
         Assert.Equal(cash - 30, user.Cash);
         Assert.Equal(3, user.GetStartProp(StartPropType.Stripe));
@@ -126,11 +123,11 @@ public class LevelBoostersTests {
     }
 
     [Fact]
-    public void AddMoves_OutOfMovesBuysFiveMoreForDiamondsAndPlayGoesOn() {
-        GamePlayer.Run(BuyFiveMoves);
+    public void AddMoves_OutOfMovesBuysFiveMoreForDiamonds_SecondTimeCostsMoreAndBringsStripeBooster() {
+        GamePlayer.Run(BuyFiveMovesTwice);
     }
 
-    private static void BuyFiveMoves() {
+    private static void BuyFiveMovesTwice() {
         EnterLevel(1);
         UserModel user = GameManager.Instance.User;
         int cash = user.Cash;
@@ -139,28 +136,16 @@ public class LevelBoostersTests {
         Assert.Equal(0, level.level.moves);
         Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
 
-        PlayLevelTests.Tap(box, "Buy");
+        GamePlayer.Tap(box, "Buy");
         // AddMoves row 1: five moves for 10 diamonds.
         Assert.Equal(cash - 10, user.Cash);
         Assert.True(GamePlayer.RunUntil(() => level.PlayStep == LevelPlayStep.Playing, 20));
         Assert.Equal(5, level.level.moves);
-    }
-
-    [Fact]
-    public void AddMoves_SecondTimeInLevelCostsMoreAndBringsStripeBooster() {
-        GamePlayer.Run(BuyFiveMovesTwice);
-    }
-
-    private static void BuyFiveMovesTwice() {
-        EnterLevel(1);
-        UserModel user = GameManager.Instance.User;
-        LevelController level = LevelController.Current;
-        PlayLevelTests.Tap(RunOutOfMoves(), "Buy");
         Assert.True(GamePlayer.RunUntil(() => level.IsOperatable(), 20));
         Assert.Empty(Bombs());
-        int cash = user.Cash;
+        cash = user.Cash;
 
-        PlayLevelTests.Tap(RunOutOfMoves(), "Buy");
+        GamePlayer.Tap(RunOutOfMoves(), "Buy");
         // AddMoves row 2: five moves and a stripe booster for 20 diamonds.
         Assert.Equal(cash - 20, user.Cash);
         Assert.True(GamePlayer.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && Bombs().Count == 2, 20));
@@ -171,7 +156,7 @@ public class LevelBoostersTests {
     private static AddFiveStep RunOutOfMoves() {
         LevelController.Current.level.moves = 1;
         Swap();
-        return PlayLevelTests.Shown<AddFiveStep>();
+        return GamePlayer.Shown<AddFiveStep>();
     }
 
     [Fact]
@@ -200,9 +185,9 @@ public class LevelBoostersTests {
         Assert.True(GamePlayer.RunUntil(() => { reward.OnClick(reward.gameObject); return GameManager.Instance.isMapScene(); }, 30));
 
         // StartPropConf: the colour bomb unlocks at level 2, so passing level 1 brings its claim box.
-        PropClaimBox claim = PlayLevelTests.Shown<PropClaimBox>();
+        PropClaimBox claim = GamePlayer.Shown<PropClaimBox>();
         Assert.Equal("startProp.name.ColorBomb", claim.titleText.langKey);
-        PlayLevelTests.Tap(claim, "Claim");
+        GamePlayer.Tap(claim, "Claim");
         Assert.True(GamePlayer.RunUntil(() => !claim.gameObject.activeSelf, 10));
     }
 

@@ -140,9 +140,7 @@ public class LevelEditorTests {
         Input.PressKey(KeyCode.Escape);
         GamePlayer.RunFrames(1);
         Input.ReleaseKey(KeyCode.Escape);
-        LevelQuit quit = null;
-        Assert.True(GamePlayer.RunUntil(() => (quit = Object.FindObjectOfType<LevelQuit>()) != null && quit.gameObject.activeSelf && !quit.IsShowOrHide(), 10));
-        quit.transform.Find("Quit").GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+        GamePlayer.Shown<LevelQuit>().transform.Find("Quit").GetComponent<Button>().OnPointerClick(new PointerEventData(null));
         Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current != null && SceneManager.GetSceneByName("LevelEditorScene").isLoaded, 20));
         GamePlayer.RunFrames(2);
         Assert.Null(LevelEditorController.testLevelConf);
@@ -152,19 +150,12 @@ public class LevelEditorTests {
 
     // From the map, as the cheat panel's button does once cheats are granted; the editor opens the level of the game's config.
     private static LevelEditorController OpenEditor(int level) {
-        LaunchToMap();
+        GamePlayer.Launch();
         GameManager.Instance.GotoLevelEditorScene(level);
         Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current != null && LevelEditorController.model != null, 20));
         GamePlayer.RunFrames(2);
         Assert.Equal(level, LevelEditorController.model.id);
         return LevelEditorController.current;
-    }
-
-    // Starts the game as the Player does and waits until the map is shown.
-    internal static void LaunchToMap() {
-        GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && GameManager.Instance.IsActiveMapScene() && !SceneManager.GetSceneByName("LauncherScene").isLoaded));
-        GamePlayer.RunFrames(5);
     }
 
     private static void Tap(string path) {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static GamePlayer;
 
 public class PlayLevelTests {
     [Fact]
@@ -108,13 +108,6 @@ public class PlayLevelTests {
         Assert.Equal(4, GameManager.Instance.CurrLevelStatus.PlayCount);
     }
 
-    // Waits for the popup to be up.
-    internal static T Shown<T>() where T : PopupPanel {
-        T box = null;
-        Assert.True(GamePlayer.RunUntil(() => (box = Object.FindObjectOfType<T>()) != null && box.gameObject.activeSelf && !box.IsShowOrHide(), 30));
-        return box;
-    }
-
     [Fact]
     public void QuitLevel_BackKeyOpensQuitBoxAndQuitEndsLevel() {
         GamePlayer.Run(QuitLevel);
@@ -161,8 +154,7 @@ public class PlayLevelTests {
     // its board; the board holds pieces of each colour target and enough obstacles for each
     // obstacle target.
     private static void BuildEveryLevel() {
-        GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance != null && GameManager.Instance.isLaunched));
+        Launch();
         List<LevelConfig> configs = GameConfig.Instance.levelIdList.ConvertAll(GameConfig.Instance.GetLevel);
         configs.AddRange(GameConfig.Instance.GetBonusLevelList());
         Assert.Contains(configs, conf => conf.targets.Exists(target => target.type == ItemType.Obstacle));
@@ -182,13 +174,6 @@ public class PlayLevelTests {
         }
     }
 
-    // Starts the game and waits for the map.
-    internal static void Launch() {
-        GamePlayer.Start();
-        string userDb = System.IO.Path.Combine(Application.persistentDataPath, "user.db");
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance != null && GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded && System.IO.File.Exists(userDb)));
-    }
-
     // A player who has come as far as the level (or the level reached, past the tutorial steps given) plays it from the map: the start box (with the start booster given) and its Play, then the
     // level through the loading scene until the target preview has slid away. The bonus level opens from the map's bonus branch instead.
     internal static LevelController EnterLevel(int id, int reached = 0, int[] passedTutors = null, int startBooster = -1) {
@@ -200,8 +185,7 @@ public class PlayLevelTests {
             GameManager.Instance.GotoLevelScene(id);
         } else {
             GameManager.Instance.User.LevelStatus.Reset(System.Math.Max(id, reached));
-            PopupPanelManager.Current.ShowStartBox(id, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
-            Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
+            OpenStartBox(id);
             if (startBooster >= 0) {
                 GamePlayer.RunFrames(1);
                 LevelStart.Current.props[startBooster].GetComponent<Button>().onClick.Invoke();
@@ -213,8 +197,10 @@ public class PlayLevelTests {
         return LevelController.Current;
     }
 
-    internal static void Tap(Component box, string button) {
-        box.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+    // The start box, as the map's play button (MapMain.OnPlayClick) opens it.
+    internal static void OpenStartBox(int id) {
+        PopupPanelManager.Current.ShowStartBox(id, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
+        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
     }
 
     // Plays a swap of two plain pieces that the game can hint: one whose match breaks an obstacle, else the plainest (hints come heaviest first).

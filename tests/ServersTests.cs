@@ -1,13 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -19,66 +13,19 @@ public class ServersTests : IDisposable {
 
     private readonly string _configs = GamePlayer.NewDataPath();
     private readonly string _assets = GamePlayer.NewDataPath();
-    private readonly List<Process> _servers = new List<Process>();
-    private readonly List<string> _printed = new List<string>();
+    private readonly LocalServer _game = new LocalServer("GameServer.dll");
+    private readonly LocalServer _services;
 
     public ServersTests() {
-        int game = StartServer("GameServer.dll");
-        int services = StartServer("ServiceServer.dll", _configs, _assets);
-        Environment.SetEnvironmentVariable("UNITY_HOSTS", "time-api.example=127.0.0.1:" + game
-            + ",version.service.example=127.0.0.1:" + services + ",abstatic.service.example=127.0.0.1:" + services
-            + ",track.gamesvc.example=127.0.0.1:" + services);
+        _services = new LocalServer("ServiceServer.dll", _configs, _assets);
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", LocalServer.Hosts(_game.Port, "time-api.example") + ","
+            + LocalServer.Hosts(_services.Port, "version.service.example", "abstatic.service.example", "track.gamesvc.example"));
     }
 
     public void Dispose() {
         Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
-        foreach (Process server in _servers) {
-            server.Kill();
-            server.WaitForExit();
-            server.Dispose();
-        }
-    }
-
-    private int StartServer(string dll, params string[] args) {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, dll));
-        info.ArgumentList.Add(port.ToString());
-        foreach (string arg in args) {
-            info.ArgumentList.Add(arg);
-        }
-        Process server = new Process { StartInfo = info };
-        server.OutputDataReceived += (sender, e) => {
-            lock (_printed) {
-                _printed.Add(e.Data ?? "");
-            }
-        };
-        server.Start();
-        server.BeginOutputReadLine();
-        _servers.Add(server);
-        Assert.True(Printed("listening on http://127.0.0.1:" + port));
-        return port;
-    }
-
-    private bool Printed(string text) {
-        Stopwatch clock = Stopwatch.StartNew();
-        while (clock.Elapsed.TotalSeconds < 30) {
-            lock (_printed) {
-                if (_printed.Exists(line => line.Contains(text))) {
-                    return true;
-                }
-            }
-            Thread.Sleep(20);
-        }
-        return false;
-    }
-
-    private static void Launch() {
-        GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && GameManager.Instance.IsActiveMapScene()));
+        _game.Dispose();
+        _services.Dispose();
     }
 
     // The player's config0.dat with its langConf entry given new JSON, or left out (null).
@@ -114,14 +61,14 @@ public class ServersTests : IDisposable {
     }
 
     private static void DownloadPackage() {
-        Launch();
+        GamePlayer.Launch();
         Assert.True(GamePlayer.RunUntil(() => File.Exists(Path.Combine(Application.persistentDataPath, "Config/21001.dat"))));
         Assert.Equal(21000, GameConfig.Instance.confVersion);
         Assert.NotEqual(NewText, LangConfig.Current.GetLangByKey("common.liveIsFull"));
     }
 
     private static void ReadPackage() {
-        Launch();
+        GamePlayer.Launch();
         Assert.Equal(21001, GameConfig.Instance.confVersion);
         Assert.Equal(NewText, LangConfig.Current.GetLangByKey("common.liveIsFull"));
     }
@@ -130,14 +77,13 @@ public class ServersTests : IDisposable {
     public void ConfigUpdate_PackageLackingAConfigIsRefused() {
         File.WriteAllBytes(Path.Combine(_configs, "21001.dat"), Package(null));
         GamePlayer.Run(RefusePackage);
-        Assert.True(Printed("GET /config/21001.dat -> 200"));
+        Assert.True(_services.Printed("GET /config/21001.dat -> 200"));
     }
 
     // The update's flag drops back once it fails, here on the package it refuses.
     private static void RefusePackage() {
-        Launch();
-        FieldInfo updating = typeof(GameConfig).GetField("_isUpdated", BindingFlags.Instance | BindingFlags.NonPublic);
-        Assert.True(GamePlayer.RunUntil(() => !(bool)updating.GetValue(GameConfig.Instance)));
+        GamePlayer.Launch();
+        Assert.True(GamePlayer.RunUntil(() => !(bool)GamePlayer.GetField(GameConfig.Instance, "_isUpdated")));
         Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, "Config")));
     }
 
@@ -174,8 +120,8 @@ public class ServersTests : IDisposable {
 
     [Fact]
     public void Tracker_NewUsersInstallAndTaskPostsReachTracker() {
-        GamePlayer.Run(Launch);
-        Assert.True(Printed("\"action\":\"install\""));
-        Assert.True(Printed("\"action\":\"task\""));
+        GamePlayer.Run(GamePlayer.Launch);
+        Assert.True(_services.Printed("\"action\":\"install\""));
+        Assert.True(_services.Printed("\"action\":\"task\""));
     }
 }

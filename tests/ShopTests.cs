@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
+using static GamePlayer;
 using Object = UnityEngine.Object;
 
 public class ShopTests {
@@ -26,16 +22,18 @@ public class ShopTests {
 
         Assert.True(prompt.failedView.activeSelf);
         Assert.False(prompt.succView.activeSelf);
-        Assert.Equal(cash, user.Cash);
-        Assert.Null(user.GetExpensivestPurchaseRecord(0, int.MaxValue));
+        AssertFirstPackGranted(user, cash, false);
     }
 
-    [Fact]
-    public void BuyDiamonds_PaidPurchaseCheckedByBillingServer_GrantsDiamonds() {
-        WithBillingServer("YOUR_SIGN_KEY", () => GamePlayer.Run(BuyPaid));
+    [Theory]
+    [InlineData("YOUR_SIGN_KEY", true)]
+    [InlineData("ANOTHER_KEY", false)]
+    public void BuyDiamonds_PaidPurchaseCheckedByBillingServer_GrantsDiamondsOnlyIfAccepted(string signKey, bool accepted) {
+        WithBillingServer(signKey, () => GamePlayer.Run(BuyPaid, accepted));
     }
 
-    private static void BuyPaid() {
+    // The billing server rejects a purchase signed with another key.
+    private static void BuyPaid(bool accepted) {
         Launch();
         UserModel user = GameManager.Instance.User;
         int cash = user.Cash;
@@ -44,28 +42,8 @@ public class ShopTests {
         BuyFirstPack();
         Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<PurchasePromptBox>() != null, 20, true));
 
-        Assert.False(Object.FindObjectOfType<PurchasePromptBox>().failedView.activeSelf);
-        AssertFirstPackGranted(user, cash);
-    }
-
-    [Fact]
-    public void BuyDiamonds_BillingServerRejectsPurchase_GrantsNothing() {
-        WithBillingServer("ANOTHER_KEY", () => GamePlayer.Run(BuyRejected));
-    }
-
-    private static void BuyRejected() {
-        Launch();
-        UserModel user = GameManager.Instance.User;
-        int cash = user.Cash;
-        StoreBilling.TestSetPaid(true);
-
-        BuyFirstPack();
-        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<PurchasePromptBox>() != null, 20, true));
-
-        Assert.True(Object.FindObjectOfType<PurchasePromptBox>().failedView.activeSelf);
-        Assert.Equal(cash, user.Cash);
-        Assert.Null(user.GetExpensivestPurchaseRecord(0, int.MaxValue));
-        Assert.Empty(PurchaseBillingHelper.Instance.GetPurchaseResults(FirstShopIapId()));
+        Assert.Equal(!accepted, Object.FindObjectOfType<PurchasePromptBox>().failedView.activeSelf);
+        AssertFirstPackGranted(user, cash, accepted);
     }
 
     [Fact]
@@ -94,7 +72,7 @@ public class ShopTests {
         int cash = user.Cash;
 
         Assert.True(Await<PurchasePromptBox>().succView.activeSelf);
-        AssertFirstPackGranted(user, cash);
+        AssertFirstPackGranted(user, cash, true);
     }
 
     [Fact]
@@ -112,8 +90,7 @@ public class ShopTests {
         Assert.Null(Object.FindObjectOfType<CoinSaleGiftBoxPop>());
         user.LevelStatus.Reset(CommonConfig.FirstPromotionComeOutLevel + 1);
         user.InstallTime -= 4 * 24 * 3600;
-        typeof(BonusDataManager).GetField("maxLevel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(BonusDataManager.Instance, CommonConfig.maxOpenedLevel);
+        SetField(BonusDataManager.Instance, "maxLevel", CommonConfig.maxOpenedLevel);
         user.ReduceCash(user.Cash - 499, UseCashSourceType.EnergyBuy);
         GameManager.Instance.SaveData();
     }
@@ -245,14 +222,6 @@ public class ShopTests {
         Assert.DoesNotContain(Object.FindObjectsOfType<MailItemInfo>(), item => item.mailId == mail.ID);
     }
 
-    // Starts the game as the Player does and waits for the map, with the top bar's counters in place.
-    private static void Launch() {
-        GamePlayer.Start();
-        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance != null && GameManager.Instance.isLaunched
-            && SceneManager.GetSceneByName("MapScene").isLoaded && File.Exists(userDb)));
-    }
-
     // The top bar's gold plus opens the shop; its first pack's buy button is tapped.
     private static void BuyFirstPack() {
         Tap(GameObject.Find("UserInfo"), "Gold");
@@ -261,10 +230,11 @@ public class ShopTests {
         Tap(shop, "Scroll/Grid/Normal/shopItem0/Buy");
     }
 
-    private static void AssertFirstPackGranted(UserModel user, int cash) {
+    // The first pack's diamonds and purchase record, granted or not; no server answer is left.
+    private static void AssertFirstPackGranted(UserModel user, int cash, bool granted) {
         DiamondPayItem payItem = DiamondPayConfig.Current.diamondPayItems[0];
-        Assert.Equal(cash + IAPConfig.Current.GetIAPItemByKey(payItem.iapKey).GetAwardNum(SysteItemType.Diamond), user.Cash);
-        Assert.Equal(payItem.iapKey, user.GetExpensivestPurchaseRecord(0, int.MaxValue));
+        Assert.Equal(cash + (granted ? IAPConfig.Current.GetIAPItemByKey(payItem.iapKey).GetAwardNum(SysteItemType.Diamond) : 0), user.Cash);
+        Assert.Equal(granted ? payItem.iapKey : null, user.GetExpensivestPurchaseRecord(0, int.MaxValue));
         Assert.Empty(PurchaseBillingHelper.Instance.GetPurchaseResults(FirstShopIapId()));
     }
 
@@ -273,32 +243,6 @@ public class ShopTests {
     }
 
     private static void WithBillingServer(string signKey, Action run) {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        HttpListener server = BillingServer.Start(port, signKey);
-        Environment.SetEnvironmentVariable("UNITY_HOSTS", "b-api.gamesvc.example=127.0.0.1:" + port);
-        try {
-            run();
-        } finally {
-            Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
-            server.Close();
-        }
-    }
-
-    private static T Await<T>() where T : Object {
-        T found = null;
-        Assert.True(GamePlayer.RunUntil(() => (found = Object.FindObjectOfType<T>()) != null, 10));
-        return found;
-    }
-
-    // A tap on the button at the path under the object.
-    private static void Tap(Component holder, string path) {
-        Tap(holder.gameObject, path);
-    }
-
-    private static void Tap(GameObject holder, string path) {
-        holder.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+        LocalServer.With(port => BillingServer.Start(port, signKey), run, "b-api.gamesvc.example");
     }
 }

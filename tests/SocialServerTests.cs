@@ -1,48 +1,21 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static GamePlayer;
 
 // Two users are two starts of the game against one stubs/GameServer; a user's id is its device id
 // (Tracker's id in PlayerPrefs), given by the test in env SOCIAL_DEV_ID, the other user's in SOCIAL_PEER_ID.
 public class SocialServerTests : IDisposable {
-    private readonly Process _server;
+    private readonly LocalServer _server = new LocalServer("GameServer.dll");
 
     public SocialServerTests() {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
-        info.ArgumentList.Add(port.ToString());
-        _server = new Process { StartInfo = info };
-        ManualResetEventSlim listening = new ManualResetEventSlim();
-        _server.OutputDataReceived += (sender, e) => {
-            if (e.Data != null && e.Data.Contains("listening")) {
-                listening.Set();
-            }
-        };
-        _server.Start();
-        _server.BeginOutputReadLine();
-        if (!listening.Wait(TimeSpan.FromSeconds(30))) {
-            _server.Kill();
-            throw new TimeoutException("GameServer did not start");
-        }
-        Environment.SetEnvironmentVariable("UNITY_HOSTS", "hop-api.gamesvc.example=127.0.0.1:" + port + ",time-api.example=127.0.0.1:" + port);
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", LocalServer.Hosts(_server.Port, "hop-api.gamesvc.example", "time-api.example"));
     }
 
     public void Dispose() {
         Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
         As(null);
-        _server.Kill();
-        _server.WaitForExit();
         _server.Dispose();
     }
 
@@ -50,6 +23,8 @@ public class SocialServerTests : IDisposable {
         Environment.SetEnvironmentVariable("SOCIAL_DEV_ID", devId);
         Environment.SetEnvironmentVariable("SOCIAL_PEER_ID", peerId);
     }
+
+    private static string Peer => Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
 
     [Fact]
     public void CloudSave_FreshInstallWithSameIdTakesServerDataThroughSyncChoice() {
@@ -99,9 +74,7 @@ public class SocialServerTests : IDisposable {
 
     // Adding a friend is offered on a visit (MapUIVisit's add button sends the request).
     private static void VisitAndAskFriendship() {
-        Launch();
-        HopEnvController.Current.StartVisit(Environment.GetEnvironmentVariable("SOCIAL_PEER_ID"));
-        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 30, true));
+        VisitPeer();
         Assert.Equal(VisitFriendType.ServerRandom, HopEnvController.Current.VisitFriendType);
         GameServerHelper.Instance.RequestFriend(HopEnvController.Current.VisitId);
         Assert.True(GamePlayer.RunUntil(() => OfflineQueueEmpty()));
@@ -120,28 +93,23 @@ public class SocialServerTests : IDisposable {
 
     // The top bar's heart opens the lives box.
     private static EnergyBox OpenLivesBox() {
-        GameObject.Find("UserInfo").transform.Find("Heart").GetComponent<Button>().onClick.Invoke();
+        Tap(GameObject.Find("UserInfo"), "Heart");
         return Await<EnergyBox>();
     }
 
     // The friend request in the mailbox is accepted; the peer then shows in the friend list.
     private static FriendModel AcceptFriendRequest() {
         Launch();
-        string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
-        MailData request = null;
-        Assert.True(GamePlayer.RunUntil(() => (request = FindMail(MailData.EMailType.FriendRequest)) != null));
-        MailManager.current.Accept(request.ID);
+        MailManager.current.Accept(AwaitMail(MailData.EMailType.FriendRequest).ID);
         UserModel user = GameManager.Instance.User;
-        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null, 30, true));
-        return user.GetFriendModel(peer);
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(Peer) != null, 30, true));
+        return user.GetFriendModel(Peer);
     }
 
     private static void AcceptLife() {
         Launch();
         UserModel user = GameManager.Instance.User;
-        MailData gift = null;
-        Assert.True(GamePlayer.RunUntil(() => (gift = FindMail(MailData.EMailType.ReceiveLive)) != null));
-        Assert.Equal("device-a", gift.FromUid);
+        MailData gift = AwaitMail(MailData.EMailType.ReceiveLive);
         user.EnergyStatus.ReduceEnergy(1);
         int lives = user.EnergyStatus.Energy;
 
@@ -155,15 +123,11 @@ public class SocialServerTests : IDisposable {
         As("device-a");
         GamePlayer.Run(EarnCashAndSync);
         As("device-b", "device-a");
-        GamePlayer.Run(VisitPeer);
+        GamePlayer.Run(VisitHome);
     }
 
-    // The visit button of a friend in the social panel (MapUISocialItem) starts the visit.
-    private static void VisitPeer() {
-        Launch();
-        UserModel user = GameManager.Instance.User;
-        HopEnvController.Current.StartVisit("device-a");
-        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 30, true));
+    private static void VisitHome() {
+        UserModel user = VisitPeer();
         UserModel home = MapManager.Current.User;
         Assert.NotSame(user, home);
         Assert.Equal("device-a", home.devId);
@@ -183,7 +147,7 @@ public class SocialServerTests : IDisposable {
         As("device-a", "device-b");
         GamePlayer.Run(AcceptAsk);
         As("device-b", "device-a");
-        GamePlayer.Run(SeeLifeFromFriend);
+        GamePlayer.Run(SeeMail, (int)MailData.EMailType.ReceiveLive);
     }
 
     private static void AcceptFriend() {
@@ -193,30 +157,26 @@ public class SocialServerTests : IDisposable {
     // Short of lives, the lives box's ask button opens the send box, whose ask button asks the chosen friends.
     private static void AskForLife() {
         Launch();
-        string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
         UserModel user = GameManager.Instance.User;
-        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null, 30, true));
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(Peer) != null, 30, true));
         user.EnergyStatus.ReduceEnergy(1);
         Tap(OpenLivesBox(), "CountDown/Ask");
         Tap(Await<SendMessageBox>(), "Ask");
-        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer).GiftAsked && OfflineQueueEmpty()));
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(Peer).GiftAsked && OfflineQueueEmpty()));
     }
 
     private static void AcceptAsk() {
         Launch();
-        MailData ask = null;
-        Assert.True(GamePlayer.RunUntil(() => (ask = FindMail(MailData.EMailType.AskForLive)) != null));
-        Assert.Equal("device-b", ask.FromUid);
+        MailData ask = AwaitMail(MailData.EMailType.AskForLive);
         MailManager.current.Accept(ask.ID);
         Assert.Null(MailManager.current.GetMailData(ask.ID));
         Assert.True(GamePlayer.RunUntil(() => OfflineQueueEmpty()));
     }
 
-    private static void SeeLifeFromFriend() {
+    // The mail of the type from the peer reaches the user.
+    private static void SeeMail(int type) {
         Launch();
-        MailData gift = null;
-        Assert.True(GamePlayer.RunUntil(() => (gift = FindMail(MailData.EMailType.ReceiveLive)) != null));
-        Assert.Equal("device-a", gift.FromUid);
+        AwaitMail((MailData.EMailType)type);
     }
 
     [Fact]
@@ -242,9 +202,8 @@ public class SocialServerTests : IDisposable {
         Facebook.Unity.FB.SignInForTest("fb-a", "Ann", "fb-b");
         FacebookHelper.Instance.LogIn(SocialTrackSource.SocialPanel, true);
         UserModel user = GameManager.Instance.User;
-        string peer = Environment.GetEnvironmentVariable("SOCIAL_PEER_ID");
-        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(peer) != null, 30, true));
-        FriendModel friend = user.GetFriendModel(peer);
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(Peer) != null, 30, true));
+        FriendModel friend = user.GetFriendModel(Peer);
         Assert.Equal("fb-b", friend.FbId);
         Assert.True(friend.IsFbFriend);
         Assert.Equal("Bea", friend.FbName);
@@ -263,15 +222,13 @@ public class SocialServerTests : IDisposable {
             Environment.SetEnvironmentVariable("UNITY_HOSTS", hosts);
         }
         GamePlayer.Run(RestartOnline, path);
-        As("device-a");
-        GamePlayer.Run(SeeFriendRequest);
+        As("device-a", "device-b");
+        GamePlayer.Run(SeeMail, (int)MailData.EMailType.FriendRequest);
     }
 
     // The game server becomes unreachable after the visit started, before the add button is pressed.
     private static void AskFriendshipOffline() {
-        Launch();
-        HopEnvController.Current.StartVisit(Environment.GetEnvironmentVariable("SOCIAL_PEER_ID"));
-        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 30, true));
+        VisitPeer();
         Environment.SetEnvironmentVariable("UNITY_HOSTS", "hop-api.gamesvc.example=127.0.0.1:1");
         GameServerHelper.Instance.RequestFriend(HopEnvController.Current.VisitId);
         FieldInfo status = typeof(GameServerHelper).GetField("_offlineSendStatus", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -285,31 +242,31 @@ public class SocialServerTests : IDisposable {
         Assert.True(GamePlayer.RunUntil(() => OfflineQueueEmpty()));
     }
 
-    private static void SeeFriendRequest() {
-        Launch();
-        MailData request = null;
-        Assert.True(GamePlayer.RunUntil(() => (request = FindMail(MailData.EMailType.FriendRequest)) != null));
-        Assert.Equal("device-b", request.FromUid);
-    }
-
-    private static MailData FindMail(MailData.EMailType type) {
+    private static MailData AwaitMail(MailData.EMailType type) {
         FieldInfo mails = typeof(MailManager).GetField("MailDatas", BindingFlags.Instance | BindingFlags.NonPublic);
-        return ((System.Collections.Generic.List<MailData>)mails.GetValue(MailManager.current)).Find(mail => mail.mailType == type);
+        MailData mail = null;
+        Assert.True(GamePlayer.RunUntil(() => (mail = ((System.Collections.Generic.List<MailData>)mails.GetValue(MailManager.current)).Find(m => m.mailType == type)) != null));
+        Assert.Equal(Peer, mail.FromUid);
+        return mail;
     }
 
     private static bool OfflineQueueEmpty() {
-        FieldInfo queue = typeof(GameServerHelper).GetField("_offlineQueue", BindingFlags.Instance | BindingFlags.NonPublic);
-        return ((System.Collections.ICollection)queue.GetValue(GameServerHelper.Instance)).Count == 0;
+        return ((System.Collections.ICollection)GetField(GameServerHelper.Instance, "_offlineQueue")).Count == 0;
     }
 
-    // Starts the game as the given device (Tracker's id in PlayerPrefs) and waits until the map shows.
+    // Starts the game as the given device (Tracker's id in PlayerPrefs) and waits until the map shows online.
     private static void Launch() {
         PlayerPrefs.SetString("Tracker_TrackId", Environment.GetEnvironmentVariable("SOCIAL_DEV_ID"));
-        GamePlayer.Start();
-        string userDb = Path.Combine(Application.persistentDataPath, "user.db");
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && File.Exists(userDb) && GameManager.Instance.IsActiveMapScene()
-            && NetworkStatus.Instance.IsConnectivity));
-        GamePlayer.RunFrames(5);
+        GamePlayer.Launch();
+        Assert.True(GamePlayer.RunUntil(() => NetworkStatus.Instance.IsConnectivity));
+    }
+
+    // The visit button of a friend in the social panel (MapUISocialItem) starts the visit of the peer's home.
+    private static UserModel VisitPeer() {
+        Launch();
+        HopEnvController.Current.StartVisit(Peer);
+        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 30, true));
+        return GameManager.Instance.User;
     }
 
     // The app goes to the background and back, as the engine tells the scripts.
@@ -317,16 +274,5 @@ public class SocialServerTests : IDisposable {
         MethodInfo pause = typeof(GameManager).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic);
         pause.Invoke(GameManager.Instance, new object[] { true });
         pause.Invoke(GameManager.Instance, new object[] { false });
-    }
-
-    private static T Await<T>() where T : UnityEngine.Object {
-        T found = null;
-        Assert.True(GamePlayer.RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null));
-        return found;
-    }
-
-    // A tap on the button at the path under the box.
-    private static void Tap(Component box, string path) {
-        box.transform.Find(path).GetComponent<Button>().onClick.Invoke();
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using QuabeRex;
 using QuabeRex.Net;
 using UnityEngine;
@@ -103,8 +102,7 @@ public class ToolsTests {
     }
 
     private static void CheatRefused() {
-        GamePlayer.Start();
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && SceneManager.GetSceneByName("MapScene").isLoaded));
+        GamePlayer.Launch();
         GamePlayer.RunFrames(30);
         Assert.False(MTCheat.Instance.Authorized);
         Assert.False(GameManager.Instance.IsCheat);
@@ -134,13 +132,9 @@ public class ToolsTests {
 
     // As CheatPanel's SIMPLE_HTTP_SERVER starts it (on a free port instead of 8888).
     private static void ServeData() {
-        GamePlayer.Start();
+        GamePlayer.Launch();
         string userDb = Path.Combine(Application.persistentDataPath, "user.db");
-        Assert.True(GamePlayer.RunUntil(() => GameManager.Instance.isLaunched && File.Exists(userDb)));
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = LocalServer.FreePort();
 
         SimpleHTTPServer server = new SimpleHTTPServer(Application.persistentDataPath, port, 1);
         Assert.True(server.Start());
