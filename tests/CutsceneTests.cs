@@ -24,7 +24,7 @@ public class CutsceneTests {
         GamePlayer.RunFrames(2);
         System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == "T_GardenLamp").GetComponent<EventTriggerListener>().OnPointerClick(null);
 
-        Assert.True(GamePlayer.RunUntil(() => RoomCompeleteBox.Current != null && RoomCompeleteBox.Current.gameObject.activeSelf && !RoomCompeleteBox.Current.IsShowOrHide(), 10));
+        GamePlayer.Shown<RoomCompeleteBox>();
         Assert.Equal(new[] { "Done_GardenLamp", "Event_GardenDone" }, started.GetRange(started.Count - 2, 2));
         Assert.Equal(HopEnvStatus.Cutscene, HopEnvController.Current.Status);
         Assert.Null(MailManager.current.GetMailData("mail_garden"));

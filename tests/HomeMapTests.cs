@@ -77,10 +77,10 @@ public class HomeMapTests {
         TapTask("T_GardenSofa");
 
         TapBuilding("T_GardenSofa");
-        Assert.True(GamePlayer.RunUntil(() => TimeSpeedUpBox.Current != null && !TimeSpeedUpBox.Current.IsShowOrHide(), 10));
-        int cost = int.Parse(TimeSpeedUpBox.Current.costText.text);
+        TimeSpeedUpBox box = GamePlayer.Shown<TimeSpeedUpBox>();
+        int cost = int.Parse(box.costText.text);
         Assert.True(cost > 0);
-        Tap(TimeSpeedUpBox.Current.gameObject, "SpeedUp");
+        Tap(box.gameObject, "SpeedUp");
         Assert.Equal(cash - cost, user.Cash);
         Assert.Equal(TaskStatus.Finish, user.GetTaskInfo("T_GardenSofa").Status);
     }
@@ -148,7 +148,7 @@ public class HomeMapTests {
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
 
         TapMapUI("ButtonPlayBonus");
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 10));
+        GamePlayer.Shown<LevelStart>();
         Assert.Null(Object.FindObjectOfType<GameBonusBox>());
     }
 
@@ -203,7 +203,7 @@ public class HomeMapTests {
         CharacterInfoHeadIcon head = Object.FindObjectOfType<CharacterInfoHeadIcon>();
         Assert.Equal("character.name.C1", head.GetComponentInChildren<UITextLanguage>().langKey);
         head.GetComponent<Button>().onClick.Invoke();
-        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<CharacterInfoPanel>() != null, 5));
+        GamePlayer.Await<CharacterInfoPanel>();
         Assert.False(GameManager.Instance.User.KnownCharacters["C1"].NewInfoToCheck);
     }
 
@@ -216,11 +216,10 @@ public class HomeMapTests {
         GamePlayer.Launch();
         UserModel user = GameManager.Instance.User;
         TapMapUI("ButtonSetting");
-        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<SettingBox>() != null, 5));
+        SettingBox settings = GamePlayer.Await<SettingBox>();
         GamePlayer.RunFrames(30);
-        Tap(Object.FindObjectOfType<SettingBox>().gameObject.transform.Find("NameP0").gameObject, "Unlock");
-        Assert.True(GamePlayer.RunUntil(() => InputNameBox.Current != null && !InputNameBox.Current.IsShowOrHide(), 5));
-        InputNameBox box = InputNameBox.Current;
+        Tap(settings.transform.Find("NameP0").gameObject, "Unlock");
+        InputNameBox box = GamePlayer.Shown<InputNameBox>();
 
         Tap(box.gameObject, "OK");
         Assert.False(user.HasObjectName("P0"));
@@ -246,8 +245,7 @@ public class HomeMapTests {
             FinishBuild(taskId);
         }
         // The Garden's event shows the room-complete box, which is closed.
-        Assert.True(GamePlayer.RunUntil(() => RoomCompeleteBox.Current != null && !RoomCompeleteBox.Current.IsShowOrHide(), 10));
-        Tap(RoomCompeleteBox.Current.gameObject, "Close");
+        Tap(GamePlayer.Shown<RoomCompeleteBox>().gameObject, "Close");
         user.WishingTreeTapsCount = 12;
         Assert.Equal(-1, tree.CurrentSkinIndex);
 

@@ -174,8 +174,7 @@ public class LevelBoostersTests {
         target.AddNumElim(target.GetRemainNum());
         level.level.moves = 1;
         Swap();
-        UILevelReward reward = null;
-        Assert.True(GamePlayer.RunUntil(() => (reward = Object.FindObjectOfType<UILevelReward>()) != null && reward.gameObject.activeSelf, 30));
+        UILevelReward reward = GamePlayer.Shown<UILevelReward>();
         int coins = LevelTopBar.Current.CoinReward;
         Assert.True(coins > 0);
         Assert.Equal(cash + coins, user.Cash);

@@ -86,7 +86,7 @@ public class PlayLevelTests {
         Assert.False(level.isComplete);
         Assert.Equal(LevelPlayStep.Ended, controller.PlayStep);
         Tap(Shown<AddFiveStep>(), "Close");
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 20));
+        Shown<LevelStart>();
         Assert.Equal(GameResult.Fail, GameManager.Instance.GameResult);
         Assert.True(LevelStart.IsRetry);
     }
@@ -104,7 +104,7 @@ public class PlayLevelTests {
         PlayHint();
         Tap(Shown<AddFiveStep>(), "Close");
         Tap(Shown<MorePropBuyPanel>(), "Close");
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf, 20));
+        Shown<LevelStart>();
         Assert.Equal(4, GameManager.Instance.CurrLevelStatus.PlayCount);
     }
 
@@ -200,7 +200,7 @@ public class PlayLevelTests {
     // The start box, as the map's play button (MapMain.OnPlayClick) opens it.
     internal static void OpenStartBox(int id) {
         PopupPanelManager.Current.ShowStartBox(id, PopupPanelWayType.Normal, ShowStartBoxReason.fromMapButton);
-        Assert.True(GamePlayer.RunUntil(() => LevelStart.Current != null && LevelStart.Current.gameObject.activeSelf && !LevelStart.Current.IsShowOrHide(), 10));
+        Shown<LevelStart>();
     }
 
     // Plays a swap of two plain pieces that the game can hint: one whose match breaks an obstacle, else the plainest (hints come heaviest first).
