@@ -160,11 +160,11 @@ public class AdsAndNoticesTests {
         GamePlayer.Run(QuitGame);
     }
 
-    // The call that UIManager makes on the back key in the map (which also needs the map's TutorialManager).
+    // Back on the map opens the quit-game box.
     private static void QuitGame() {
         Launch();
-        PopupPanelManager.Current.ShowQuitGameConfirmBox();
-        Tap(Await<GameQuitComfirmBox>(), "Quit");
+        Input.ReleaseKey(KeyCode.Escape);
+        Tap(Shown<GameQuitComfirmBox>(), "Quit");
 
         Assert.True(EngineLoop.QuitRequested);
     }

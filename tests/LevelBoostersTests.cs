@@ -18,7 +18,8 @@ public class LevelBoostersTests {
         int lives = user.EnergyStatus.Energy;
         int stripes = user.GetStartProp(StartPropType.Stripe);
 
-        PlayLevelTests.OpenStartBox(1);
+        GamePlayer.Tap(HopEnvController.Current.uiRoot, "MapUINormal/ButtonPlay");
+        GamePlayer.Shown<LevelStart>();
         GamePlayer.RunFrames(1);
         LevelStart.Current.props[0].GetComponent<Button>().onClick.Invoke();
         LevelStart.Current.buttonPlay.onClick.Invoke();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static GamePlayer;
 using Object = UnityEngine.Object;
@@ -189,7 +190,7 @@ public class ShopTests {
         Assert.Equal(3, user.dailybonus.dayIndex);
     }
 
-    // The map's daily bonus entry (MapUIEntryButton, HopUIDailyBonusEntry.OnClick) opens the box.
+    // What the map's daily bonus entry (HopUIDailyBonusEntry.OnClick) calls; the entry shows only past the enabling level and time.
     private static void OpenDailyBonusAndClaim() {
         PopupPanelManager.Current.ShowDailyBonus();
         Assert.True(GamePlayer.RunUntil(() => HopUIDailyBonus.Current != null, 10));
@@ -210,7 +211,8 @@ public class ShopTests {
         SystemAwardItem attachment = mail.systemAwardItem;
         Assert.Equal(SysteItemType.Diamond, attachment.type);
 
-        MailManager.current.ShowMailBoxUI();
+        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<HopUIMailBoxEntry>().GetComponentInChildren<Button>() != null));
+        Object.FindObjectOfType<HopUIMailBoxEntry>().GetComponentInChildren<Button>().onClick.Invoke();
         Assert.True(GamePlayer.RunUntil(() => MailBoxUI.current != null, 10));
         Tap(Array.Find(Object.FindObjectsOfType<MailItemInfo>(), item => item.mailId == mail.ID), "Accept");
         Assert.True(GamePlayer.RunUntil(() => MailLetterPaper.current != null, 10));
