@@ -151,11 +151,6 @@ namespace UnityEngine
             _components.Remove(component);
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, 0);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             SendMessage(methodName, value, 1);
@@ -200,26 +195,11 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-            {
-                if (c.GetType().Name == type || c.GetType().FullName == type)
-                    return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> found = new List<T>();
             Collect(this, false, false, found);
             return found.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return Array.FindAll(GetComponents<Component>(), type.IsInstanceOfType);
         }
 
         public T GetComponentInChildren<T>()
@@ -231,11 +211,6 @@ namespace UnityEngine
         {
             T[] found = GetComponentsInChildren<T>(includeInactive);
             return found.Length > 0 ? found[0] : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return Array.Find(GetComponentsInChildren<Component>(), type.IsInstanceOfType);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -255,16 +230,6 @@ namespace UnityEngine
         {
             T[] found = GetComponentsInParent<T>(false);
             return found.Length > 0 ? found[0] : default(T);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return Array.Find(GetComponentsInParent<Component>(false), type.IsInstanceOfType);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive)
@@ -328,17 +293,6 @@ namespace UnityEngine
         {
             Transform t = rest.Length == 0 ? start.transform : start.transform.Find(rest.Substring(1));
             return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] found = FindGameObjectsWithTag(tag);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -64,32 +64,12 @@ namespace UnityEngine
             return Values.TryGetValue(key, out value) && value is T ? (T)value : defaultValue;
         }
 
-        public static int GetInt(string key)
-        {
-            return Get(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             return Get(key, defaultValue);
         }
 
         public static void SetInt(string key, int value)
-        {
-            Values[key] = value;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return Get(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Values[key] = value;
         }
@@ -117,11 +97,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
         }
     }
 }

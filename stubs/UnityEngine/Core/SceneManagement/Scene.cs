@@ -1,5 +1,4 @@
-// Stand-in for Unity's Scene: a handle to a loaded (or loading) scene, with its name, build index and root objects.
-using System.Collections.Generic;
+// Stand-in for Unity's Scene: a handle to a loaded (or loading) scene, with its name and build index.
 
 namespace UnityEngine.SceneManagement
 {
@@ -37,32 +36,6 @@ namespace UnityEngine.SceneManagement
             get { return _data != null && _data.IsLoaded; }
         }
 
-        public bool IsValid()
-        {
-            return _data != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            if (_data != null)
-            {
-                foreach (Transform root in _data.Roots)
-                    roots.Add(root.gameObject);
-            }
-            return roots.ToArray();
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs)
-        {
-            return lhs._data == rhs._data;
-        }
-
-        public static bool operator !=(Scene lhs, Scene rhs)
-        {
-            return lhs._data != rhs._data;
-        }
-
         public override bool Equals(object other)
         {
             return other is Scene scene && scene._data == _data;
@@ -71,11 +44,6 @@ namespace UnityEngine.SceneManagement
         public override int GetHashCode()
         {
             return handle;
-        }
-
-        public override string ToString()
-        {
-            return name;
         }
     }
 }

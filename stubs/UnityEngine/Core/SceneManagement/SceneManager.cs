@@ -25,20 +25,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-        public static event Action<Scene> sceneUnloaded;
-
-        public static event Action<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount
-        {
-            get { return _loaded.Count; }
-        }
-
-        public static int sceneCountInBuildSettings
-        {
-            get { return _declared.Count; }
-        }
-
         internal static SceneData TargetScene
         {
             get
@@ -74,15 +60,7 @@ namespace UnityEngine.SceneManagement
 
         private static void SetActive(SceneData scene)
         {
-            SceneData previous = _active;
             _active = scene;
-            if (previous != scene && activeSceneChanged != null)
-                Raise(() => activeSceneChanged(new Scene(previous), new Scene(scene)));
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(_loaded[index]);
         }
 
         public static Scene GetSceneByName(string name)
@@ -91,29 +69,14 @@ namespace UnityEngine.SceneManagement
             return new Scene(_loaded.Find(s => s.Name == shortName));
         }
 
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            return new Scene(_loaded.Find(s => s.BuildIndex == buildIndex));
-        }
-
         public static void LoadScene(int sceneBuildIndex)
         {
             Enqueue(sceneBuildIndex, LoadSceneMode.Single, null);
         }
 
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            Enqueue(sceneBuildIndex, mode, null);
-        }
-
         public static void LoadScene(string sceneName)
         {
             Enqueue(IndexOf(sceneName), LoadSceneMode.Single, null);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Enqueue(IndexOf(sceneName), mode, null);
         }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
@@ -134,11 +97,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             return LoadSceneAsync(IndexOf(sceneName), mode);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
-        {
-            return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
@@ -245,8 +203,6 @@ namespace UnityEngine.SceneManagement
             scene.IsLoaded = false;
             if (_active == scene)
                 _active = _loaded.Count > 0 ? _loaded[0] : null;
-            if (sceneUnloaded != null)
-                Raise(() => sceneUnloaded(new Scene(scene)));
         }
 
         private static void Raise(Action raise)
