@@ -15,7 +15,6 @@ namespace UnityEngine
             internal MonoBehaviour Target;
             internal string Method;
             internal double Due;
-            internal float Repeat;
         }
 
         private sealed class PendingDestroy
@@ -223,9 +222,9 @@ namespace UnityEngine
             _coroutines.RemoveAll(c => c.Done);
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            _invokes.Add(new Invocation { Target = target, Method = method, Due = Time.Now + time, Repeat = repeat });
+            _invokes.Add(new Invocation { Target = target, Method = method, Due = Time.Now + time });
         }
 
         internal static void CancelInvokes(MonoBehaviour target, string method)
@@ -244,10 +243,7 @@ namespace UnityEngine
             {
                 if (!_invokes.Contains(invocation) || Time.Now + 1e-6 < invocation.Due)
                     continue;
-                if (invocation.Repeat > 0f)
-                    invocation.Due += invocation.Repeat;
-                else
-                    _invokes.Remove(invocation);
+                _invokes.Remove(invocation);
                 if (invocation.Target.IsDestroyed)
                     continue;
                 MethodInfo method = ScriptMessages.Find(invocation.Target.GetType(), invocation.Method);

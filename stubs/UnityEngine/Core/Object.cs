@@ -93,17 +93,17 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return ObjectCloner.Clone(original, null, false, null, null);
+            return ObjectCloner.Clone(original, null, false);
         }
 
         public static Object Instantiate(Object original, Transform parent)
         {
-            return ObjectCloner.Clone(original, parent, false, null, null);
+            return ObjectCloner.Clone(original, parent, false);
         }
 
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
-            return ObjectCloner.Clone(original, parent, instantiateInWorldSpace, null, null);
+            return ObjectCloner.Clone(original, parent, instantiateInWorldSpace);
         }
 
         public static T Instantiate<T>(T original) where T : Object

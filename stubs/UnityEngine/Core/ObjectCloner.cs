@@ -13,7 +13,7 @@ namespace UnityEngine
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private const int MaxDepth = 8;
 
-        internal static Object Clone(Object original, Transform parent, bool inWorldSpace, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent, bool inWorldSpace)
         {
             if (original == null)
                 throw new ArgumentException("The Object you want to instantiate is null.");
@@ -29,15 +29,14 @@ namespace UnityEngine
                 clone = CreateTree(source, null, map);
                 clone.name = source.name + "(Clone)";
                 Transform t = clone.transform;
-                if (inWorldSpace || position.HasValue)
+                if (inWorldSpace)
                 {
-                    t.position = position ?? source.transform.position;
-                    t.rotation = rotation ?? source.transform.rotation;
-                    if (!position.HasValue)
-                        t.localScale = source.transform.lossyScale;
+                    t.position = source.transform.position;
+                    t.rotation = source.transform.rotation;
+                    t.localScale = source.transform.lossyScale;
                 }
                 if (parent != null)
-                    t.SetParent(parent, inWorldSpace || position.HasValue);
+                    t.SetParent(parent, inWorldSpace);
                 foreach (KeyValuePair<Object, Object> pair in map)
                     CopyFields(pair.Key, pair.Value, map);
             }
