@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum HorizontalWrapMode
     {
-        Wrap,
-        Overflow
+        Wrap
     }
 }

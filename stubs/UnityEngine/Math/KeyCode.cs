@@ -3,13 +3,14 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127
+        A = 97,
+        C = 99,
+        H = 104,
+        J = 106,
+        N = 110,
+        S = 115,
+        U = 117,
+        X = 120
     }
 }

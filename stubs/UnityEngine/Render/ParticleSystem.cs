@@ -1,10 +1,9 @@
-// Stand-in for Unity's ParticleSystem: keeps play/pause state, simulated time and start size for itself and its child systems; emits nothing.
+// Stand-in for Unity's ParticleSystem: keeps play/pause state and start size for itself and its child systems; emits nothing.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
         public float startSize { get; set; } = 1f;
-        public float time { get; set; }
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
 
@@ -32,7 +31,6 @@ namespace UnityEngine
             {
                 system.isPlaying = false;
                 system.isPaused = false;
-                system.time = 0f;
             }
         }
 
@@ -40,7 +38,6 @@ namespace UnityEngine
         {
             foreach (ParticleSystem system in Systems(withChildren))
             {
-                system.time = t;
                 system.isPlaying = false;
                 system.isPaused = true;
             }

@@ -7,12 +7,10 @@ namespace UnityEngine
         {
             _width = width;
             _height = height;
-            this.depth = depth;
         }
 
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
         public bool isPowerOfTwo { get; set; }
 
         public static RenderTexture GetTemporary(int width, int height)

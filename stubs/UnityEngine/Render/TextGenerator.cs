@@ -9,12 +9,10 @@ namespace UnityEngine
 
         public IList<UILineInfo> lines { get { return _lines; } }
         public int lineCount { get { return _lines.Count; } }
-        public int characterCount { get; private set; }
 
         public bool Populate(string str, TextGenerationSettings settings)
         {
             str = str ?? "";
-            characterCount = str.Length;
             _lines.Clear();
             float advance = Advance(settings);
             float lineHeight = LineHeight(settings);

@@ -1,11 +1,7 @@
-// Stand-in for Unity's Assert: a failed check throws AssertionException.
+// Stand-in for Unity's UnityEngine.Assertions.Assert; scripts import the namespace without using anything from it.
 namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition) throw new AssertionException("Value was False", message);
-        }
     }
 }

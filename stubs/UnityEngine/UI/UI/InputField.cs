@@ -9,15 +9,7 @@ namespace UnityEngine.UI
         public enum ContentType
         {
             Standard,
-            Autocorrected,
             IntegerNumber,
-            DecimalNumber,
-            Alphanumeric,
-            Name,
-            EmailAddress,
-            Password,
-            Pin,
-            Custom,
         }
 
         [Serializable]
