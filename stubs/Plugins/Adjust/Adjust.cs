@@ -1,20 +1,15 @@
-// Stand-in for the Adjust SDK's Adjust component: keeps its settings and the tracked events; nothing is sent over the network.
-using System.Collections.Generic;
+// Stand-in for the Adjust SDK's Adjust component: keeps its settings; nothing is sent over the network.
 using UnityEngine;
 
 namespace com.adjust.sdk
 {
     public class Adjust : MonoBehaviour
     {
-        private static readonly List<AdjustEvent> _trackedEvents = new List<AdjustEvent>();
-
         public string appToken;
         public AdjustEnvironment environment;
         public AdjustLogLevel logLevel;
         public bool startManually;
         public bool printAttribution;
-
-        public static IList<AdjustEvent> TrackedEvents { get { return _trackedEvents.AsReadOnly(); } }
 
         public virtual void Awake()
         {
@@ -26,7 +21,6 @@ namespace com.adjust.sdk
 
         public static void trackEvent(AdjustEvent adjustEvent)
         {
-            _trackedEvents.Add(adjustEvent);
         }
 
         public static string getAdid()

@@ -3,11 +3,8 @@ namespace com.adjust.sdk
 {
     public class AdjustEvent
     {
-        public readonly string eventToken;
-
         public AdjustEvent(string eventToken)
         {
-            this.eventToken = eventToken;
         }
     }
 }

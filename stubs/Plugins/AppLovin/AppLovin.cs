@@ -4,7 +4,6 @@ using UnityEngine;
 
 public static class AppLovin
 {
-    private static string _sdkKey;
     private static string _listenerName;
     private static bool _adReady;
 
@@ -15,7 +14,6 @@ public static class AppLovin
 
     public static void SetSdkKey(string sdkKey)
     {
-        _sdkKey = sdkKey;
     }
 
     public static void InitializeSdk()

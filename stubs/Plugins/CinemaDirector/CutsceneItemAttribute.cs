@@ -1,4 +1,4 @@
-// Stand-in for Cinema Director's CutsceneItemAttribute: the editor menu category, label and genres of a cutscene item.
+// Stand-in for Cinema Director's CutsceneItemAttribute: marks a cutscene item with its editor menu category, label and genres.
 using System;
 
 namespace CinemaDirector
@@ -6,19 +6,8 @@ namespace CinemaDirector
     [AttributeUsage(AttributeTargets.Class)]
     public class CutsceneItemAttribute : Attribute
     {
-        private readonly string _category;
-        private readonly string _label;
-        private readonly CutsceneItemGenre[] _genres;
-
         public CutsceneItemAttribute(string category, string label, params CutsceneItemGenre[] genres)
         {
-            _category = category;
-            _label = label;
-            _genres = genres;
         }
-
-        public string Category { get { return _category; } }
-        public string Label { get { return _label; } }
-        public CutsceneItemGenre[] Genres { get { return _genres; } }
     }
 }

@@ -1,8 +1,7 @@
-// Stand-in for Spine's Skeleton: keeps its data, skin and alpha; posing has nothing to draw here.
+// Stand-in for Spine's Skeleton: keeps its data and alpha; posing has nothing to draw here.
 namespace Spine {
 	public class Skeleton {
 		private readonly SkeletonData _data;
-		private Skin _skin;
 
 		public float A = 1;
 
@@ -11,10 +10,8 @@ namespace Spine {
 		}
 
 		public SkeletonData Data { get { return _data; } }
-		public Skin Skin { get { return _skin; } }
 
 		public void SetSkin (string skinName) {
-			_skin = new Skin(skinName);
 		}
 
 		public void SetToSetupPose () {

@@ -13,8 +13,6 @@ public class iTweenEvent : MonoBehaviour
 
     private const float DefaultTime = 1f;
 
-    public TweenType type = TweenType.MoveTo;
-
     private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
     private readonly List<Action> _endCallbacks = new List<Action>();
     private bool _playing;

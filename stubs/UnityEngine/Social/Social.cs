@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social API (the platform's achievements service): sign-in fails, so nothing is reported, unless a test allows it with TestSetSignedIn.
+// Stand-in for Unity's Social API (the platform's achievements service): sign-in fails, so nothing is reported.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -7,13 +7,6 @@ namespace UnityEngine
     public static class Social
     {
         private static readonly LocalUser _localUser = new LocalUser();
-        private static bool _canSignIn;
-
-        public static void TestSetSignedIn(bool signedIn)
-        {
-            _canSignIn = signedIn;
-            _localUser.authenticated &= signedIn;
-        }
 
         public static ILocalUser localUser
         {
@@ -34,11 +27,10 @@ namespace UnityEngine
 
         private class LocalUser : ILocalUser
         {
-            public bool authenticated { get; set; }
+            public bool authenticated { get; }
 
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = _canSignIn;
                 if (callback != null)
                 {
                     callback(authenticated);

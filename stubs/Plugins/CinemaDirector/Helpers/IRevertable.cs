@@ -3,8 +3,7 @@ namespace CinemaDirector.Helpers
 {
     public interface IRevertable
     {
-        RevertMode EditorRevertMode { get; set; }
-        RevertMode RuntimeRevertMode { get; set; }
+        RevertMode RuntimeRevertMode { get; }
         RevertInfo[] CacheState();
     }
 }

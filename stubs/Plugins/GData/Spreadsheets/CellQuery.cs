@@ -5,9 +5,6 @@ namespace Google.GData.Spreadsheets
     {
         public CellQuery(string feedUri)
         {
-            Uri = feedUri;
         }
-
-        public string Uri { get; set; }
     }
 }

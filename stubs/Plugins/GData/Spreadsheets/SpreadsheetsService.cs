@@ -5,11 +5,8 @@ namespace Google.GData.Spreadsheets
 {
     public class SpreadsheetsService
     {
-        private readonly string _applicationName;
-
         public SpreadsheetsService(string applicationName)
         {
-            _applicationName = applicationName;
         }
 
         public GOAuth2RequestFactory RequestFactory { get; set; }

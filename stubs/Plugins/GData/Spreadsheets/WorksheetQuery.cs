@@ -5,10 +5,8 @@ namespace Google.GData.Spreadsheets
     {
         public WorksheetQuery(string feedUri)
         {
-            Uri = feedUri;
         }
 
-        public string Uri { get; set; }
         public string Title { get; set; }
     }
 }
