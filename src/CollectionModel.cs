@@ -14,8 +14,6 @@ public class CollectionModel
 
     public int colSpan;
 
-    public Direction direction;
-
     public bool isCollected;
 
     public CollectionModel(CollectionConfig conf)
@@ -25,11 +23,5 @@ public class CollectionModel
         col = conf.col;
         rowSpan = conf.rowSpan;
         colSpan = conf.colSpan;
-        direction = conf.direction;
-    }
-
-    public bool Covers(int row, int col)
-    {
-        return row >= this.row && row < this.row + rowSpan && col >= this.col && col < this.col + colSpan;
     }
 }

@@ -8,11 +8,6 @@ public class ElementPrototypeHelper
 {
     private List<ElementPrototype> _prototypes = new List<ElementPrototype>();
 
-    public List<ElementPrototype> prototypes
-    {
-        get { return _prototypes; }
-    }
-
     public ElementPrototype GetPrototype(ElementType type, ElementColor color, int subType)
     {
         for (int i = 0; i < _prototypes.Count; i++)

@@ -7,12 +7,10 @@ using UnityEngine;
 /// </summary>
 public class LoadedAssetBundle
 {
-	public readonly string name;
 	public readonly AssetBundle bundle;
 	HashSet<string> _tags = new HashSet<string>();
 
 	public LoadedAssetBundle(string name, AssetBundle bundle, string tag) {
-		this.name = name;
 		this.bundle = bundle;
 		if (tag != null) {
 			_tags.Add(tag);

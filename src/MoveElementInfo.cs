@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A drop the engine has found: the piece, the cell it goes to, the way it moves, whether it
-/// slides in from the side, and the generator it comes out of when it is new.
+/// A drop the engine has found: the piece, the cell it goes to, the way it moves, and the
+/// generator it comes out of when it is new.
 /// </summary>
 public class MoveElementInfo
 {
@@ -12,8 +12,6 @@ public class MoveElementInfo
 
     public Vector2 direction;
 
-    public bool isSlide;
-
     public CellModel generatorCell;
 
     public MoveElementInfo(ElementModel element, CellModel targetCell, Vector2 direction, bool isSlide = false)
@@ -21,6 +19,5 @@ public class MoveElementInfo
         this.element = element;
         this.targetCell = targetCell;
         this.direction = direction;
-        this.isSlide = isSlide;
     }
 }

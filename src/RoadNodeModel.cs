@@ -2,8 +2,7 @@ using QuabeRex.Utils;
 
 /// <summary>
 /// A piece of the fairy's road on a cell, read from the cell's "roadNode": "type" (a
-/// RoadNodeType), and the sides the road comes in by ("entry") and leaves by ("exit"). A node that
-/// ends a section holds the camera point the camera moves to once the fairy gets there.
+/// RoadNodeType), and the sides the road comes in by ("entry") and leaves by ("exit").
 /// </summary>
 public class RoadNodeModel
 {
@@ -22,8 +21,6 @@ public class RoadNodeModel
 
     public Direction exitSide;
 
-    public int cameraMoveToId;
-
     private int _row;
 
     private int _col;
@@ -35,7 +32,6 @@ public class RoadNodeModel
         roadNodeType = (RoadNodeType)conf.GetInt("type");
         entrySide = (Direction)conf.GetInt("entry");
         exitSide = (Direction)conf.GetInt("exit");
-        this.cameraMoveToId = cameraMoveToId;
     }
 
     public int row

@@ -9,10 +9,9 @@ using QuabeRex;
 /// Plays the game's background music and sound effects. Clips load from Resources: effects from
 /// "Sounds/" + name, music from "Sounds/Music/" + name; each named effect method plays the clip of
 /// its own name (a parameter, where there is one, is appended). The engine here has no audio
-/// output, so the manager keeps what it plays: the current music, whether it runs, and the last
-/// effect. The music and sound switches follow the user's settings as UserModel reports them
-/// through ModelBinder; with music off the current music is kept and comes back when it is
-/// switched on, with sound off effects are skipped. A loaded Level or Map scene starts its music.
+/// output, so the manager keeps which music it plays and whether it runs. The sound switch follows
+/// the user's setting as UserModel reports it through ModelBinder; with sound off effects are
+/// skipped. A loaded Level or Map scene starts its music.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
@@ -31,13 +30,10 @@ public class SoundManager : MonoBehaviour
     private static SoundManager _instance;
 
     private readonly Dictionary<string, AudioClip> _clips = new Dictionary<string, AudioClip>();
-    private bool _musicEnabled = true;
     private bool _soundEnabled = true;
     private string _musicName;
-    private AudioClip _music;
     private bool _musicLoop;
     private bool _musicStopped;
-    private AudioClip _lastSound;
 
     public static SoundManager Instance
     {
@@ -64,21 +60,14 @@ public class SoundManager : MonoBehaviour
 
     private void Awake()
     {
-        ModelBinder.BindProp(ModelPropKey.UserMusic.ToString(), OnMusicSwitched);
         ModelBinder.BindProp(ModelPropKey.UserSound.ToString(), OnSoundSwitched);
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     private void OnDestroy()
     {
-        ModelBinder.UnbindProp(ModelPropKey.UserMusic.ToString(), OnMusicSwitched);
         ModelBinder.UnbindProp(ModelPropKey.UserSound.ToString(), OnSoundSwitched);
         SceneManager.sceneLoaded -= OnSceneLoaded;
-    }
-
-    private void OnMusicSwitched(object enabled)
-    {
-        _musicEnabled = (bool)enabled;
     }
 
     private void OnSoundSwitched(object enabled)
@@ -119,7 +108,7 @@ public class SoundManager : MonoBehaviour
             return;
         }
         _musicName = name;
-        _music = LoadClip(MusicPath + name);
+        LoadClip(MusicPath + name);
         _musicLoop = loop;
         _musicStopped = false;
     }
@@ -313,7 +302,7 @@ public class SoundManager : MonoBehaviour
         {
             return;
         }
-        _lastSound = LoadClip(SoundPath + name);
+        LoadClip(SoundPath + name);
     }
 
     private AudioClip LoadClip(string path)

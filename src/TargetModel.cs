@@ -77,21 +77,4 @@ public class TargetModel
     {
         numElim = numReq;
     }
-
-    public MTJSONObject GetJsonData()
-    {
-        MTJSONObject json = MTJSONObject.CreateDict();
-        json.Add("type", (int)type);
-        json.Add("subType", subType);
-        if (color != ElementColor.None)
-        {
-            json.Add("color", (int)color);
-        }
-        json.Add("num", numReq);
-        if (isDynamic)
-        {
-            json.Add("dynamic", true);
-        }
-        return json;
-    }
 }

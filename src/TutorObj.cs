@@ -7,17 +7,10 @@ using UnityEngine;
 /// </summary>
 public class TutorObj
 {
-    private string _name;
     private Dictionary<string, GameObject> _objects = new Dictionary<string, GameObject>();
 
     public TutorObj(string name)
     {
-        _name = name;
-    }
-
-    public string name
-    {
-        get { return _name; }
     }
 
     public void AddObject(string key, GameObject obj)

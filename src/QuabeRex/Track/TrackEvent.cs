@@ -26,16 +26,6 @@ namespace QuabeRex.Track
             }
         }
 
-        public string Action
-        {
-            get { return _action; }
-        }
-
-        public IList<string> Values
-        {
-            get { return _values; }
-        }
-
         public Dictionary<string, object> ToDictionary()
         {
             Dictionary<string, object> data = new Dictionary<string, object>();

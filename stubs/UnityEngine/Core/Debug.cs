@@ -15,11 +15,6 @@ namespace UnityEngine
             Console.Out.WriteLine(message ?? "Null");
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Console.Error.WriteLine("Warning: " + message);

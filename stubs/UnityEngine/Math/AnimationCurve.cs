@@ -31,15 +31,6 @@ namespace UnityEngine
 
         public int length { get { return _keys.Count; } }
 
-        public int AddKey(Keyframe key)
-        {
-            if (_keys.Exists(k => k.time == key.time)) return -1;
-            int index = _keys.FindIndex(k => k.time > key.time);
-            if (index < 0) index = _keys.Count;
-            _keys.Insert(index, key);
-            return index;
-        }
-
         public float Evaluate(float time)
         {
             if (_keys.Count == 0) return 0f;

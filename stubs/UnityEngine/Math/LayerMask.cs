@@ -16,17 +16,6 @@ namespace UnityEngine
             return Array.IndexOf(_builtInLayers, layerName);
         }
 
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
-
         public static implicit operator int(LayerMask mask) { return mask._mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { _mask = intVal }; }
     }

@@ -8,7 +8,6 @@ namespace UnityEngine
         private const string LayerPrefix = "Base Layer.";
         private static readonly Dictionary<int, string> s_names = new Dictionary<int, string>();
         private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-        private readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
         private AnimatorStateInfo _current;
 
         public float speed { get; set; } = 1f;
@@ -70,13 +69,6 @@ namespace UnityEngine
             return value;
         }
 
-        public void SetInteger(string name, int value) { _ints[name] = value; }
-
-        public int GetInteger(string name)
-        {
-            int value;
-            _ints.TryGetValue(name, out value);
-            return value;
-        }
+        public void SetInteger(string name, int value) { }
     }
 }

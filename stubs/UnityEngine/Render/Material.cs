@@ -44,12 +44,5 @@ namespace UnityEngine
         }
 
         public void SetColor(string name, Color value) { _colors[name] = value; }
-
-        public Color GetColor(string name)
-        {
-            Color value;
-            _colors.TryGetValue(name, out value);
-            return value;
-        }
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
     public class MaterialPropertyBlock
     {
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-        private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
 
         public void SetFloat(string name, float value) { _floats[name] = value; }
 
@@ -17,19 +16,9 @@ namespace UnityEngine
             return value;
         }
 
-        public void SetColor(string name, Color value) { _colors[name] = value; }
-
-        public Color GetColor(string name)
-        {
-            Color value;
-            _colors.TryGetValue(name, out value);
-            return value;
-        }
-
         public void Clear()
         {
             _floats.Clear();
-            _colors.Clear();
         }
 
         internal void CopyTo(MaterialPropertyBlock other)
@@ -37,8 +26,6 @@ namespace UnityEngine
             other.Clear();
             foreach (var pair in _floats)
                 other._floats[pair.Key] = pair.Value;
-            foreach (var pair in _colors)
-                other._colors[pair.Key] = pair.Value;
         }
     }
 }

@@ -63,7 +63,7 @@ namespace UnityEngine
 
         private void AddLine(int start, float lineHeight)
         {
-            _lines.Add(new UILineInfo { startCharIdx = start, height = (int)lineHeight, topY = -_lines.Count * lineHeight });
+            _lines.Add(new UILineInfo { startCharIdx = start, height = (int)lineHeight });
         }
 
         private static float Advance(TextGenerationSettings settings)

@@ -5,7 +5,5 @@ namespace UnityEngine
     {
         public int startCharIdx;
         public int height;
-        public float topY;
-        public float leading;
     }
 }

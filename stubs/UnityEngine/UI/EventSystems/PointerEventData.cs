@@ -12,11 +12,7 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; }
-
         public Vector2 position { get; set; }
-
-        public Vector2 pressPosition { get; set; }
 
         public Vector2 delta { get; set; }
 

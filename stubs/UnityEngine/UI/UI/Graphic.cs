@@ -47,8 +47,6 @@ namespace UnityEngine.UI
             vh.AddVert(new UIVertex { position = new Vector3(r.xMin, r.yMax), color = color });
             vh.AddVert(new UIVertex { position = new Vector3(r.xMax, r.yMax), color = color });
             vh.AddVert(new UIVertex { position = new Vector3(r.xMax, r.yMin), color = color });
-            vh.AddTriangle(0, 1, 2);
-            vh.AddTriangle(2, 3, 0);
         }
     }
 }

@@ -47,21 +47,10 @@ namespace UnityEngine.UI
         {
             return new TextGenerationSettings
             {
-                font = font,
-                color = color,
                 fontSize = fontSize,
                 lineSpacing = 1f,
-                richText = supportRichText,
-                scaleFactor = 1f,
-                fontStyle = FontStyle.Normal,
-                textAnchor = TextAnchor.UpperLeft,
-                resizeTextForBestFit = resizeTextForBestFit,
-                resizeTextMinSize = resizeTextMinSize,
-                resizeTextMaxSize = resizeTextMaxSize,
                 horizontalOverflow = HorizontalWrapMode.Wrap,
-                verticalOverflow = VerticalWrapMode.Truncate,
                 generationExtents = extents,
-                pivot = rectTransform.pivot,
             };
         }
     }
