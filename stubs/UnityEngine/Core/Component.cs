@@ -68,10 +68,5 @@ namespace UnityEngine
         {
             return _gameObject.GetComponentInParent<T>();
         }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentsInParent<T>(includeInactive);
-        }
     }
 }

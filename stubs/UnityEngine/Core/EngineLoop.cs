@@ -232,11 +232,6 @@ namespace UnityEngine
             _invokes.RemoveAll(i => ReferenceEquals(i.Target, target) && (method == null || i.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return _invokes.Exists(i => ReferenceEquals(i.Target, target) && (method == null || i.Method == method));
-        }
-
         private static void RunInvokes()
         {
             foreach (Invocation invocation in _invokes.ToArray())

@@ -99,11 +99,8 @@ namespace UnityEngine
         {
             foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type type in new[] { required.m_Type0, required.m_Type1, required.m_Type2 })
-                {
-                    if (type != null && GetComponent(type) == null)
-                        AddComponent(type);
-                }
+                if (required.m_Type0 != null && GetComponent(required.m_Type0) == null)
+                    AddComponent(required.m_Type0);
             }
             if (typeof(Transform).IsAssignableFrom(componentType))
             {

@@ -62,10 +62,5 @@ namespace UnityEngine
         {
             EngineLoop.CancelInvokes(this, null);
         }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineLoop.IsInvoking(this, methodName);
-        }
     }
 }

@@ -22,11 +22,6 @@ namespace UnityEngine
             _bytes = bytes ?? Array.Empty<byte>();
         }
 
-        public byte[] bytes
-        {
-            get { return _bytes; }
-        }
-
         public string text
         {
             get

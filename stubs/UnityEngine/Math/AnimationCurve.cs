@@ -29,8 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public int length { get { return _keys.Count; } }
-
         public float Evaluate(float time)
         {
             if (_keys.Count == 0) return 0f;

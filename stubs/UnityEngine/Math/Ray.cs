@@ -1,18 +1,15 @@
-// Stand-in for Unity's Ray: an origin and a normalised direction.
+// Stand-in for Unity's Ray: its origin (nothing here reads the direction).
 namespace UnityEngine
 {
     public struct Ray
     {
         private Vector3 _origin;
-        private Vector3 _direction;
 
         public Ray(Vector3 origin, Vector3 direction)
         {
             _origin = origin;
-            _direction = direction.normalized;
         }
 
         public Vector3 origin { get { return _origin; } set { _origin = value; } }
-        public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
     }
 }

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        MiddleCenter
+        MiddleCenter = 4
     }
 }

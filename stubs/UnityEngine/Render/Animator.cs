@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator: keeps parameters and the state last played or cross-faded to (switching at once, on layer "Base Layer"); no clips, no transitions, no root motion.
+// Stand-in for Unity's Animator: keeps the state last played or cross-faded to (switching at once, on layer "Base Layer"); no clips, no transitions, no root motion.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         private const string LayerPrefix = "Base Layer.";
         private static readonly Dictionary<int, string> s_names = new Dictionary<int, string>();
-        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
         private AnimatorStateInfo _current;
 
         public float speed { get; set; } = 1f;
@@ -58,16 +57,9 @@ namespace UnityEngine
             return default(AnimatorStateInfo);
         }
 
-        public void SetTrigger(string name) { _bools[name] = true; }
+        public void SetTrigger(string name) { }
 
-        public void SetBool(string name, bool value) { _bools[name] = value; }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            _bools.TryGetValue(name, out value);
-            return value;
-        }
+        public void SetBool(string name, bool value) { }
 
         public void SetInteger(string name, int value) { }
     }

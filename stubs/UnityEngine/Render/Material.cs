@@ -1,11 +1,10 @@
-// Stand-in for Unity's Material: a shader and its property values kept in dictionaries; nothing is drawn.
+// Stand-in for Unity's Material: a shader and its colors; nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Material : Object
     {
-        private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
 
         public Material() { }
@@ -20,8 +19,6 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            foreach (var pair in source._floats)
-                _floats[pair.Key] = pair.Value;
             foreach (var pair in source._colors)
                 _colors[pair.Key] = pair.Value;
         }
@@ -34,14 +31,7 @@ namespace UnityEngine
             set { _colors["_Color"] = value; }
         }
 
-        public void SetFloat(string name, float value) { _floats[name] = value; }
-
-        public float GetFloat(string name)
-        {
-            float value;
-            _floats.TryGetValue(name, out value);
-            return value;
-        }
+        public void SetFloat(string name, float value) { }
 
         public void SetColor(string name, Color value) { _colors[name] = value; }
     }

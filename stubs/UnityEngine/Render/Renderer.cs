@@ -1,4 +1,4 @@
-// Stand-in for Unity's Renderer: keeps its materials, sorting layer/order and property block; draws nothing.
+// Stand-in for Unity's Renderer: keeps its materials and sorting layer/order; draws nothing.
 namespace UnityEngine
 {
     public class Renderer : Component
@@ -6,9 +6,6 @@ namespace UnityEngine
         private Material[] _sharedMaterials = new Material[0];
         private bool _instanced;
         private string _sortingLayerName = "Default";
-        private readonly MaterialPropertyBlock _propertyBlock = new MaterialPropertyBlock();
-
-        public bool enabled { get; set; } = true;
 
         public int sortingOrder { get; set; }
 
@@ -16,12 +13,6 @@ namespace UnityEngine
         {
             get { return _sortingLayerName; }
             set { _sortingLayerName = value; SortingLayer.NameToID(value); }
-        }
-
-        public int sortingLayerID
-        {
-            get { return SortingLayer.NameToID(_sortingLayerName); }
-            set { _sortingLayerName = SortingLayer.IDToName(value); }
         }
 
         public Material sharedMaterial
@@ -59,15 +50,10 @@ namespace UnityEngine
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            if (properties == null)
-                _propertyBlock.Clear();
-            else
-                properties.CopyTo(_propertyBlock);
         }
 
         public void GetPropertyBlock(MaterialPropertyBlock dest)
         {
-            _propertyBlock.CopyTo(dest);
         }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         private readonly List<UILineInfo> _lines = new List<UILineInfo>();
 
-        public IList<UILineInfo> lines { get { return _lines; } }
         public int lineCount { get { return _lines.Count; } }
 
         public bool Populate(string str, TextGenerationSettings settings)

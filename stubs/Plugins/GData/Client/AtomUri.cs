@@ -3,11 +3,6 @@ namespace Google.GData.Client
 {
     public class AtomUri
     {
-        public AtomUri(string content)
-        {
-            Content = content;
-        }
-
         public string Content { get; set; }
 
         public override string ToString()

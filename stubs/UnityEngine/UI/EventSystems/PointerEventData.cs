@@ -12,10 +12,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public Vector2 position { get; set; }
-
-        public Vector2 delta { get; set; }
-
         public InputButton button { get; set; }
     }
 }

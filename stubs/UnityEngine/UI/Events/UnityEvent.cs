@@ -8,8 +8,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
-
         public void Invoke() { InvokeCalls(d => ((UnityAction)d)()); }
     }
 }

@@ -5,11 +5,6 @@ namespace UnityEngine.UI
 {
     public abstract class BaseMeshEffect : UIBehaviour
     {
-        protected Graphic graphic
-        {
-            get { return GetComponent<Graphic>(); }
-        }
-
         public abstract void ModifyMesh(VertexHelper vh);
     }
 }

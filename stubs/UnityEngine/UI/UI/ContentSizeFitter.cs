@@ -8,9 +8,7 @@ namespace UnityEngine.UI
     {
         public enum FitMode
         {
-            Unconstrained,
-            MinSize,
-            PreferredSize,
+            PreferredSize = 2,
         }
 
         public FitMode horizontalFit { get; set; }

@@ -15,11 +15,7 @@ namespace UnityEngine.UI
 
         private Vector2 _normalizedPosition;
 
-        public RectTransform content { get; set; }
-
         public bool horizontal { get; set; } = true;
-
-        public bool vertical { get; set; } = true;
 
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
