@@ -16,7 +16,6 @@ namespace UnityEngine
         {
             public byte[] data = Array.Empty<byte>();
             public string error;
-            public long responseCode;
             public bool isNetworkError;
         }
 
@@ -115,7 +114,6 @@ namespace UnityEngine
                         return new Result
                         {
                             data = received.ToArray(),
-                            responseCode = code,
                             error = code >= 400 ? code + " " + response.ReasonPhrase : null,
                         };
                     }

@@ -14,7 +14,6 @@ namespace UnityEngine
             str = str ?? "";
             _lines.Clear();
             float advance = Advance(settings);
-            float lineHeight = LineHeight(settings);
             bool wrap = settings.horizontalOverflow == HorizontalWrapMode.Wrap && settings.generationExtents.x > 0;
             int start = 0;
             float width = 0;
@@ -22,7 +21,7 @@ namespace UnityEngine
             {
                 if (str[i] == '\n')
                 {
-                    AddLine(start, lineHeight);
+                    AddLine(start);
                     start = i + 1;
                     width = 0;
                     continue;
@@ -31,13 +30,13 @@ namespace UnityEngine
                 {
                     int space = str.LastIndexOf(' ', i - 1, i - start);
                     int next = space >= start ? space + 1 : i;
-                    AddLine(start, lineHeight);
+                    AddLine(start);
                     start = next;
                     width = (i - next) * advance;
                 }
                 width += advance;
             }
-            AddLine(start, lineHeight);
+            AddLine(start);
             return true;
         }
 
@@ -60,9 +59,9 @@ namespace UnityEngine
             return lineCount * LineHeight(settings);
         }
 
-        private void AddLine(int start, float lineHeight)
+        private void AddLine(int start)
         {
-            _lines.Add(new UILineInfo { startCharIdx = start, height = (int)lineHeight });
+            _lines.Add(new UILineInfo { startCharIdx = start });
         }
 
         private static float Advance(TextGenerationSettings settings)

@@ -1,9 +1,8 @@
-// Stand-in for Unity's UILineInfo: where a generated text line starts and how tall it is.
+// Stand-in for Unity's UILineInfo: where a generated text line starts.
 namespace UnityEngine
 {
     public struct UILineInfo
     {
         public int startCharIdx;
-        public int height;
     }
 }
