@@ -7,17 +7,13 @@ namespace UnityEngine
     {
         private readonly List<UILineInfo> _lines = new List<UILineInfo>();
 
-        public IList<UILineInfo> lines { get { return _lines; } }
         public int lineCount { get { return _lines.Count; } }
-        public int characterCount { get; private set; }
 
         public bool Populate(string str, TextGenerationSettings settings)
         {
             str = str ?? "";
-            characterCount = str.Length;
             _lines.Clear();
             float advance = Advance(settings);
-            float lineHeight = LineHeight(settings);
             bool wrap = settings.horizontalOverflow == HorizontalWrapMode.Wrap && settings.generationExtents.x > 0;
             int start = 0;
             float width = 0;
@@ -25,7 +21,7 @@ namespace UnityEngine
             {
                 if (str[i] == '\n')
                 {
-                    AddLine(start, lineHeight);
+                    AddLine(start);
                     start = i + 1;
                     width = 0;
                     continue;
@@ -34,13 +30,13 @@ namespace UnityEngine
                 {
                     int space = str.LastIndexOf(' ', i - 1, i - start);
                     int next = space >= start ? space + 1 : i;
-                    AddLine(start, lineHeight);
+                    AddLine(start);
                     start = next;
                     width = (i - next) * advance;
                 }
                 width += advance;
             }
-            AddLine(start, lineHeight);
+            AddLine(start);
             return true;
         }
 
@@ -63,9 +59,9 @@ namespace UnityEngine
             return lineCount * LineHeight(settings);
         }
 
-        private void AddLine(int start, float lineHeight)
+        private void AddLine(int start)
         {
-            _lines.Add(new UILineInfo { startCharIdx = start, height = (int)lineHeight, topY = -_lines.Count * lineHeight });
+            _lines.Add(new UILineInfo { startCharIdx = start });
         }
 
         private static float Advance(TextGenerationSettings settings)

@@ -6,21 +6,11 @@ namespace UnityEngine.EventSystems
         public enum InputButton
         {
             Left = 0,
-            Right = 1,
-            Middle = 2,
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public int pointerId { get; set; }
-
-        public Vector2 position { get; set; }
-
-        public Vector2 pressPosition { get; set; }
-
-        public Vector2 delta { get; set; }
 
         public InputButton button { get; set; }
     }
