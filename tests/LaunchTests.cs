@@ -47,7 +47,7 @@ public class LaunchTests {
     }
 
     private static void PlayerRunsOut() {
-        Assert.Equal(0, Program.Main(new[] { "150" }));
+        Assert.Equal(0, Program.Main(new[] { "300" }));
         Assert.True(EngineLoop.QuitRequested);
     }
 
