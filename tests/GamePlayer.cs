@@ -5,8 +5,8 @@ using System.Reflection;
 using System.Runtime.Loader;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -109,13 +109,13 @@ public static class GamePlayer {
         return box;
     }
 
-    // A tap on the button at the path under the holder.
+    // The event system's tap on the object at the path under the holder.
     public static void Tap(Component holder, string path) {
         Tap(holder.gameObject, path);
     }
 
     public static void Tap(GameObject holder, string path) {
-        holder.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(holder.transform.Find(path).gameObject);
     }
 
     // A field, public or private, of the game's object.

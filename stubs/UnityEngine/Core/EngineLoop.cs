@@ -43,6 +43,12 @@ namespace UnityEngine
             Resources.DeclarePrefab(path, build);
         }
 
+        // The host's side: the app goes to the background (true) or comes back (false).
+        public static void Pause(bool paused)
+        {
+            SendToAll("OnApplicationPause", paused);
+        }
+
         public static void Post(Action action)
         {
             _posted.Enqueue(action);

@@ -1,10 +1,11 @@
-// Stand-in for Unity's Toggle: an on/off Selectable; changing isOn invokes onValueChanged and keeps its ToggleGroup consistent.
+// Stand-in for Unity's Toggle: an on/off Selectable that a click switches; changing isOn invokes onValueChanged and keeps its ToggleGroup consistent.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -51,6 +52,13 @@ namespace UnityEngine.UI
                 if (_isOn == value)
                     onValueChanged.Invoke(_isOn);
             }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !interactable)
+                return;
+            isOn = !isOn;
         }
 
         protected override void OnEnable()
