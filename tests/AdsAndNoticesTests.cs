@@ -170,7 +170,7 @@ public class AdsAndNoticesTests {
     }
 
     // The game server answers the game's requests and its clock, which the ad buttons need to be online.
-    private static void WithGameServer(GameServer.GameStore store, Action run) {
+    internal static void WithGameServer(GameServer.GameStore store, Action run) {
         LocalServer.With(port => StartGameServer(port, store), run, "hop-api.gamesvc.example", "time-api.example");
     }
 

@@ -86,7 +86,7 @@ public class HomeMapTests {
     }
 
     [Fact]
-    public void GiftChest_OpensWhenSpentStarsReachItsCount() {
+    public void GiftChest_OpensWhenSpentStarsReachItsCount_ItsViewShowsTheAwardAndCloses() {
         GamePlayer.Run(OpenGiftChest);
     }
 
@@ -110,6 +110,17 @@ public class HomeMapTests {
         Assert.Equal(1, user.StarInfo.GiftIndex);
         Assert.Equal(0, user.StarInfo.ReduceCount);
         Assert.Equal(cash + gift.awardItems[0].num, user.Cash);
+
+        // The chest's view: a tap opens it and shows its award; the next flies the award to the top bar and closes the view.
+        OpenGiftView view = GamePlayer.Shown<OpenGiftView>();
+        Assert.Equal(cash.ToString(), UserInfo.Current.goldPropertyView.text.text);
+        UnityEngine.EventSystems.EventSystem.Tap(view.mainContent.gameObject);
+        Assert.True(GamePlayer.RunUntil(() => view.continueWord.gameObject.activeSelf, 5));
+        Assert.True(view.itemPerfab.activeSelf);
+        Assert.Equal(gift.awardItems[0].num.ToString(), view.itemPerfab.GetComponentInChildren<Text>().text);
+        UnityEngine.EventSystems.EventSystem.Tap(view.mainContent.gameObject);
+        Assert.True(GamePlayer.RunUntil(() => view == null, 10));
+        Assert.Equal(user.Cash.ToString(), UserInfo.Current.goldPropertyView.text.text);
     }
 
     [Fact]

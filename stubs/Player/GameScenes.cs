@@ -26,7 +26,7 @@ public static class GameScenes {
             Root("PopupPanelManager", typeof(PopupPanelManager));
             UserInfo();
             Root("UIBoxOverlay", typeof(UIBoxOverlay));
-            Root("PromptInfo", typeof(PromptInfo));
+            PromptInfo();
             Root("ConnectingServerCanvas", typeof(CanvasGroupFade), typeof(ConnectingServerCanvas));
             MapContent.Cheat(Root("Cheat", typeof(Cheat)));
             LoadingTips();
@@ -81,6 +81,15 @@ public static class GameScenes {
         go.SetActive(true);
     }
 
+    // PromptInfo's message text and the effect it shows with.
+    private static void PromptInfo() {
+        GameObject go = Inactive("PromptInfo");
+        PromptInfo prompt = go.AddComponent<PromptInfo>();
+        prompt.effect = go.AddComponent<UIElementEffect>();
+        prompt.proText = Child(go, "Text", typeof(Text)).GetComponent<Text>();
+        go.SetActive(true);
+    }
+
     // LoadingTips' canvas and progress bar.
     private static void LoadingTips() {
         GameObject go = Inactive("LoadingTips");
@@ -106,7 +115,7 @@ public static class GameScenes {
     private static MapCamera HopEnvController() {
         GameObject go = Inactive("HopEnvController");
         HopEnvController env = go.AddComponent<HopEnvController>();
-        GameObject camera = Child(Child(go, "MapCamera"), "Camera", typeof(Camera));
+        GameObject camera = Child(Child(go, "MapCamera"), "Camera", typeof(Camera), typeof(CameraAdapter));
         camera.tag = "MainCamera";
         env.mapCamera = camera.transform.parent.gameObject.AddComponent<MapCamera>();
         env.mapCamera.camera = camera.GetComponent<Camera>();
@@ -141,8 +150,13 @@ public static class GameScenes {
         return go;
     }
 
+    // A field of the target's script or of a script it derives from.
     public static void Set(object target, string field, object value) {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        System.Type type = target.GetType();
+        while (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null) {
+            type = type.BaseType;
+        }
+        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
     public static GameObject Root(string name, params System.Type[] scripts) {

@@ -104,7 +104,6 @@ public static class LevelContent {
         GameObject settingsGo = Child(ui, "SettingsBar");
         settingsGo.SetActive(false);
         SettingsBar settings = settingsGo.AddComponent<SettingsBar>();
-        Child(settingsGo, "Quit", typeof(Button));
 
         GameObject level = Inactive("Level");
         LevelController controller = level.AddComponent<LevelController>();
@@ -174,6 +173,7 @@ public static class LevelContent {
             item.plusIcon = Child(itemGo, "Plus", typeof(RectTransform));
             item.daojuImage = Child(itemGo, "Icon", typeof(Image)).GetComponent<Image>();
             itemGo.GetComponent<Button>().onClick.AddListener(item.OnCliked);
+            itemGo.SetActive(type == PropsType.Spoon);
         }
         return bottom;
     }
@@ -211,11 +211,14 @@ public static class LevelContent {
             for (int i = 0; i < 3; i++) {
                 Prop prop = start.props[i] = Child(box, "Prop" + i, typeof(Button)).AddComponent<Prop>();
                 prop.GetComponent<Button>().onClick.AddListener(prop.OnClick);
-                foreach (string view in new[] { "lockedView", "unlockedView", "selectedView", "numView", "addView" }) {
-                    Set(prop, view, Child(prop.gameObject, view, typeof(RectTransform)));
+                Set(prop, "lockedView", Child(prop.gameObject, "lockedView", typeof(RectTransform)));
+                GameObject unlocked = Child(prop.gameObject, "unlockedView", typeof(RectTransform));
+                Set(prop, "unlockedView", unlocked);
+                foreach (string view in new[] { "selectedView", "numView", "addView" }) {
+                    Set(prop, view, Child(unlocked, view, typeof(RectTransform)));
                 }
-                Set(prop, "numLabel", Child(prop.gameObject, "numLabel", typeof(Text)).GetComponent<Text>());
-                Set(prop, "itemRender", Child(prop.gameObject, "itemRender", typeof(Image)).GetComponent<Image>());
+                Set(prop, "numLabel", Child(unlocked.transform.Find("numView").gameObject, "numLabel", typeof(Text)).GetComponent<Text>());
+                Set(prop, "itemRender", Child(unlocked, "itemRender", typeof(Image)).GetComponent<Image>());
             }
             start.ItemCollections = new[] { NewRequire(box, "Require0"), NewRequire(box, "Require1"), NewRequire(box, "Require2") };
         });
@@ -237,7 +240,10 @@ public static class LevelContent {
             Child(add.Add5Icon, "Num", typeof(Text));
             add.CatSpine = Child(box, "Cat", typeof(SkeletonGraphic)).GetComponent<SkeletonGraphic>();
             NewButton(box, "Buy", add.OnAdd5Moves);
-            NewButton(box, "Ads", add.OnAdd5MovesAds);
+            GameObject ads = Child(box, "Ads", typeof(Button));
+            AdsButtonColdDownAdd5 adsButton = ads.AddComponent<AdsButtonColdDownAdd5>();
+            Set(adsButton, "_coldDownText", Child(ads, "ColdDown", typeof(Text)).GetComponent<Text>());
+            Set(adsButton, "_text", Child(ads, "Text", typeof(Text)));
             NewButton(box, "Close", add.OnClose);
         });
         EngineLoop.DeclarePrefab("Popup/LevelFailPropBuyBox", box => {

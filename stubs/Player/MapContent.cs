@@ -112,6 +112,13 @@ public static class MapContent {
         Label(template, "Name");
         Set(task, "_itemsHolder", Child(go, "Items", typeof(RectTransform)).transform);
         Set(task, "_itemTemplate", template);
+        GameObject ads = Ui(Child(go, "Ads"), typeof(Button));
+        AdsButtonTask adsButton = ads.AddComponent<AdsButtonTask>();
+        GameObject content = Ui(Child(ads, "Content"), typeof(CanvasGroup));
+        Set(adsButton, "_content", content.transform);
+        Set(adsButton, "_canvasGroup", content.GetComponent<CanvasGroup>());
+        Set(adsButton, "_mapUITask", task);
+        Set(task, "_adsButton", adsButton);
 
         GameObject giftView = Ui(Child(go, "Gift"), typeof(Canvas), typeof(UIElementEffect));
         giftView.GetComponent<UIElementEffect>().showAction = giftView.AddComponent<UIElementEffectStableAction>();
@@ -276,13 +283,16 @@ public static class MapContent {
         area.areaId = "Garden";
         area.birdsHolder = Child(animals, "Birds").transform;
         for (int i = 0; i < 2; i++) {
-            Child(area.birdsHolder.gameObject, "BirdPoint" + i, typeof(MapBirdPoint)).GetComponent<MapBirdPoint>().targetBirdTypes.AddRange(MapAnimalArea.defaultBirdTypes);
+            GameObject point = Child(area.birdsHolder.gameObject, "BirdPoint" + i, typeof(MapBirdPoint));
+            point.transform.position = new Vector3(i * 4 - 2, 3, 0);
+            point.GetComponent<MapBirdPoint>().targetBirdTypes.AddRange(MapAnimalArea.defaultBirdTypes);
         }
         area.southPoint = Child(animals, "South", typeof(MapBirdPoint)).GetComponent<MapBirdPoint>();
+        area.southPoint.transform.position = new Vector3(0, 20, 0);
         area.birdCount = 1;
         area.butterflysHolder = Child(animals, "Butterflys").transform;
         for (int i = 0; i < 2; i++) {
-            Child(area.butterflysHolder.gameObject, "ButterflyPoint" + i, typeof(MapButterflyPoint));
+            Child(area.butterflysHolder.gameObject, "ButterflyPoint" + i, typeof(MapButterflyPoint)).transform.position = new Vector3(i * 2 - 1, 1, i * 2 - 1);
         }
         area.butterflyCount = 1;
     }
@@ -361,7 +371,12 @@ public static class MapContent {
         RewardBoxConfig box = go.AddComponent<RewardBoxConfig>();
         box.image = Image(go, "Image");
         box.anim = Ui(Child(go, "Anim"), typeof(SkeletonGraphic)).GetComponent<SkeletonGraphic>();
+        // Its opening animation ("shou") reveals the awards at its event.
+        SkeletonDataAsset chest = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+        chest.GetSkeletonData(false).Animations.Add(new Spine.Animation("shou", 1f, new Spine.Event(0.5f, new Spine.EventData("open"))));
+        box.anim.skeletonDataAsset = chest;
         box.rewardItemMoveBeginPos = go.transform;
+        box.sourceType = RewardBoxSourceType.Gift;
     }
 
     private static void SpeechBubble(GameObject go) {
