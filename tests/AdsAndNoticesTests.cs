@@ -138,8 +138,8 @@ public class AdsAndNoticesTests {
         Assert.True(box.musicToggle.isOn && box.soundToggle.isOn);
         Assert.True(box.newSupportCautionAnim.gameObject.activeSelf);
 
-        box.musicToggle.isOn = false;
-        box.soundToggle.isOn = false;
+        Tap(box, "Music");
+        Tap(box, "Sound");
         Tap(box, "Support");
         GamePlayer.RunFrames(1);
 

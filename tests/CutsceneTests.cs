@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CinemaDirector;
 using QuabeRex;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -22,7 +23,7 @@ public class CutsceneTests {
         lamp.SBuildTime = QuabeRex.Utils.TimeUtil.GetUTCTimestamp() - TaskConfig.Current.GetItem("T_GardenLamp").buildTime;
         lamp.SetStatus(TaskStatus.Build);
         GamePlayer.RunFrames(2);
-        System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == "T_GardenLamp").GetComponent<EventTriggerListener>().OnPointerClick(null);
+        EventSystem.Tap(System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == "T_GardenLamp").gameObject);
 
         GamePlayer.Shown<RoomCompeleteBox>();
         Assert.Equal(new[] { "Done_GardenLamp", "Event_GardenDone" }, started.GetRange(started.Count - 2, 2));
@@ -39,7 +40,7 @@ public class CutsceneTests {
         Assert.Equal("1.Mail", TutorialManager.Current.Tutorial.name);
         GamePlayer.RunFrames(30);
         Assert.True(CutsceneManager.Current.Has("Mail_GardenDone"));
-        TutorialManager.Current.Tutorial.GetComponent<EventTriggerListener>().OnPointerClick(null);
+        EventSystem.Tap(TutorialManager.Current.Tutorial.gameObject);
         Assert.Null(TutorialManager.Current.Tutorial);
         Assert.True(user.IsCompletedTutorialId(1));
         Assert.True(GamePlayer.RunUntil(() => !CutsceneManager.Current.Has("Mail_GardenDone"), 5));
@@ -65,10 +66,7 @@ public class CutsceneTests {
     }
 
     private static void TapSofa() {
-        EventTriggerListener sofa = MapManager.Current.Environments["Sofa"].GetComponent<EventTriggerListener>();
-        sofa.OnPointerDown(null);
-        GamePlayer.RunFrames(1);
-        sofa.OnPointerUp(null);
+        EventSystem.Tap(MapManager.Current.Environments["Sofa"].gameObject);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using CinemaDirector;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -170,7 +171,7 @@ public class HomeMapTests {
         // Editor mode shows the sofa's indicator; tapping it opens the skin panel.
         TapMapUI("ButtonEditor");
         Assert.Equal(HopEnvStatus.Editer, HopEnvController.Current.Status);
-        Object.FindObjectOfType<MapIndicatorObject>().GetComponent<EventTriggerListener>().OnPointerClick(null);
+        EventSystem.Tap(Object.FindObjectOfType<MapIndicatorObject>().gameObject);
         GamePlayer.RunFrames(5);
         SkinCustomizePanel panel = SkinCustomizePanel.Current;
         Assert.True(panel.IsShow);
@@ -197,7 +198,7 @@ public class HomeMapTests {
         FinishBuild("T_GardenSofa");
 
         OpenHome();
-        MapUIInfo.Current.toggles[2].isOn = true;
+        EventSystem.Tap(MapUIInfo.Current.toggles[2].gameObject);
         Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.CharacterInfo, 5));
         GamePlayer.RunFrames(5);
         CharacterInfoHeadIcon head = Object.FindObjectOfType<CharacterInfoHeadIcon>();
@@ -321,7 +322,7 @@ public class HomeMapTests {
 
     private static void TapBuilding(string taskId) {
         MapBuildingInfoObject building = System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == taskId);
-        building.GetComponent<EventTriggerListener>().OnPointerClick(null);
+        EventSystem.Tap(building.gameObject);
         GamePlayer.RunFrames(2);
     }
 

@@ -140,7 +140,7 @@ public class LevelEditorTests {
         Input.PressKey(KeyCode.Escape);
         GamePlayer.RunFrames(1);
         Input.ReleaseKey(KeyCode.Escape);
-        GamePlayer.Shown<LevelQuit>().transform.Find("Quit").GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+        GamePlayer.Tap(GamePlayer.Shown<LevelQuit>(), "Quit");
         Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current != null && SceneManager.GetSceneByName("LevelEditorScene").isLoaded, 20));
         GamePlayer.RunFrames(2);
         Assert.Null(LevelEditorController.testLevelConf);
@@ -159,11 +159,11 @@ public class LevelEditorTests {
     }
 
     private static void Tap(string path) {
-        GameObject.Find("/EditorUI/" + path).GetComponent<Button>().OnPointerClick(new PointerEventData(null));
+        EventSystem.Tap(GameObject.Find("/EditorUI/" + path));
     }
 
     private static void TapCell(LevelEditorController editor, int row, int col) {
-        editor.grid.GetCell(row, col).GetComponent<EventTriggerListener>().OnPointerClick(new PointerEventData(null));
+        EventSystem.Tap(editor.grid.GetCell(row, col).gameObject);
     }
 
     private static ElementColor CellColor(LevelEditorController editor, int row, int col) {

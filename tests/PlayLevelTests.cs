@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static GamePlayer;
@@ -139,7 +140,7 @@ public class PlayLevelTests {
         Assert.Equal("tutor.desc.2", view.npcViews[0].text.langKey);
         Assert.True(TutorManager.isTutorAct());
         GamePlayer.RunFrames(30);
-        view.GetComponent<EventTriggerListener>().OnPointerClick(null);
+        EventSystem.Tap(view.gameObject);
         Assert.True(GamePlayer.RunUntil(() => (view = Object.FindObjectOfType<tutoBtn>()) != null && view.npcViews[0].text.langKey == "tutor.desc.3", 10));
         Assert.NotNull(view.SourceImge.GetComponent<Image>().sprite);
         Assert.True(GameManager.Instance.User.IsTutorPassed(2));

@@ -271,8 +271,7 @@ public class SocialServerTests : IDisposable {
 
     // The app goes to the background and back, as the engine tells the scripts.
     private static void PauseAndResume() {
-        MethodInfo pause = typeof(GameManager).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic);
-        pause.Invoke(GameManager.Instance, new object[] { true });
-        pause.Invoke(GameManager.Instance, new object[] { false });
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
     }
 }

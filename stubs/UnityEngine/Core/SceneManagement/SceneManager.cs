@@ -63,6 +63,16 @@ namespace UnityEngine.SceneManagement
             _active = scene;
         }
 
+        public static int sceneCount
+        {
+            get { return _loaded.Count; }
+        }
+
+        public static Scene GetSceneAt(int index)
+        {
+            return new Scene(_loaded[index]);
+        }
+
         public static Scene GetSceneByName(string name)
         {
             string shortName = ShortName(name);

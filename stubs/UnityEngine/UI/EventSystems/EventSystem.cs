@@ -24,7 +24,14 @@ namespace UnityEngine.EventSystems
                     Behaviour behaviour = c as Behaviour;
                     if (handler != null && (behaviour == null || behaviour.isActiveAndEnabled))
                     {
-                        handle(handler);
+                        try
+                        {
+                            handle(handler);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogException(e);
+                        }
                         handled = true;
                     }
                 }
