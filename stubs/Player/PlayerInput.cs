@@ -86,7 +86,7 @@ public class PlayerInput {
         }
     }
 
-    // What the user sees: the loaded scenes, each active object that takes a tap and each active text.
+    // What the user sees: the loaded scenes, each active object that takes a tap (a Toggle with its state), each active text and the animation each UI skeleton plays.
     private static void PrintScreen() {
         List<string> scenes = new List<string>();
         for (int i = 0; i < SceneManager.sceneCount; i++) {

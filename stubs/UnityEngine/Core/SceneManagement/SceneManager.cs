@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneManager: loads the scenes declared through EngineLoop.DeclareScene (Single or Additive), unloads them, and reports loads.
+// Stand-in for Unity's SceneManager: loads the scenes declared through EngineLoop.DeclareScene (Single or Additive), unloads them, lists the loaded ones, and reports loads.
 using System;
 using System.Collections.Generic;
 using System.IO;
