@@ -1,4 +1,4 @@
-// Stand-in for Unity's SceneManager: loads the scenes declared through EngineLoop.DeclareScene (Single or Additive), unloads them, and reports loads.
+// Stand-in for Unity's SceneManager: loads the scenes declared through EngineLoop.DeclareScene (Single or Additive), unloads them, lists the loaded ones, and reports loads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,6 +61,16 @@ namespace UnityEngine.SceneManagement
         private static void SetActive(SceneData scene)
         {
             _active = scene;
+        }
+
+        public static int sceneCount
+        {
+            get { return _loaded.Count; }
+        }
+
+        public static Scene GetSceneAt(int index)
+        {
+            return new Scene(_loaded[index]);
         }
 
         public static Scene GetSceneByName(string name)
