@@ -6,7 +6,8 @@ using QuabeRex.Actions;
 
 /// <summary>
 /// Flies copies of an award's icon (one per unit, at most MAX_FLY_COUNT) from the icon to the
-/// counter in the user bar that the award adds to, one every FLY_INTERVAL seconds. Other awards
+/// counter in the user bar that the award adds to, one every FLY_INTERVAL seconds, in the UI's
+/// Effect layer, so they outlive the box that shows the icon. Other awards
 /// shrink to the prop's targetScale where they are. flyItemGenerateOver is called once the last
 /// copy has set off, flyOver once it has arrived.
 /// </summary>
@@ -35,9 +36,13 @@ public class FlyPropsManager : Singleton<FlyPropsManager>
         float flyTime = prop.customFlyTime > 0f ? prop.customFlyTime : FLY_TIME;
         int count = Mathf.Clamp(prop.item.num, 1, MAX_FLY_COUNT);
         int arrived = 0;
+        Transform holder = UIManager.Instance.GetHolderByType(UIHolderType.Effect);
+        GameObject template = Instantiate(prop.gameObject, holder);
+        template.SetActive(false);
         for (int i = 0; i < count; i++)
         {
-            GameObject copy = Instantiate(prop.gameObject, prop.transform.parent);
+            GameObject copy = Instantiate(template, holder);
+            copy.SetActive(true);
             copy.transform.position = from;
             copy.RunActions(new MTSpawn(new MTMoveTo(flyTime, to, true), new MTScaleTo(flyTime, scale)), new MTCallFunc(() =>
             {
@@ -53,6 +58,7 @@ public class FlyPropsManager : Singleton<FlyPropsManager>
                 yield return new WaitForSeconds(FLY_INTERVAL);
             }
         }
+        Destroy(template);
         if (flyItemGenerateOver != null)
         {
             flyItemGenerateOver();
