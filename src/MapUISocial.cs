@@ -397,7 +397,7 @@ public class MapUISocial : MapUIBase
         {
             return;
         }
-        RefreshFaceButtonsState();
+        RefreshFaceButtonsState(obj);
         RefreshFriendViewAfterFriendsChanged(GameManager.Instance.User);
     }
 

@@ -9,9 +9,10 @@ using QuabeRex;
 /// Plays the game's background music and sound effects. Clips load from Resources: effects from
 /// "Sounds/" + name, music from "Sounds/Music/" + name; each named effect method plays the clip of
 /// its own name (a parameter, where there is one, is appended). The engine here has no audio
-/// output, so the manager keeps which music it plays and whether it runs. The sound switch follows
-/// the user's setting as UserModel reports it through ModelBinder; with sound off effects are
-/// skipped. A loaded Level or Map scene starts its music.
+/// output, so the manager keeps which music it plays and whether it runs. The sound and music
+/// switches follow the user's settings as UserModel reports them through ModelBinder; with sound
+/// off effects are skipped, with music off the music stays stopped. A loaded Level or Map scene
+/// starts its music.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
@@ -31,6 +32,7 @@ public class SoundManager : MonoBehaviour
 
     private readonly Dictionary<string, AudioClip> _clips = new Dictionary<string, AudioClip>();
     private bool _soundEnabled = true;
+    private bool _musicEnabled = true;
     private string _musicName;
     private bool _musicLoop;
     private bool _musicStopped;
@@ -61,18 +63,26 @@ public class SoundManager : MonoBehaviour
     private void Awake()
     {
         ModelBinder.BindProp(ModelPropKey.UserSound.ToString(), OnSoundSwitched);
+        ModelBinder.BindProp(ModelPropKey.UserMusic.ToString(), OnMusicSwitched);
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     private void OnDestroy()
     {
         ModelBinder.UnbindProp(ModelPropKey.UserSound.ToString(), OnSoundSwitched);
+        ModelBinder.UnbindProp(ModelPropKey.UserMusic.ToString(), OnMusicSwitched);
         SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
     private void OnSoundSwitched(object enabled)
     {
         _soundEnabled = (bool)enabled;
+    }
+
+    private void OnMusicSwitched(object enabled)
+    {
+        _musicEnabled = (bool)enabled;
+        _musicStopped = !_musicEnabled;
     }
 
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -110,7 +120,7 @@ public class SoundManager : MonoBehaviour
         _musicName = name;
         LoadClip(MusicPath + name);
         _musicLoop = loop;
-        _musicStopped = false;
+        _musicStopped = !_musicEnabled;
     }
 
     public void StopBGMusic()
@@ -120,7 +130,7 @@ public class SoundManager : MonoBehaviour
 
     public void ResumeBGMusic()
     {
-        _musicStopped = false;
+        _musicStopped = !_musicEnabled;
     }
 
     public void PlayMapBGM()

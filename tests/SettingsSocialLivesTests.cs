@@ -2,10 +2,78 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using static GamePlayer;
 
 public class SettingsSocialLivesTests {
+    [Fact]
+    public void Settings_MusicOffStopsItAlsoAfterRestart_MusicOnPlaysAgain() {
+        string dataPath = GamePlayer.NewDataPath();
+        GamePlayer.Run(SwitchMusicOff, dataPath);
+        GamePlayer.Run(RestartAndSwitchMusicOn, dataPath);
+    }
+
+    // The map's setting button opens the settings; their Music toggle switches the music. Going to the background saves.
+    private static void SwitchMusicOff() {
+        Launch();
+        Assert.False(MusicStopped());
+        Tap(OpenSettings(), "Music");
+        Assert.True(MusicStopped());
+        EngineLoop.Pause(true);
+    }
+
+    private static void RestartAndSwitchMusicOn() {
+        Launch();
+        Assert.Equal("Map", GetField(SoundManager.Instance, "_musicName"));
+        Assert.True(MusicStopped());
+        Tap(OpenSettings(), "Music");
+        Assert.False(MusicStopped());
+    }
+
+    private static SettingBox OpenSettings() {
+        Tap(HopEnvController.Current.uiRoot, "MapUINormal/ButtonSetting");
+        return Shown<SettingBox>();
+    }
+
+    private static bool MusicStopped() {
+        return (bool)GetField(SoundManager.Instance, "_musicStopped");
+    }
+
+    [Fact]
+    public void SocialTab_FailedFacebookSignIn_HidesConnectingOverlayAndKeepsConnect() {
+        using (LocalServer server = new LocalServer("GameServer.dll")) {
+            Environment.SetEnvironmentVariable("UNITY_HOSTS", LocalServer.Hosts(server.Port, "hop-api.gamesvc.example", "time-api.example"));
+            try {
+                GamePlayer.Run(FailedSignIn);
+            } finally {
+                Environment.SetEnvironmentVariable("UNITY_HOSTS", null);
+            }
+        }
+    }
+
+    // Home, then the neighbours' tab; its Connect shows the connecting overlay while the stand-in refuses the sign-in.
+    // The tab shows once its entrance task is finished, a task the configs leave out.
+    private static void FailedSignIn() {
+        Launch();
+        TaskInfo entrance = new TaskInfo(GameManager.Instance.User, GameConfig.VISITING_UNLOCK_TASK);
+        entrance.SetStatus(TaskStatus.Finish, false);
+        ((Dictionary<string, TaskInfo>)GetField(GameManager.Instance.User, "_tasks")).Add(entrance.Id, entrance);
+        Assert.True(RunUntil(() => NetworkStatus.Instance.IsConnectivity));
+        Tap(HopEnvController.Current.uiRoot, "MapUINormal/ButtonHome");
+        Assert.True(RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Task, 5));
+        MapUIInfo home = UnityEngine.Object.FindObjectOfType<MapUIInfo>();
+        Tap(home, "MapUISocialToggle");
+        Assert.True(RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Social, 5));
+        GameObject connect = home.transform.Find("MapUISocial/Content/Scroll/Items/Facebook/Connect").gameObject;
+        EventSystem.Tap(connect);
+        Assert.True(ConnectingServerCanvas.instance.IsShowing);
+
+        Assert.True(RunUntil(() => !ConnectingServerCanvas.instance.IsShowing, 5));
+        Assert.False(FacebookHelper.Instance.IsLoggedIn);
+        Assert.True(connect.activeSelf);
+    }
+
     [Fact]
     public void LivesBox_BuyFromStartBox_LivesFlyToTopBarAfterBoxCloses() {
         GamePlayer.Run(BuyLives);
