@@ -18,6 +18,7 @@ public static class PopupContent {
         foreach (string icon in IapIcons) {
             EngineLoop.DeclarePrefab("IconPrefabs/" + icon, go => go.AddComponent<Image>().sprite = new Sprite());
         }
+        EngineLoop.DeclarePrefab("MTPurchaseManager/MTIPurchasePlatformItem", go => go.AddComponent<QuabeRex.Purchase.MTStorePurchasePlatform>());
         EngineLoop.DeclarePrefab("Popup/PurchasePromptBox", PurchasePromptBox);
         // The top bar's effect as the diamonds that the boxes fly arrive.
         EngineLoop.DeclarePrefab("Popup/CoinScaleGiftBox", CoinScaleGiftBox);

@@ -39,7 +39,10 @@ namespace QuabeRex.Purchase
 
             // instantiate purchasePlatform
             GameObject go = Resources.Load<GameObject>(mtIPurchasePlatfomPath);
-            GameObject instance = null != go ? Instantiate(go) as GameObject : new GameObject("MTIPurchasePlatformItem", typeof(MTStorePurchasePlatform));
+            if(null == go) {
+                return;
+            }
+            GameObject instance = Instantiate(go) as GameObject;
 
             // init IPurchasePlatform's delegate
             _purchasePlatform = instance.GetComponent<MTIPurchasePlatform>();
