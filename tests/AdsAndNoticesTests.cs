@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static GamePlayer;
@@ -24,7 +25,7 @@ public class AdsAndNoticesTests {
         GameObject ads = OpenLivesBoxAdsButton();
         AppLovin.TestSetAdReady(false);
 
-        ads.GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(ads.gameObject);
 
         Await<AlertNoAds>();
         Assert.False(ads.activeSelf);
@@ -44,7 +45,7 @@ public class AdsAndNoticesTests {
         user.EnergyStatus.Energy = 3;
         int remainEnergyAds = user.videoAdsModel.remainCountEnergy;
 
-        OpenLivesBoxAdsButton().GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(OpenLivesBoxAdsButton().gameObject);
 
         Assert.True(GamePlayer.RunUntil(() => user.EnergyStatus.Energy != 3, 5));
         Assert.Equal(4, user.EnergyStatus.Energy);

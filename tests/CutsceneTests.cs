@@ -30,7 +30,7 @@ public class CutsceneTests {
         Assert.Equal(HopEnvStatus.Cutscene, HopEnvController.Current.Status);
         Assert.Null(MailManager.current.GetMailData("mail_garden"));
 
-        RoomCompeleteBox.Current.close.GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(RoomCompeleteBox.Current.close.gameObject);
         Assert.True(GamePlayer.RunUntil(() => MailManager.current.GetMailData("mail_garden") != null, 10));
         Assert.Equal("Mail_GardenDone", started[started.Count - 1]);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
@@ -125,7 +125,7 @@ public class CutsceneTests {
         Assert.True(BlackBar.Current.IsShow);
         Assert.True(SkipButton.Current.IsShow);
 
-        SkipButton.Current.GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(SkipButton.Current.gameObject);
         Assert.True(finished);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
         Assert.False(BlackBar.Current.IsShow);

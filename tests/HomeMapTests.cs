@@ -214,7 +214,7 @@ public class HomeMapTests {
         GamePlayer.RunFrames(5);
         CharacterInfoHeadIcon head = Object.FindObjectOfType<CharacterInfoHeadIcon>();
         Assert.Equal("character.name.C1", head.GetComponentInChildren<UITextLanguage>().langKey);
-        head.GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(head.gameObject);
         GamePlayer.Await<CharacterInfoPanel>();
         Assert.False(GameManager.Instance.User.KnownCharacters["C1"].NewInfoToCheck);
     }
@@ -306,7 +306,7 @@ public class HomeMapTests {
     }
 
     private static void Tap(GameObject root, string name) {
-        System.Array.Find(root.GetComponentsInChildren<Button>(), b => b.name == name).onClick.Invoke();
+        EventSystem.Tap(System.Array.Find(root.GetComponentsInChildren<Button>(), b => b.name == name).gameObject);
         GamePlayer.RunFrames(30);
         // The task's build cutscene plays once the task panel has closed.
         GamePlayer.RunUntil(() => !CutsceneManager.Current.Has(CutsceneStartType.Block), 5);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -21,8 +22,8 @@ public class LevelBoostersTests {
         GamePlayer.Tap(HopEnvController.Current.uiRoot, "MapUINormal/ButtonPlay");
         GamePlayer.Shown<LevelStart>();
         GamePlayer.RunFrames(1);
-        LevelStart.Current.props[0].GetComponent<Button>().onClick.Invoke();
-        LevelStart.Current.buttonPlay.onClick.Invoke();
+        EventSystem.Tap(LevelStart.Current.props[0].gameObject);
+        EventSystem.Tap(LevelStart.Current.buttonPlay.gameObject);
         Assert.Equal(lives - 1, user.EnergyStatus.Energy);
         Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && LevelController.Current.PlayStep == LevelPlayStep.Playing, 20));
         Assert.True(GamePlayer.RunUntil(() => user.GetStartProp(StartPropType.Stripe) == stripes - 1, 20));
@@ -69,7 +70,7 @@ public class LevelBoostersTests {
         lives.ReduceEnergy(lives.Energy);
         PlayLevelTests.OpenStartBox(1);
 
-        LevelStart.Current.buttonPlay.onClick.Invoke();
+        EventSystem.Tap(LevelStart.Current.buttonPlay.gameObject);
         EnergyBox box = null;
         Assert.True(GamePlayer.RunUntil(() => (box = Object.FindObjectOfType<EnergyBox>()) != null && box.gameObject.activeSelf && !LevelStart.Current.gameObject.activeSelf, 10));
         GamePlayer.RunFrames(60);
@@ -91,7 +92,7 @@ public class LevelBoostersTests {
         PlayLevelTests.OpenStartBox(1);
         GamePlayer.RunFrames(1);
 
-        LevelStart.Current.props[0].GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(LevelStart.Current.props[0].gameObject);
         PropBuyBox box = GamePlayer.Shown<PropBuyBox>();
         Assert.False(LevelStart.Current.gameObject.activeSelf);
         GamePlayer.Tap(box, "Buy");
@@ -115,7 +116,7 @@ public class LevelBoostersTests {
         CellModel cell = LevelController.Current.level.currentGrid.GetActiveCellAt(4, 4);
         ElementModel piece = cell.element;
 
-        LevelBottomBar.Current.GetItem(PropsType.Spoon).GetComponent<Button>().onClick.Invoke();
+        EventSystem.Tap(LevelBottomBar.Current.GetItem(PropsType.Spoon).gameObject);
         PlayLevelTests.Press(cell);
         PlayLevelTests.Release();
         Assert.Equal(spoons - 1, user.GetProp(PropsType.Spoon));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static GamePlayer;
@@ -212,7 +213,7 @@ public class ShopTests {
         Assert.Equal(SysteItemType.Diamond, attachment.type);
 
         Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<HopUIMailBoxEntry>().GetComponentInChildren<Button>() != null));
-        Object.FindObjectOfType<HopUIMailBoxEntry>().GetComponentInChildren<Button>().onClick.Invoke();
+        EventSystem.Tap(Object.FindObjectOfType<HopUIMailBoxEntry>().GetComponentInChildren<Button>().gameObject);
         Assert.True(GamePlayer.RunUntil(() => MailBoxUI.current != null, 10));
         Tap(Array.Find(Object.FindObjectsOfType<MailItemInfo>(), item => item.mailId == mail.ID), "Accept");
         Assert.True(GamePlayer.RunUntil(() => MailLetterPaper.current != null, 10));
