@@ -7,9 +7,9 @@ using static GameScenes;
 
 public static class CutsceneContent {
     public static void Declare() {
-        foreach (string task in new[] { "GardenSofa", "GardenLamp" }) {
+        foreach (string task in new[] { "GardenSofa", "GardenLamp", "BedroomCleanWishtree", "EntranceMeettheNeighbors", "BedroomTakeanap" }) {
             EngineLoop.DeclarePrefab("Assets/Art/AbResources/Cutscence/Garden/Build_" + task + ".prefab", go => Sound(go, "Hammering", 0f));
-            EngineLoop.DeclarePrefab("Assets/Art/AbResources/Cutscence/Garden/Done_" + task + ".prefab", go => Sound(go, "TaskComplete", 0.05f));
+            EngineLoop.DeclarePrefab("Assets/Art/AbResources/Cutscence/Garden/Done_" + task + ".prefab", go => Done(go, task));
         }
         EngineLoop.DeclarePrefab("Cutscenes/Event_GardenDone", GardenDone);
         EngineLoop.DeclarePrefab("Cutscenes/Click_Sofa", go => Sound(go, "Sofa", 0.2f));
@@ -45,6 +45,14 @@ public static class CutsceneContent {
         CameraMoveToTarget move = Item<CameraMoveToTarget>(cutscene, "Camera", 0f);
         move.Duration = 0.5f;
         move.CameraLocalPos = position;
+    }
+
+    // A task's end: the completion sound; the wishing tree's task also has the map show the tree.
+    private static void Done(GameObject cutscene, string task) {
+        Sound(cutscene, "TaskComplete", 0.05f);
+        if (task == "BedroomCleanWishtree") {
+            Item<SendCutSceneEvent>(cutscene, "RefreshWishingTree", 0.3f).sendEvent = CutSceneSendEvent.CutSceneEvent_RefreshWishingTree;
+        }
     }
 
     // The last Garden task's event: the white flash and the room-complete box.

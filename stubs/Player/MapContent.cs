@@ -307,7 +307,7 @@ public static class MapContent {
         Child(indicator, MapIndicatorObject.UnlockNoticeView);
         indicator.AddComponent<MapIndicatorObject>();
         WishingTree(go);
-        foreach (string taskId in new[] { "T_GardenSofa", "T_GardenLamp", "T_BedroomCleanWishtree" }) {
+        foreach (string taskId in new[] { "T_GardenSofa", "T_GardenLamp", "T_BedroomCleanWishtree", "T_EntranceMeettheNeighbors", "T_BedroomTakeanap" }) {
             GameObject building = Child(go, taskId, typeof(RectTransform));
             MapBuildingInfoObject info = building.AddComponent<MapBuildingInfoObject>();
             info.finished = Child(building, "Finished", typeof(RectTransform));
