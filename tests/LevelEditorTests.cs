@@ -19,8 +19,8 @@ public class LevelEditorTests {
         Tap("LevelListPanel/PullAll");
         Assert.True(LEAlertPanel.current.gameObject.activeSelf);
         Tap("AlertPanel/OK");
-        GamePlayer.RunFrames(5);
-        Assert.Equal(new[] { 1, 2, 100001 }, LevelEditorController.db.GetAllLevelIds());
+        GamePlayer.RunFrames(8);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 100001 }, LevelEditorController.db.GetAllLevelIds());
         Tap("LevelListPanel/LevelScroller/LevelItems/Level_2");
         Tap("LevelListPanel/Edit");
         Assert.Equal(2, LevelEditorController.model.id);
@@ -53,7 +53,7 @@ public class LevelEditorTests {
         Tap("Toolbar/Levels");
         Tap("LevelListPanel/PullAll");
         Tap("AlertPanel/OK");
-        GamePlayer.RunFrames(5);
+        GamePlayer.RunFrames(8);
         Tap("LevelListPanel/LevelScroller/LevelItems/Level_2");
         InputField newTag = LELevelListPanel.current.tagItems.Find("InputNewTag").GetComponent<InputField>();
         newTag.ActivateInputField();

@@ -204,7 +204,7 @@ public class PlayLevelTests {
     }
 
     // Plays a swap of two plain pieces that the game can hint: one whose match breaks an obstacle, else the plainest (hints come heaviest first).
-    private static void PlayHint() {
+    internal static void PlayHint() {
         List<SwapablePair> hints = Engine.Instance.GetAllSwapablePairs(LevelController.Current.level.currentGrid.activeRange).FindAll(pair => pair.type == SwapType.Normal);
         SwapablePair hint = hints.Find(pair => new[] { pair.activeMatchInfo, pair.passiveMatchInfo }.Any(match => match != null && match.matchCells.Exists(cell => cell.HasObstacle())))
             ?? hints[hints.Count - 1];
@@ -216,7 +216,7 @@ public class PlayLevelTests {
     }
 
     // Drags a finger from one cell onto its neighbour, sees the swap start, then runs frames until the board settles or the level ends.
-    private static void SwapAndSettle(int row, int col, int toRow, int toCol) {
+    internal static void SwapAndSettle(int row, int col, int toRow, int toCol) {
         LevelController controller = LevelController.Current;
         Drag(controller.level.currentGrid.GetCellAt(row, col), controller.level.currentGrid.GetCellAt(toRow, toCol));
         Assert.False(controller.IsOperatable());

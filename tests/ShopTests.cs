@@ -83,7 +83,7 @@ public class ShopTests {
         GamePlayer.Run(SeeSaleGift, path);
     }
 
-    // The player has cleared level 10 (and seen the bonus levels open after the last level),
+    // The player has cleared the promotion's level (and seen the bonus levels open after the last level),
     // installed four days ago, and holds under 500 diamonds.
     private static void PlayDaysAndLevels() {
         Launch();
