@@ -189,9 +189,9 @@ public class PlayLevelTests {
             OpenStartBox(id);
             if (startBooster >= 0) {
                 GamePlayer.RunFrames(1);
-                LevelStart.Current.props[startBooster].GetComponent<Button>().onClick.Invoke();
+                EventSystem.Tap(LevelStart.Current.props[startBooster].gameObject);
             }
-            LevelStart.Current.buttonPlay.onClick.Invoke();
+            EventSystem.Tap(LevelStart.Current.buttonPlay.gameObject);
         }
         Assert.True(GamePlayer.RunUntil(() => LevelController.Current != null && LevelController.Current.IsOperatable(), 30));
         UnityEngine.Random.InitState(id);

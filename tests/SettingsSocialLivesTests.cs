@@ -53,12 +53,10 @@ public class SettingsSocialLivesTests {
     }
 
     // Home, then the neighbours' tab; its Connect shows the connecting overlay while the stand-in refuses the sign-in.
-    // The tab shows once its entrance task is finished, a task the configs leave out.
+    // The tab shows once its entrance task is finished.
     private static void FailedSignIn() {
         Launch();
-        TaskInfo entrance = new TaskInfo(GameManager.Instance.User, GameConfig.VISITING_UNLOCK_TASK);
-        entrance.SetStatus(TaskStatus.Finish, false);
-        ((Dictionary<string, TaskInfo>)GetField(GameManager.Instance.User, "_tasks")).Add(entrance.Id, entrance);
+        GameManager.Instance.User.GetTaskInfo(GameConfig.VISITING_UNLOCK_TASK).SetStatus(TaskStatus.Finish, false);
         Assert.True(RunUntil(() => NetworkStatus.Instance.IsConnectivity));
         Tap(HopEnvController.Current.uiRoot, "MapUINormal/ButtonHome");
         Assert.True(RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Task, 5));
