@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Spine.Unity;
 using UnityEngine;
@@ -11,7 +12,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class PlayerInput {
-    private const string Usage = "commands: tap NAME, drag X1 Y1 X2 Y2, key NAME, pause, resume, screen, wait N";
+    private const string Usage = "commands: tap NAME, type NAME TEXT, drag X1 Y1 X2 Y2, key NAME, pause, resume, screen, wait N";
     private const int DragFrames = 3;
 
     private readonly ConcurrentQueue<string> _lines = new ConcurrentQueue<string>();
@@ -53,6 +54,17 @@ public class PlayerInput {
                     EventSystem.Tap(target);
                 }
                 break;
+            case "type":
+                GameObject input = GameObject.Find(words[1]);
+                InputField field = input == null ? null : input.GetComponent<InputField>();
+                if (field == null) {
+                    Console.WriteLine("type: " + words[1] + " is not on screen");
+                } else {
+                    field.ActivateInputField();
+                    field.text = string.Join(" ", words, 2, words.Length - 2);
+                    field.DeactivateInputField();
+                }
+                break;
             case "drag":
                 Vector2 from = new Vector2(float.Parse(words[1]), float.Parse(words[2]));
                 Vector2 to = new Vector2(float.Parse(words[3]), float.Parse(words[4]));
@@ -86,7 +98,7 @@ public class PlayerInput {
         }
     }
 
-    // What the user sees: the loaded scenes, each active object that takes a tap (a Toggle with its state), each active text and the animation each UI skeleton plays.
+    // What the user sees: the loaded scenes, each active object that takes a tap (a Toggle with its state), each active input field's and text's text, the animation each UI skeleton plays, and each piece on the board at its screen point.
     private static void PrintScreen() {
         List<string> scenes = new List<string>();
         for (int i = 0; i < SceneManager.sceneCount; i++) {
@@ -95,11 +107,15 @@ public class PlayerInput {
         Console.WriteLine("scenes: " + string.Join(", ", scenes));
         GameObject last = null;
         foreach (Behaviour handler in UnityEngine.Object.FindObjectsOfType<Behaviour>()) {
-            if ((handler is IPointerClickHandler || handler is IPointerDownHandler || handler is IPointerUpHandler) && handler.isActiveAndEnabled && handler.gameObject != last) {
+            if ((handler is IPointerClickHandler || handler is IPointerDownHandler || handler is IPointerUpHandler) && handler.isActiveAndEnabled && handler.gameObject != last
+                    && (handler as Selectable)?.interactable != false) {
                 last = handler.gameObject;
                 Toggle toggle = last.GetComponent<Toggle>();
                 Console.WriteLine("tap " + PathOf(last.transform) + (toggle == null ? "" : toggle.isOn ? " (on)" : " (off)"));
             }
+        }
+        foreach (InputField field in UnityEngine.Object.FindObjectsOfType<InputField>()) {
+            Console.WriteLine("input " + PathOf(field.transform) + ": " + field.text);
         }
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>()) {
             Console.WriteLine("text " + PathOf(text.transform) + ": " + text.text);
@@ -108,6 +124,11 @@ public class PlayerInput {
             if (graphic.AnimationState.GetCurrent(0) != null) {
                 Console.WriteLine("animation " + PathOf(graphic.transform) + ": " + graphic.AnimationState.GetCurrent(0));
             }
+        }
+        foreach (ItemView piece in UnityEngine.Object.FindObjectsOfType<ItemView>().OrderBy(p => p.row).ThenBy(p => p.col)) {
+            Vector3 point = Camera.main.WorldToViewportPoint(piece.transform.position);
+            Console.WriteLine("piece " + Math.Round(point.x * Camera.main.pixelWidth) + " " + Math.Round(point.y * Camera.main.pixelHeight) + ": "
+                + (piece.anim.Skeleton.SkinName ?? piece.anim.AnimationName));
         }
     }
 

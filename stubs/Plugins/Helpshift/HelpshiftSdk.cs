@@ -1,4 +1,4 @@
-// Stand-in for the Helpshift support SDK: installs, opens nothing, and has no unread support messages unless a test sets a count with TestSetUnreadCount.
+// Stand-in for the Helpshift support SDK: installs, prints that its FAQ screen opens, and has no unread support messages unless a test sets a count with TestSetUnreadCount.
 namespace Helpshift
 {
     public class HelpshiftSdk
@@ -32,6 +32,7 @@ namespace Helpshift
 
         public void showFAQs()
         {
+            UnityEngine.Debug.Log("Helpshift: FAQs shown");
         }
     }
 }

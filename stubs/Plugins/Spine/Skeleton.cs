@@ -1,4 +1,4 @@
-// Stand-in for Spine's Skeleton: keeps its data and alpha; posing has nothing to draw here.
+// Stand-in for Spine's Skeleton: keeps its data, alpha and skin's name; posing has nothing to draw here.
 namespace Spine {
 	public class Skeleton {
 		private readonly SkeletonData _data;
@@ -11,7 +11,10 @@ namespace Spine {
 
 		public SkeletonData Data { get { return _data; } }
 
+		public string SkinName { get; private set; }
+
 		public void SetSkin (string skinName) {
+			SkinName = skinName;
 		}
 
 		public void SetToSetupPose () {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AndroidJavaObject: there is no Java VM or device here, so calls do nothing but keep the arguments of each method's last call.
+// Stand-in for Unity's AndroidJavaObject: there is no Java VM or device here, so calls keep the arguments of each method's last call; the notificator's local notifications print a line as they are scheduled (id, seconds from now, text) or cancelled.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,6 +14,10 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args)
         {
             _staticCalls[methodName] = args;
+            if (methodName == "startAlarm")
+                Debug.Log("Local notification " + args[5] + " in " + args[4] + " s: " + args[2]);
+            else if (methodName == "cancelNotification")
+                Debug.Log("Local notification " + args[0] + " cancelled");
         }
     }
 }
