@@ -117,7 +117,9 @@ public class AdsAndNoticesTests {
         Tap(Await<EvaluationBox>(), "Star2");
         RatingGameFeedbackBox feedbackBox = Await<RatingGameFeedbackBox>();
         GamePlayer.RunFrames(30);
+        feedbackBox._input.ActivateInputField();
         feedbackBox._input.text = text;
+        feedbackBox._input.DeactivateInputField();
         Tap(feedbackBox._inputContent, "Confirm");
         Assert.True(GamePlayer.RunUntil(() => feedbackBox == null, 5));
         if (text.Length > 0) {

@@ -237,7 +237,9 @@ public class HomeMapTests {
         Assert.False(user.HasObjectName("P0"));
         Assert.True(box.gameObject.activeSelf);
 
+        box.input.ActivateInputField();
         box.input.text = "Ann";
+        box.input.DeactivateInputField();
         Tap(box.gameObject, "OK");
         Assert.Equal("Ann", user.PlayerName);
     }

@@ -24,6 +24,9 @@ public class PlayerInputTests {
         string[] screens = output.ToString().Split("scenes: LevelScene");
         Assert.Contains("Moves/Tens: 2", screens[1]);
         Assert.Contains("Moves/Ones: 0", screens[1]);
+        foreach (string red in new[] { "315 885", "465 735", "615 735" }) {
+            Assert.Contains("piece " + red + ": brick1_0", screens[1]);
+        }
         Assert.Contains("Moves/Tens: 1", screens[2]);
         Assert.Contains("Moves/Ones: 9", screens[2]);
         Assert.Equal(19, LevelController.Current.level.moves);

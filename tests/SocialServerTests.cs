@@ -54,7 +54,9 @@ public class SocialServerTests : IDisposable {
         Tap(choose, "Server");
         UserSyncConfirmBox confirm = Await<UserSyncConfirmBox>();
         Assert.False(confirm.okButton.interactable);
+        confirm.input.ActivateInputField();
         confirm.input.text = "ok";
+        confirm.input.DeactivateInputField();
         Assert.True(confirm.okButton.interactable);
         Tap(confirm, "OK");
         Assert.Equal(fresh + 777, GameManager.Instance.User.Cash);
