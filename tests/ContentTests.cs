@@ -95,6 +95,7 @@ public class ContentTests {
         Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Task, 5));
         Transform ads = Object.FindObjectOfType<MapUITask>().transform.Find("Ads");
         Assert.True(ads.gameObject.activeSelf);
+        Assert.Equal("Fix up the sofa", ads.parent.Find("Items/T_GardenSofa/Name").GetComponent<UnityEngine.UI.Text>().text);
 
         Tap(ads, "Content");
         Shown<VideoAdsRewardBox>();
@@ -110,6 +111,7 @@ public class ContentTests {
     private static void StartBoxTutorial() {
         Launch();
         LevelStart start = OpenStartBox();
+        Assert.Equal("Level 1", start.levelTitle.GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(start.props, prop => prop.transform.Find("lockedView").gameObject.activeSelf));
         // A locked booster shows only its lock, an unlocked one its number or "+".
         foreach (Prop prop in start.props) {

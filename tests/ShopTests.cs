@@ -225,11 +225,12 @@ public class ShopTests {
         Assert.DoesNotContain(Object.FindObjectsOfType<MailItemInfo>(), item => item.mailId == mail.ID);
     }
 
-    // The top bar's gold plus opens the shop; its first pack's buy button is tapped.
+    // The top bar's gold plus opens the shop, which shows its first pack's name; the pack's buy button is tapped.
     private static void BuyFirstPack() {
         Tap(GameObject.Find("UserInfo"), "Gold");
         DiamondShopBox shop = Await<DiamondShopBox>();
         GamePlayer.RunFrames(1);
+        Assert.Equal("Handful of diamonds", shop.transform.Find("Scroll/Grid/Normal/shopItem0/Name").GetComponent<Text>().text);
         Tap(shop, "Scroll/Grid/Normal/shopItem0/Buy");
     }
 

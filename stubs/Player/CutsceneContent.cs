@@ -87,7 +87,9 @@ public static class CutsceneContent {
     // The mail tutorial: a dialog over the map and an arrow at the map's mail entry, finished by a tap on it.
     private static void Tutorial(GameObject go) {
         go.AddComponent<RectTransform>();
-        Child(go, global::Tutorial.DialogView, typeof(RectTransform), typeof(Text));
+        UITextLanguage dialog = Child(go, global::Tutorial.DialogView, typeof(RectTransform), typeof(Text)).AddComponent<UITextLanguage>();
+        dialog.checkStartKeys = new string[0];
+        dialog.langKey = "tutorial.mail";
         Child(go, global::Tutorial.ArrowImage, typeof(RectTransform), typeof(Image));
         Tutorial tutorial = go.AddComponent<Tutorial>();
         Set(tutorial, "_targetPath", string.Empty);

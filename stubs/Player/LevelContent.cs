@@ -77,7 +77,7 @@ public static class LevelContent {
         view.Hand = Child(go, "Hand", typeof(SpriteRenderer));
         view.SourceImge = Child(go, "Picture", typeof(Image));
         view.OverBox = Child(go, "OverBox");
-        view._continueText = Child(go, "Continue", typeof(Text)).GetComponent<Text>();
+        view._continueText = LangText<UITextLanguage>(go, "Continue", "TapContinue").GetComponent<Text>();
         view._debugCurrentMaxLv = Child(go, "MaxLevel", typeof(Text)).GetComponent<Text>();
     }
 
@@ -149,7 +149,7 @@ public static class LevelContent {
         Set(top, "requires", new[] { NewRequire(targets, "Require0").gameObject, NewRequire(targets, "Require1").gameObject, NewRequire(targets, "Require2").gameObject });
         top.CoinGraphic = Child(go, "Coin", typeof(SkeletonGraphic)).GetComponent<SkeletonGraphic>();
         top.CoinGO = top.CoinGraphic.transform;
-        top.LabelCoinCount = Child(go, "CoinCount", typeof(Text)).GetComponent<Text>();
+        top.LabelCoinCount = Child(top.CoinGraphic.gameObject, "CoinCount", typeof(Text)).GetComponent<Text>();
         top.progressIcon = Child(go, "ProgressIcon", typeof(SkeletonGraphic)).GetComponent<SkeletonGraphic>();
         return top;
     }
@@ -186,9 +186,10 @@ public static class LevelContent {
         return require;
     }
 
-    private static T LangText<T>(GameObject parent, string name) where T : UITextLanguage {
+    private static T LangText<T>(GameObject parent, string name, string langKey = null) where T : UITextLanguage {
         T text = Child(parent, name, typeof(Text)).AddComponent<T>();
         text.checkStartKeys = new string[0];
+        text.langKey = langKey;
         return text;
     }
 
@@ -202,7 +203,7 @@ public static class LevelContent {
     private static void Popups() {
         EngineLoop.DeclarePrefab("Popup/Startbox", box => {
             LevelStart start = box.AddComponent<LevelStart>();
-            start.levelTitle = LangText<UITextLanguage>(box, "LevelTitle");
+            start.levelTitle = LangText<UITextLanguage>(box, "LevelTitle", "level.title");
             start.bonusLevelTitle = LangText<UITextLanguage>(box, "BonusLevelTitle");
             start.buttonPlay = NewButton(box, "ButtonPlay", start.OnPlay);
             start.buttonRetry = NewButton(box, "ButtonRetry", start.OnPlay);
@@ -287,7 +288,11 @@ public static class LevelContent {
             reward.LabelCoinReward = Child(Child(box, "Coins", typeof(RectTransform)), "Label", typeof(Text)).GetComponent<Text>();
             reward.starAwardSpine1 = Child(box, "StarAward", typeof(SkeletonGraphic)).GetComponent<SkeletonGraphic>();
             reward.starAwardSpine2 = Child(box, "BonusAward", typeof(SkeletonGraphic)).GetComponent<SkeletonGraphic>();
-            reward.continueWord = Child(box, "Continue", typeof(Text)).GetComponent<Text>();
+            // The award skeletons' "reward_in" shows the coins won at its event.
+            SkeletonDataAsset award = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+            award.GetSkeletonData(false).Animations.Add(new Spine.Animation("reward_in", 1f, new Spine.Event(0.5f, new Spine.EventData("coins"))));
+            reward.starAwardSpine1.skeletonDataAsset = reward.starAwardSpine2.skeletonDataAsset = award;
+            reward.continueWord = LangText<UITextLanguage>(box, "Continue", "TapContinue").GetComponent<Text>();
             reward.starFlySpine = Child(box, "StarFly", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
             reward.starFlyCtlPoint1 = Child(box, "Ctl1").transform;
             reward.starFlyCtlPoint2 = Child(box, "Ctl2").transform;

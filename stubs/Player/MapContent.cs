@@ -109,7 +109,7 @@ public static class MapContent {
         GameObject template = Ui(Child(go, "Item"), typeof(Button));
         Image(template, "Icon");
         Text(template, "Star");
-        Label(template, "Name");
+        Label(template, "Name", "task.name.");
         Set(task, "_itemsHolder", Child(go, "Items", typeof(RectTransform)).transform);
         Set(task, "_itemTemplate", template);
         GameObject ads = Ui(Child(go, "Ads"), typeof(Button));
@@ -160,7 +160,7 @@ public static class MapContent {
         social.visitorGroup = visitors.AddComponent<CanvasGroupFade>();
         social.visitorGroup.canvasGroup = visitors.GetComponent<CanvasGroup>();
         social.visitorTotal = Text(visitors, "Total");
-        social.visitorNew = Text(visitors, "New");
+        social.visitorNew = Text(Child(visitors, "New", typeof(RectTransform)), "Num");
         return social;
     }
 
@@ -218,11 +218,13 @@ public static class MapContent {
         Set(choice, "_selected", Child(item, "Selected", typeof(RectTransform)));
         panel.items = new List<SkinChoiceItem> { choice };
         Set(panel, "_selected", Child(go, "Selected", typeof(RectTransform)).transform);
-        Set(panel, "_owned", Child(go, "Owned", typeof(RectTransform)));
-        Set(panel, "_nameOwned", Label(go, "NameOwned"));
-        Set(panel, "_unowned", Child(go, "Unowned", typeof(RectTransform)));
-        Set(panel, "_nameUnowned", Label(go, "NameUnowned"));
-        Set(panel, "_coinNum", Text(go, "CoinNum"));
+        GameObject owned = Child(go, "Owned", typeof(RectTransform));
+        GameObject unowned = Child(go, "Unowned", typeof(RectTransform));
+        Set(panel, "_owned", owned);
+        Set(panel, "_nameOwned", Label(owned, "NameOwned", "skin.name."));
+        Set(panel, "_unowned", unowned);
+        Set(panel, "_nameUnowned", Label(unowned, "NameUnowned", "skin.name."));
+        Set(panel, "_coinNum", Text(unowned, "CoinNum"));
     }
 
     // The visit mode's bar: the visited player's name and head, the found-skin view, add-friend and back.
@@ -233,6 +235,7 @@ public static class MapContent {
         visit.userName = Text(go, "UserName");
         visit.userIcon = HeadIcon(go);
         GameObject unlock = Child(go, "Unlock", typeof(RectTransform), typeof(UIElementEffect));
+        unlock.SetActive(false);
         visit.unlockView = unlock.GetComponent<UIElementEffect>();
         visit.unlockIcon = Image(unlock, "Icon");
         visit.unlockDes = Label(unlock, "Des");
@@ -380,6 +383,7 @@ public static class MapContent {
     }
 
     private static void SpeechBubble(GameObject go) {
+        go.SetActive(false);
         go.AddComponent<RectTransform>();
         SpeechBubble bubble = go.AddComponent<SpeechBubble>();
         bubble.content = Child(go, "Content", typeof(RectTransform));
@@ -465,7 +469,7 @@ public static class MapContent {
         box.inputContent = Child(go, "Content", typeof(RectTransform));
         box.startHolder = Child(go, "Start", typeof(RectTransform)).transform;
         box.endHolder = Child(go, "End", typeof(RectTransform)).transform;
-        box.titleText = Label(box.inputContent, "Title");
+        box.titleText = Label(box.inputContent, "Title", "inputName.title.");
         box.input = Ui(Child(box.inputContent, "Input"), typeof(InputField)).GetComponent<InputField>();
         Button(box.inputContent, "OK", box.OnClick);
         box.closeButton = Button(box.inputContent, "Close", box.OnClose).gameObject;
@@ -501,9 +505,10 @@ public static class MapContent {
         return Ui(Child(parent, name), typeof(Image)).GetComponent<Image>();
     }
 
-    private static UITextLanguage Label(GameObject parent, string name) {
+    private static UITextLanguage Label(GameObject parent, string name, string langKey = null) {
         UITextLanguage label = Ui(Child(parent, name), typeof(Text)).AddComponent<UITextLanguage>();
         label.checkStartKeys = new string[0];
+        label.langKey = langKey;
         return label;
     }
 

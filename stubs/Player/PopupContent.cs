@@ -118,7 +118,7 @@ public static class PopupContent {
         item.bestValueIcon = Child(tile, "BestValue");
         item.icon = Part<Image>(tile, "Icon");
         item.num = Part<Text>(tile, "Num");
-        item.name = Label(tile, "Name");
+        item.name = Label(tile, "Name", "iap.name.");
         item.price = Part<Text>(Button(tile, "Buy", item.OnBuy).gameObject, "Price");
         return item;
     }
@@ -127,7 +127,7 @@ public static class PopupContent {
         PurchasePromptBox box = Box<PurchasePromptBox>(go);
         box.succView = Child(go, "Succ");
         box.succIcon = Part<Image>(box.succView, "Icon");
-        box.succName = Label(box.succView, "Name");
+        box.succName = Label(box.succView, "Name", "iap.name.");
         box.succButton = Button(box.succView, "Continue", box.OnContinue);
         box.flyProp = FlyProp(Child(box.succView, "FlyDiamonds", typeof(RectTransform)), SysteItemType.Diamond);
         box.infoGold = Child(box.succView, "Gold");
@@ -138,14 +138,14 @@ public static class PopupContent {
         Part<Image>(box.infoItem, "Icon");
         Part<Text>(box.infoItem, "Num");
         box.failedView = Child(go, "Failed");
-        box.failedTitle = Label(box.failedView, "Title");
-        box.failedDes = Label(box.failedView, "Des");
-        box.failedButton = Label(Button(box.failedView, "Button", box.OnContinue).gameObject, "Text");
+        box.failedTitle = Label(box.failedView, "Title", "purchase.title.");
+        box.failedDes = Label(box.failedView, "Des", "purchase.des.");
+        box.failedButton = Label(Button(box.failedView, "Button", box.OnContinue).gameObject, "Text", "purchase.button.");
     }
 
     private static void CoinScaleGiftBox(GameObject go) {
         CoinSaleGiftBoxPop box = Box<CoinSaleGiftBoxPop>(go);
-        box.Title = Label(go, "Title");
+        box.Title = Label(go, "Title", "iap.name.");
         box.GiftBg = new GameObject[5];
         for (int i = 0; i < box.GiftBg.Length; i++) {
             box.GiftBg[i] = Child(go, "GiftBg" + i);
@@ -245,8 +245,8 @@ public static class PopupContent {
         SendMessageBox box = Box<SendMessageBox>(go);
         box.testCount = 0;
         box.layoutItemWidth = box.layoutItemHeight = 200;
-        box.titleSend = Part<Text>(go, "TitleSend");
-        box.titleAsk = Part<Text>(go, "TitleAsk");
+        box.titleSend = Label(go, "TitleSend", "sendLife.title").GetComponent<Text>();
+        box.titleAsk = Label(go, "TitleAsk", "askLife.title").GetComponent<Text>();
         box.selectAllView = Child(Button(go, "SelectAll", box.OnSelectAllChanged).gameObject, "Check");
         box.itemHolder = Part<RectTransform>(go, "Items");
         GameObject itemObject = Child(box.itemHolder.gameObject, "Friend", typeof(RectTransform), typeof(Image), typeof(Button));
@@ -413,9 +413,10 @@ public static class PopupContent {
         return button;
     }
 
-    private static UITextLanguage Label(GameObject parent, string name) {
+    private static UITextLanguage Label(GameObject parent, string name, string langKey = null) {
         UITextLanguage label = Child(parent, name, typeof(RectTransform), typeof(Text), typeof(UITextLanguage)).GetComponent<UITextLanguage>();
         label.checkStartKeys = new string[0];
+        label.langKey = langKey;
         return label;
     }
 
