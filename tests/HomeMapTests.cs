@@ -41,6 +41,20 @@ public class HomeMapTests {
     }
 
     [Fact]
+    public void AddStarBox_ClosingOnTheMapShowsNoSkip() {
+        GamePlayer.Run(CloseAddStarBox);
+    }
+
+    private static void CloseAddStarBox() {
+        GamePlayer.Launch();
+        TapTask("T_GardenSofa");
+        GamePlayer.Tap(GamePlayer.Shown<AddStarBox>(), "Close");
+        Assert.True(GamePlayer.RunUntil(() => Object.FindObjectOfType<AddStarBox>() == null, 5));
+        Assert.False(SkipButton.Current.IsShow);
+        Assert.False(BlackBar.Current.IsShow);
+    }
+
+    [Fact]
     public void Task_BuildAndSpentStarsKeptAcrossRestart() {
         string dataPath = GamePlayer.NewDataPath();
         GamePlayer.Run(StartBuildAndSave, dataPath);
