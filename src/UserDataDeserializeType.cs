@@ -1,11 +1,12 @@
 /// <summary>
-/// Where a user JSON being read comes from: Local is the device save, ServerOverride a cloud save
-/// that replaces the local data, Save and Normal the other partial reads.
+/// Where a user JSON being read comes from: Local is the device save, also named Normal (the
+/// parts only the device keeps, such as the sale gift's state, check Normal), ServerOverride a
+/// cloud save that replaces the local data, Save the other partial reads.
 /// </summary>
 public enum UserDataDeserializeType
 {
     Normal,
-    Local,
+    Local = Normal,
     Save,
     ServerOverride
 }

@@ -107,6 +107,32 @@ public class ShopTests {
     }
 
     [Fact]
+    public void SaleGift_RestartKeepsItsTimeRunning() {
+        string path = GamePlayer.NewDataPath();
+        GamePlayer.Run(PlayDaysAndLevels, path);
+        GamePlayer.Run(SeeSaleGiftAndLeave, path);
+        System.Threading.Thread.Sleep(1000);
+        GamePlayer.Run(RestartDuringSaleGift, path);
+    }
+
+    // The app goes to the background, which saves the user.
+    private static void SeeSaleGiftAndLeave() {
+        SeeSaleGift();
+        EngineLoop.Pause(true);
+    }
+
+    // The gift started before the restart runs on, and no gift starts anew.
+    private static void RestartDuringSaleGift() {
+        long restarted = QuabeRex.Utils.TimeUtil.GetUTCTimestamp();
+        Launch();
+        GamePlayer.RunFrames(30);
+        Assert.Equal(0, DiamondShopBox.CurrentGift.Grade);
+        Assert.True(DiamondShopBox.lastGiftTime < restarted);
+        Assert.InRange(DiamondShopBox.GetLeftTime(DiamondShopBox.CurrentGift.iapKey), 1, DiamondShopBox.CurrentGift.DurationTime - 1);
+        Assert.Null(Object.FindObjectOfType<CoinSaleGiftBoxPop>());
+    }
+
+    [Fact]
     public void RefillLives_HeartPlusOpensLivesBoxAndBuyPaysDiamonds_FillsLives() {
         GamePlayer.Run(RefillLives);
     }
