@@ -407,6 +407,7 @@ public class GameServerHelper : MonoBehaviour
             user.UpdateFriendModels(jsons);
             user.getFriendListLastAccectTime = res.GetString("lastUpdateTime", string.Empty);
             user.RefreshNextTimeResetGetFriendListTime();
+            GetUserGiftRecord();
 
 
             int fbFriendCount = GameManager.Instance.User.GetFBFriendCount();

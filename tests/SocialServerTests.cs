@@ -91,6 +91,29 @@ public class SocialServerTests : IDisposable {
         Assert.True(GamePlayer.RunUntil(() => friend.GiftSended));
     }
 
+    [Fact]
+    public void Gift_LifeSentTodayNotOfferedAgainAfterRestart() {
+        As("device-a");
+        GamePlayer.Run(EarnCashAndSync);
+        As("device-b", "device-a");
+        GamePlayer.Run(VisitAndAskFriendship);
+        As("device-a", "device-b");
+        string path = GamePlayer.NewDataPath();
+        GamePlayer.Run(AcceptFriendAndSendLife, path);
+        GamePlayer.Run(RestartAfterSendingLife, path);
+    }
+
+    // The server's record of today's gifts marks the friend, and the send box offers no one.
+    private static void RestartAfterSendingLife() {
+        Launch();
+        UserModel user = GameManager.Instance.User;
+        Assert.True(GamePlayer.RunUntil(() => user.GetFriendModel(Peer) != null && user.GetFriendModel(Peer).GiftSended, 10));
+        Tap(OpenLivesBox(), "Full/Send");
+        SendMessageBox box = Await<SendMessageBox>();
+        GamePlayer.RunFrames(1);
+        Assert.Empty(box.endlessItemsVisible);
+    }
+
     // The top bar's heart opens the lives box.
     private static EnergyBox OpenLivesBox() {
         Tap(GameObject.Find("UserInfo"), "Heart");
