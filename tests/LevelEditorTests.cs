@@ -148,6 +148,27 @@ public class LevelEditorTests {
         Assert.Equal(ElementColor.Blue, SavedCell(2, 3).element.color);
     }
 
+    [Fact]
+    public void Back_UnsavedPaintLeavesLevelWhole_ReopenedFromMapAndSaved() {
+        GamePlayer.Run(BackAndReopen);
+    }
+
+    // The cheat panel's button on the map reopens the level that was open.
+    private static void BackAndReopen() {
+        LevelEditorController editor = OpenEditor(1);
+        Tap("Palette/Jelly_Purple");
+        TapCell(editor, 2, 3);
+        Tap("Toolbar/Back");
+        Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current == null && GameManager.Instance.IsActiveMapScene(), 20));
+        GameManager.Instance.GotoLevelEditorScene(0);
+        Assert.True(GamePlayer.RunUntil(() => LevelEditorController.current != null, 20));
+        GamePlayer.RunFrames(2);
+        Assert.Equal(ElementColor.Blue, CellColor(LevelEditorController.current, 2, 3));
+        Tap("Toolbar/Save");
+        GamePlayer.RunFrames(2);
+        Assert.Equal(ElementColor.Blue, SavedCell(2, 3).element.color);
+    }
+
     // From the map, as the cheat panel's button does once cheats are granted; the editor opens the level of the game's config.
     private static LevelEditorController OpenEditor(int level) {
         GamePlayer.Launch();

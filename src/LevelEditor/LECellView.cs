@@ -107,7 +107,8 @@ namespace LevelEditor {
         }
 
         /// <summary>
-        /// The property leaves the cell data at once; its object goes at the end of the frame.
+        /// The property leaves the cell's own copy of its data at once, so the level's data keeps it
+        /// until the cell is serialized; its object goes at the end of the frame.
         /// </summary>
         public void RemoveProperty(Type type) {
             LECellProperty property;
@@ -118,6 +119,7 @@ namespace LevelEditor {
             _properties.Remove(type);
             property.OnRemoveFromCell();
             if (_model != null && _model.data != null) {
+                _model.data = MTJSON.Deserialize(_model.data.ToString(), false);
                 property.RemoveSelfFromCellData(_model.data);
             }
             Destroy(property.gameObject);
