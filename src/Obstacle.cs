@@ -105,9 +105,8 @@ public class Obstacle : ItemView
             if (go != null)
             {
                 go.transform.position = transform.position;
-                // The Pretzel copy is placed and scaled but not sent to ItemFlyToTarget, unlike
-                // the Bubble copy.
                 go.transform.localScale = new Vector3(0.9f, 0.9f, 1);
+                EffectController.Current.ItemFlyToTarget(go, index, EffectController.Current.uiEffectsHolder, 0.4f);
                 return true;
             }
         }

@@ -57,19 +57,21 @@ public class PlayLevelTests {
     }
 
     [Fact]
-    public void PlayLevel_PretzelLevelWonByBreakingItsPretzels() {
+    public void PlayLevel_PretzelLevelWonByBreakingItsPretzels_TopBarCountsThem() {
         GamePlayer.Run(PlayPretzelLevel);
     }
 
-    // Level 2 asks for its four pretzels; its tutorial is passed, so that it doesn't hold the board.
+    // Level 2 asks for its four pretzels; its tutorial is passed, so that it doesn't hold the board. Each broken pretzel flies to the top bar's count.
     private static void PlayPretzelLevel() {
         LevelController controller = EnterLevel(2, 2, new[] { 1, 2, 3 });
         Assert.Equal(4, controller.level.targets[0].GetRemainNum());
+        Text count = LevelTopBar.Current.GetRequireObj(0).GetComponent<Require>().numText;
         while (controller.PlayStep == LevelPlayStep.Playing) {
             PlayHint();
         }
         Assert.True(controller.level.isComplete);
         Assert.Equal(GameResult.Pass, GameManager.Instance.GameResult);
+        Assert.True(GamePlayer.RunUntil(() => count.text == "0", 5));
     }
 
     [Fact]
