@@ -125,7 +125,17 @@ public class CutsceneTests {
         Assert.True(BlackBar.Current.IsShow);
         Assert.True(SkipButton.Current.IsShow);
 
-        EventSystem.Tap(SkipButton.Current.gameObject);
+        // The letter that the skip shows logs no exception in the frames after.
+        System.IO.TextWriter console = System.Console.Error;
+        System.IO.StringWriter logged = new System.IO.StringWriter();
+        System.Console.SetError(logged);
+        try {
+            EventSystem.Tap(SkipButton.Current.gameObject);
+            GamePlayer.RunFrames(30);
+        } finally {
+            System.Console.SetError(console);
+        }
+        Assert.DoesNotContain("Exception", logged.ToString());
         Assert.True(finished);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
         Assert.False(BlackBar.Current.IsShow);

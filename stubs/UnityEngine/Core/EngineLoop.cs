@@ -59,6 +59,8 @@ namespace UnityEngine
             Action action;
             while (_posted.TryDequeue(out action))
                 Guard(action);
+            // What the host's input destroyed between frames is gone before the next frame, as at the end of the frame it came in.
+            RunDestroys();
             Time.Advance();
             SceneManager.ProcessPending(false);
             MonoBehaviour[] scripts = _behaviours.ToArray();
