@@ -54,11 +54,13 @@ public class AdsAndNoticesTests {
 
     // The top bar's heart opens the lives box. Ads show online, to players the game server marks as not paying
     // (a new save is marked paying until the server answers), once the unlock time is past (VideoAdsConfig's
-    // unlockDays: 0 from the install). It is put a second ahead, so that the first look, however long the start
-    // took, comes before it.
+    // unlockDays: 0 from the install). It is put a second ahead as a second begins, so that the first look, however
+    // long the start took, comes before it.
     private static GameObject OpenLivesBoxAdsButton() {
         Assert.True(GamePlayer.RunUntil(() => NetworkStatus.Instance.IsConnectivity));
         GameManager.Instance.User.adsPaid = false;
+        long second = QuabeRex.Utils.TimeUtil.GetUTCTimestamp();
+        Assert.True(GamePlayer.RunUntil(() => QuabeRex.Utils.TimeUtil.GetUTCTimestamp() > second, 5));
         GameManager.Instance.User.videoAdsModel._nextUnlockTimeGlobal = (int)QuabeRex.Utils.TimeUtil.GetUTCTimestamp() + 1;
         Tap(GameObject.Find("UserInfo"), "Heart");
         EnergyBox box = Await<EnergyBox>();
