@@ -174,7 +174,7 @@ public class HomeMapTests {
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
 
         TapMapUI("ButtonPlayBonus");
-        GamePlayer.Shown<LevelStart>();
+        Assert.Equal("Bonus Level", GamePlayer.Shown<LevelStart>().bonusLevelTitle.GetComponent<UnityEngine.UI.Text>().text);
         Assert.Null(Object.FindObjectOfType<GameBonusBox>());
     }
 

@@ -79,6 +79,7 @@ public static class LevelContent {
         view.OverBox = Child(go, "OverBox");
         view._continueText = LangText<UITextLanguage>(go, "Continue", "TapContinue").GetComponent<Text>();
         view._debugCurrentMaxLv = Child(go, "MaxLevel", typeof(Text)).GetComponent<Text>();
+        view._debugCurrentMaxLv.gameObject.SetActive(false);
     }
 
     // An element's score: the number and the three strengths of its glow.
@@ -204,7 +205,7 @@ public static class LevelContent {
         EngineLoop.DeclarePrefab("Popup/Startbox", box => {
             LevelStart start = box.AddComponent<LevelStart>();
             start.levelTitle = LangText<UITextLanguage>(box, "LevelTitle", "level.title");
-            start.bonusLevelTitle = LangText<UITextLanguage>(box, "BonusLevelTitle");
+            start.bonusLevelTitle = LangText<UITextLanguage>(box, "BonusLevelTitle", "level.bonusTitle");
             start.buttonPlay = NewButton(box, "ButtonPlay", start.OnPlay);
             start.buttonRetry = NewButton(box, "ButtonRetry", start.OnPlay);
             NewButton(box, "Close", start.OnClose);
