@@ -35,13 +35,14 @@ public class CutsceneTests {
         Assert.Equal("Mail_GardenDone", started[started.Count - 1]);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
 
-        // The mail's cutscene then shows the mail tutorial and waits until it is tapped away.
+        // The mail's cutscene then shows the mail tutorial and waits until the mailbox it points at is tapped.
         Assert.True(GamePlayer.RunUntil(() => TutorialManager.Current.Tutorial != null, 10));
         Assert.Equal("1.Mail", TutorialManager.Current.Tutorial.name);
         GamePlayer.RunFrames(30);
         Assert.True(CutsceneManager.Current.Has("Mail_GardenDone"));
-        EventSystem.Tap(TutorialManager.Current.Tutorial.gameObject);
+        EventSystem.Tap(GameObject.Find("MapButtonEntry/MailBox/Content"));
         Assert.Null(TutorialManager.Current.Tutorial);
+        GamePlayer.Shown<MailBoxUI>();
         Assert.True(user.IsCompletedTutorialId(1));
         Assert.True(GamePlayer.RunUntil(() => !CutsceneManager.Current.Has("Mail_GardenDone"), 5));
     }
@@ -139,6 +140,26 @@ public class CutsceneTests {
         Assert.True(finished);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
         Assert.False(BlackBar.Current.IsShow);
+        Assert.False(SkipButton.Current.IsShow);
+    }
+
+    [Fact]
+    public void SkipButton_WhileLetterShowsClosesTheLetter() {
+        GamePlayer.Run(SkipLetter);
+    }
+
+    private static void SkipLetter() {
+        GamePlayer.Launch();
+        Cutscene story = CutsceneManager.Current.Play("Story", CutsceneStartType.Event, true);
+        bool finished = false;
+        story.CutsceneFinished += (sender, e) => finished = true;
+        Assert.True(GamePlayer.RunUntil(() => Letter.Current.transform.Find("Nodes").gameObject.activeSelf, 90));
+        Assert.True(SkipButton.Current.IsShow);
+
+        EventSystem.Tap(SkipButton.Current.gameObject);
+        GamePlayer.RunFrames(1);
+        Assert.True(finished);
+        Assert.Null(Letter.Current);
         Assert.False(SkipButton.Current.IsShow);
     }
 

@@ -184,11 +184,7 @@ public class HomeMapTests {
     }
 
     private static void ChangeSkinPayingCoins() {
-        GamePlayer.Launch();
-        UserModel user = GameManager.Instance.User;
-        user.StarInfo.AddStar(1, TrackGotSource.PassLevel);
-        TapTask("T_GardenSofa");
-        FinishBuild("T_GardenSofa");
+        UserModel user = LaunchWithSofaBuilt();
         SkinItem paid = SkinConfig.Current.GetItem("Sofa", 1);
         user.AddCash(paid.coinCost, TrackGotSource.IAP);
         int cash = user.Cash;
@@ -209,6 +205,31 @@ public class HomeMapTests {
         Assert.Equal(paid.index, status.CurrSkin);
         Assert.Equal(paid.index, MapManager.Current.Environments["Sofa"].CurrentSkinIndex);
         Assert.False(panel.IsShow);
+    }
+
+    [Fact]
+    public void Visit_FoundSkinTappedOnItsIndicatorIsUnlocked() {
+        GamePlayer.Run(FindSkinOnVisit);
+    }
+
+    // A local visit (UserModel.GenerateVisit) dresses the sofa at random in a visit skin that the user lacks: seed 1 picks it.
+    private static void FindSkinOnVisit() {
+        UserModel user = LaunchWithSofaBuilt();
+        SkinItem found = SkinConfig.Current.GetItem("Sofa", 3);
+        Assert.True(found.unlockByVisit);
+        Assert.True(user.IsLockSkin("Sofa", found.index));
+
+        UnityEngine.Random.InitState(1);
+        HopEnvController.Current.StartVisit(string.Empty);
+        Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 10));
+        GamePlayer.RunFrames(30);
+        MapIndicatorObject indicator = Object.FindObjectOfType<MapIndicatorObject>();
+        Assert.True(MapManager.Current.User.IsNoticeSkin("Sofa"));
+        Assert.True(indicator.transform.Find("Content/" + MapIndicatorObject.NoticeView).gameObject.activeSelf);
+        EventSystem.Tap(indicator.gameObject);
+
+        Assert.False(user.IsLockSkin("Sofa", found.index));
+        Assert.Equal("New look found: " + found.Name, HopEnvController.Current.uiRoot.GetComponentInChildren<MapUIVisit>().unlockDes.GetComponent<Text>().text);
     }
 
     [Fact]
@@ -351,6 +372,16 @@ public class HomeMapTests {
         MapBuildingInfoObject building = System.Array.Find(Object.FindObjectsOfType<MapBuildingInfoObject>(), b => b.id == taskId);
         EventSystem.Tap(building.gameObject);
         GamePlayer.RunFrames(2);
+    }
+
+    // The sofa's task is paid with a star and built, so that its skins can change.
+    private static UserModel LaunchWithSofaBuilt() {
+        GamePlayer.Launch();
+        UserModel user = GameManager.Instance.User;
+        user.StarInfo.AddStar(1, TrackGotSource.PassLevel);
+        TapTask("T_GardenSofa");
+        FinishBuild("T_GardenSofa");
+        return user;
     }
 
     // The build time runs out; tapping the building on the map finishes the task.

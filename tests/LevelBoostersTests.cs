@@ -41,6 +41,29 @@ public class LevelBoostersTests {
     }
 
     [Fact]
+    public void StartBooster_SquarePropPlacesCrossBombThatBlastsAroundItForOneMove() {
+        GamePlayer.Run(SquareBooster);
+    }
+
+    // LevelController.UseStartProps places the square start prop as bomb subtype 6; swapped, it blasts the 5x5 around it (ElimSquareNoColorCmd, power 2).
+    private static void SquareBooster() {
+        PlayLevelTests.EnterLevel(1, 0, null, 1);
+        LevelController.Current.level.targets[0].AddNumReq(1000);
+        Assert.True(GamePlayer.RunUntil(() => Bombs().Count == 1 && LevelController.Current.IsOperatable(), 20));
+        Assert.Equal(new List<int> { (int)BombType.Cross }, Bombs());
+        CellModel bomb = Cells().Find(cell => cell.HasElement() && cell.element.type == ElementType.Bomb);
+        Assert.Equal("bomb_cross", LevelController.Current.currGridView.GetElement(bomb.element).anim.Skeleton.SkinName);
+        GridModel grid = LevelController.Current.level.currentGrid;
+        CellModel next = grid.GetActiveCellAt(bomb.row, bomb.col + 1) ?? grid.GetActiveCellAt(bomb.row, bomb.col - 1);
+        List<ElementModel> around = Cells().FindAll(cell => cell.HasElement() && System.Math.Abs(cell.row - next.row) <= 1 && System.Math.Abs(cell.col - next.col) <= 1).ConvertAll(cell => cell.element);
+        int moves = LevelController.Current.level.moves;
+        PlayLevelTests.Drag(bomb, next);
+        Assert.True(GamePlayer.RunUntil(() => LevelController.Current.IsOperatable(), 20));
+        Assert.DoesNotContain(Cells(), cell => around.Contains(cell.element));
+        Assert.Equal(moves - 1, LevelController.Current.level.moves);
+    }
+
+    [Fact]
     public void Booster_ColourBombSwappedClearsEveryPieceOfTheOtherColour() {
         GamePlayer.Run(ColourBomb);
     }

@@ -3,7 +3,8 @@ using System;
 namespace CinemaDirector
 {
     /// <summary>
-    /// Shows a piece of UI from a cutscene and holds the cutscene until the UI hides.
+    /// Shows a piece of UI from a cutscene and holds the cutscene until the UI hides. Ended
+    /// otherwise (a skip), it hides the UI that still shows.
     /// </summary>
     public abstract class UIEvent<T> : CinemaGlobalSpringEvent where T : ContentUIBase<T>
     {
@@ -15,6 +16,10 @@ namespace CinemaDirector
         protected override void OnEnd()
         {
             ContentUIBase<T>.Current.Hided -= OnHided;
+            if (ContentUIBase<T>.Current.gameObject.activeSelf)
+            {
+                ContentUIBase<T>.Current.Hide();
+            }
         }
 
         protected override void OnReverse()

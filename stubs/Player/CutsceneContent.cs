@@ -84,7 +84,7 @@ public static class CutsceneContent {
         Item<TutorialEvent>(go, "Tutorial", 0.5f).tutorialID = "1.Mail";
     }
 
-    // The mail tutorial: a dialog over the map and an arrow at the map's mail entry, finished by a tap on it.
+    // The mail tutorial: a dialog over the map and an arrow at the map's mail entry, finished by a tap on the entry's button.
     private static void Tutorial(GameObject go) {
         go.AddComponent<RectTransform>();
         UITextLanguage dialog = Child(go, global::Tutorial.DialogView, typeof(RectTransform), typeof(Text)).AddComponent<UITextLanguage>();
@@ -94,7 +94,7 @@ public static class CutsceneContent {
         Tutorial tutorial = go.AddComponent<Tutorial>();
         Set(tutorial, "_targetPath", string.Empty);
         Set(tutorial, "_unvisibleTargetPaths", new string[0]);
-        Set(tutorial, "_clickTargetPath", string.Empty);
+        Set(tutorial, "_clickTargetPath", "MapButtonEntry/MailBox/Content");
         Set(tutorial, "_arrowPostionObjPath", "MapButtonEntry/MailBox");
     }
 

@@ -238,7 +238,7 @@ public static class MapContent {
         unlock.SetActive(false);
         visit.unlockView = unlock.GetComponent<UIElementEffect>();
         visit.unlockIcon = Image(unlock, "Icon");
-        visit.unlockDes = Label(unlock, "Des");
+        visit.unlockDes = Label(unlock, "Des", "skin.found");
         visit.addFriendButton = Button(go, "AddFriend", visit.OnAddClick).gameObject;
         Button(go, "Back", visit.OnBackClick);
     }
@@ -310,7 +310,7 @@ public static class MapContent {
     // The Garden area: the objects ObjectConfig names with their skins, the skin indicator, the wishing
     // tree, the task buildings TaskConfig names and the characters' idle point.
     private static void Garden(GameObject go) {
-        EnviromentObject(go, "Sofa", "-1", "0", "1", "2");
+        EnviromentObject(go, "Sofa", "-1", "0", "1", "2", "3");
         EnviromentObject(go, "Lamp", "-1", "0");
         GameObject indicator = Child(Child(go, "Indicators"), "Sofa", typeof(MapCameraViewPoint));
         GameObject editor = Child(indicator, MapIndicatorObject.EditorView);

@@ -206,7 +206,7 @@ public static class PopupContent {
         box.animationContainer = Part<RectTransform>(go, "BoxContainer");
         box.unlockView = Part<UIElementEffect>(go, "Unlock");
         box.unlockIcon = Part<Image>(box.unlockView.gameObject, "Icon");
-        box.unlockDes = Label(box.unlockView.gameObject, "Des");
+        box.unlockDes = Label(box.unlockView.gameObject, "Des", "skin.found");
     }
 
     private static void MailBox(GameObject go) {
