@@ -229,7 +229,10 @@ public class HomeMapTests {
         EventSystem.Tap(indicator.gameObject);
 
         Assert.False(user.IsLockSkin("Sofa", found.index));
-        Assert.Equal("New look found: " + found.Name, HopEnvController.Current.uiRoot.GetComponentInChildren<MapUIVisit>().unlockDes.GetComponent<Text>().text);
+        GamePlayer.RunFrames(1);
+        UITextLanguage des = HopEnvController.Current.uiRoot.GetComponentInChildren<MapUIVisit>().unlockDes;
+        Assert.True(des.gameObject.activeInHierarchy);
+        Assert.Equal("New look found: " + found.Name, des.GetComponent<Text>().text);
     }
 
     [Fact]

@@ -227,7 +227,7 @@ public static class MapContent {
         Set(panel, "_coinNum", Text(unowned, "CoinNum"));
     }
 
-    // The visit mode's bar: the visited player's name and head, the found-skin view, add-friend and back.
+    // The visit mode's bar: the visited player's name and head, the found-skin view (hidden as it wakes, shown for 3 s), add-friend and back.
     private static void MapUIVisit(GameObject ui) {
         GameObject go = Child(ui, "MapUIVisit", typeof(RectTransform));
         MapUIVisit visit = go.AddComponent<MapUIVisit>();
@@ -235,8 +235,11 @@ public static class MapContent {
         visit.userName = Text(go, "UserName");
         visit.userIcon = HeadIcon(go);
         GameObject unlock = Child(go, "Unlock", typeof(RectTransform), typeof(UIElementEffect));
-        unlock.SetActive(false);
         visit.unlockView = unlock.GetComponent<UIElementEffect>();
+        visit.unlockView.activeChange = true;
+        visit.unlockView.showAction = unlock.AddComponent<UIElementEffectStableAction>();
+        visit.unlockView.hideAction = unlock.AddComponent<UIElementEffectStableAction>();
+        visit.unlockView.autoHideTimeLength = 3;
         visit.unlockIcon = Image(unlock, "Icon");
         visit.unlockDes = Label(unlock, "Des", "skin.found");
         visit.addFriendButton = Button(go, "AddFriend", visit.OnAddClick).gameObject;
