@@ -15,10 +15,11 @@ namespace CinemaDirector
 
         protected override void OnEnd()
         {
-            ContentUIBase<T>.Current.Hided -= OnHided;
-            if (ContentUIBase<T>.Current.gameObject.activeSelf)
+            T ui = ContentUIBase<T>.Current;
+            ui.Hided -= OnHided;
+            if (ui.gameObject.activeSelf)
             {
-                ContentUIBase<T>.Current.Hide();
+                ui.Hide();
             }
         }
 
