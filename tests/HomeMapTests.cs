@@ -212,14 +212,14 @@ public class HomeMapTests {
         GamePlayer.Run(FindSkinOnVisit);
     }
 
-    // A local visit (UserModel.GenerateVisit) dresses the sofa at random in a visit skin that the user lacks: seed 1 picks it.
+    // A local visit (UserModel.GenerateVisit) dresses the sofa in the visit skin that the user lacks, as the fake skin key names it, and marks it.
     private static void FindSkinOnVisit() {
         UserModel user = LaunchWithSofaBuilt();
         SkinItem found = SkinConfig.Current.GetItem("Sofa", 3);
         Assert.True(found.unlockByVisit);
         Assert.True(user.IsLockSkin("Sofa", found.index));
 
-        UnityEngine.Random.InitState(1);
+        HopEnvController.Current.SetFakeSkinKey(found.id + "_" + found.index);
         HopEnvController.Current.StartVisit(string.Empty);
         Assert.True(GamePlayer.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Visit, 10));
         GamePlayer.RunFrames(30);
