@@ -47,6 +47,10 @@ public abstract class AdsButtonColdDown : AdsButton
         {
             // Blocks a second tap until the next state change re-enables the button.
             _button.interactable = false;
+            if (_state == State.Normal)
+            {
+                _state = State.None;
+            }
         }
     }
 
