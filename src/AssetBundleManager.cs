@@ -306,6 +306,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 			}
 			File.Copy(GetUpdateFile(ASSETS_JSON_FILE_NAME), GetCurrentAssetFile(ASSETS_JSON_FILE_NAME), true);
 			Directory.Delete(GetUpdateFile(null), true);
+			_updatesPath = null;
 			_updates = null;
 		}
 
@@ -566,8 +567,12 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 				if (totalCount < _dlUpdates.Count) {
 					for (int i = 0, l = loaders.Length; i < l; ++i) {
 						if (loaders[i] == null) {
-							while (nextUpdateIdx < _dlUpdates.Count) {
+							int tries = 0;
+							while (nextUpdateIdx < _dlUpdates.Count && tries++ < _dlUpdates.Count) {
 								UpdateInfo updateInfo = _dlUpdates[nextUpdateIdx];
+								if (updateInfo != null && IsUpdateLoading(updates, loaders, nextUpdateIdx)) {
+									updateInfo = null;
+								}
 								if (updateInfo != null) {
 									updates[i] = nextUpdateIdx;
 									loaders[i] = new WWW(serverAssetsUrl + updateInfo.dlName);
@@ -591,6 +596,15 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 			}
 			yield return null;
 		}
+	}
+
+	private static bool IsUpdateLoading(int[] updates, WWW[] loaders, int idx) {
+		for (int j = 0, n = loaders.Length; j < n; ++j) {
+			if (loaders[j] != null && updates[j] == idx) {
+				return true;
+			}
+		}
+		return false;
 	}
 
 	IEnumerator LoadServerJsonFile(string url, Action<MTJSONObject> onLoaded, bool disableCache = true) {
