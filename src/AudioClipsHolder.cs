@@ -15,8 +15,7 @@ public class AudioClipsHolder : MonoBehaviour
 
     void Start()
     {
-        // The pool is built in Start, so calling TryGetAudioClip before Start runs finds a null
-        // pool.
+        // The pool is built in Start, or by TryGetAudioClip if it is called before Start runs.
         this.audioPool = new Dictionary<string, AudioClip>();
 
         for (int i = 0; i < this.soundList.Count; i++)
@@ -37,6 +36,11 @@ public class AudioClipsHolder : MonoBehaviour
     public AudioClip TryGetAudioClip(string name)
     {
         AudioClip resultClip;
+        if (this.audioPool == null)
+        {
+            this.Start();
+        }
+
         if (this.audioPool.TryGetValue(name, out resultClip))
         {
             return resultClip;
