@@ -51,9 +51,8 @@ public class ButtonHome : MonoBehaviour
                     _state = State.In;
                     caution.gameObject.SetActive(true);
                     caution.AnimationState.SetAnimation(0, CAUSION_ANIM_IN, false);
-                    // AnimationTime right after SetAnimation is the start time, usually zero, so
-                    // "still" may begin almost at once.
-                    _inAnimationTime = caution.AnimationState.GetCurrent(0).AnimationTime;
+                    // Wait for the full duration of the "in" animation before switching to "still".
+                    _inAnimationTime = caution.AnimationState.GetCurrent(0).Animation.Duration;
                 }
                 break;
             case State.In :
