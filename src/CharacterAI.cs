@@ -27,13 +27,17 @@ public class CharacterAI : MonoBehaviour
     }
 
     /// <summary>
-    /// Queues a walk to a random nearby cutscene point and then one of its cutscenes. Throws when
-    /// no point is in range or the point has no cutscenes, since Random.Range then returns 0 on an
-    /// empty list.
+    /// Queues a walk to a random nearby cutscene point and then one of its cutscenes. Does nothing
+    /// when no point is in range. Throws when the point has no cutscenes, since Random.Range then
+    /// returns 0 on an empty list.
     /// </summary>
     void Think()
     {
         var points = GetNearbyPoints();
+        if (points.Count == 0)
+        {
+            return;
+        }
         var point = points[Random.Range(0, points.Count)];
 
         var cutscenePoint = point.GetComponent<CutscenePoint>();
