@@ -130,7 +130,7 @@ public class Commander {
                 } else {
                     _waitingTimes[cmd] = remainTime;
                 }
-            } else {
+            } else if (!_delayStartCmds.Contains(cmd)) {
                 cmd.Update(deltaTime);
                 if (cmd.isDone) {
                     cmdsToDelete.Add(i);
