@@ -12,7 +12,7 @@ public class CommingSoon : PopupPanel
     /// <summary>
     /// Back key closes the panel only when the base class allows escaping.
     /// </summary>
-    public virtual bool CanEscape()
+    public override bool CanEscape()
     {
         if (base.CanEscape())
         {
