@@ -242,13 +242,16 @@ public class DiamondShopBox : PopupPanel
             for (int i = 0; i < giftList.Count; i++)
             {
                 DiamondShopItem shopItem = null;
-                // Only one gift tile exists; shopItem stays null for any index above 0, so this
-                // loop relies on giftList holding at most one entry.
+                // Only one gift tile exists; shopItem stays null for any index above 0, so only
+                // the first gift is laid out on it.
                 if (i == 0)
                 {
                     shopItem = giftIetm;
                 }
-                shopItem.UpdateDiamondPayItem(this, CurrentGiftItems[i], _info.paySourceVia);
+                if (shopItem != null)
+                {
+                    shopItem.UpdateDiamondPayItem(this, CurrentGiftItems[i], _info.paySourceVia);
+                }
             }
         }
 
