@@ -19,6 +19,8 @@ public class EffectController : MonoBehaviour
 
     private string[] commonCurves;
 
+    private Font scoreFont;
+
 
     public static EffectController Current
     {
@@ -91,7 +93,11 @@ public class EffectController : MonoBehaviour
         // this lookup.
         TextMesh scoreText = item.transform.Find("Score + .../Score").GetComponent<TextMesh>();
         scoreText.text = score.ToString();
-        scoreText.font = Font.CreateDynamicFontFromOSFont("Arial", 25);
+        if (scoreFont == null)
+        {
+            scoreFont = Font.CreateDynamicFontFromOSFont("Arial", 25);
+        }
+        scoreText.font = scoreFont;
         scoreText.fontSize = 25;
         scoreText.anchor = TextAnchor.MiddleCenter;
 
@@ -661,11 +667,11 @@ public class EffectController : MonoBehaviour
         {
             Vector3 effectPos = view.transform.localPosition;
             effectPos.z = 0;
-            // The call with a scale also passes 0 for the delay; that overload's next parameter is
-            // the duration, so this scale lands in the duration slot.
+            // The call with a scale also passes 0 for the delay and the default duration of 1
+            // before the scale.
             if (scale >= 0)
             {
-                this.ShowEffectAndDestroy(effectPath, effectPos, 0, scale);
+                this.ShowEffectAndDestroy(effectPath, effectPos, 0, 1, scale);
             }
             else
             {
