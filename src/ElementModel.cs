@@ -394,6 +394,8 @@ public class ElementModel : ItemModel
         _isBlockStripedBomb = false;
         _isPassElim = false;
         _isReverse = false;
+        _isInvincible = false;
+        _isTrigger = false;
         InitProperties();
     }
 
