@@ -140,15 +140,16 @@ public class ElimColorCmd : BaseCommand {
         if (_targetColor == ElementColor.None) {
             LevelModel level = LevelController.Current.level;
             List<TargetModel> targets = level.targets;
+            List<ElementColor> exceptColors = new List<ElementColor>(_exceptColors);
             for (int i = 0; i < targets.Count; i++) {
                 if (targets[i].type == ItemType.Element && targets[i].color != ElementColor.None) {
                     // Level target colors are excluded so the bomb prefers a color that doesn't
                     // use up goal pieces. If only excluded colors remain, it falls back to any
                     // major color.
-                    _exceptColors.Add(targets[i].color);
+                    exceptColors.Add(targets[i].color);
                 }
             }
-            _targetColor = Engine.Instance.GetMajorColor(_exceptColors);
+            _targetColor = Engine.Instance.GetMajorColor(exceptColors);
             if (_targetColor != ElementColor.None) {
                 // The chosen color joins the static exclusion list so simultaneous bombs pick
                 // different colors. OnTrailDone removes it again.
@@ -554,7 +555,9 @@ public class ElimColorCmd : BaseCommand {
         // Locks are released before eliminating, since locked elements can't be eliminated.
         for (int i = 0, iMax = _targetElems.Count; i < iMax; i++) {
             ElementModel targetElem = _targetElems[i];
-            targetElem.elimLocker = null;
+            if (targetElem.elimLocker == _effectElem) {
+                targetElem.elimLocker = null;
+            }
         }
 
         // A plain partner clears every locked target at once. A complex partner clears one at a
