@@ -98,6 +98,7 @@ public class ElimFireWorkCmd : ElimElementCmd {
 	}
 
     private void GenerateMissiles () {
+        _cell = _gridModel.GetCellAt(_element.row, _element.col);
         CellModel[] eligibleTargets = Engine.Instance.GetActiveCells(_gridModel, VerifyFireWorkTargetFilter);
 
         // if no valid element in the grid, then return
