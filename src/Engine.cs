@@ -72,7 +72,7 @@ public class Engine : MonoBehaviour
 
 	/// <summary>
 	/// Colours with a positive weight, from the same sources as GetDefaultColorWeights. In the
-	/// table case the index is used as the colour as is, without the offset of 1 used above.
+	/// table case the index is offset by 1 to give the colour, as above.
 	/// </summary>
 	public static List<int> GetAllUsedColorTypes()
 	{
@@ -110,7 +110,7 @@ public class Engine : MonoBehaviour
 			{
 				if (colorWeights[i] > 0)
 				{
-					colorTypes.Add(i);
+					colorTypes.Add(i + 1);
 				}
 			}
 		}
@@ -2471,6 +2471,10 @@ public class Engine : MonoBehaviour
 		if (!_roundInfo.isFlyMobActioned)
 		{
 			_roundInfo.isFlyMobActioned = true;
+			if (FlyMobsAction())
+			{
+				return true;
+			}
 		}
 
 		// Cotton candy does not spread in a round where any cotton candy was eliminated.
