@@ -109,7 +109,10 @@ public class FloatingEmoji : MonoBehaviour
 
             case State.Showing:
                 _showTime -= Time.deltaTime;
-                transform.position = _followedTrans.position + _offset;
+                if (_followedTrans != null)
+                {
+                    transform.position = _followedTrans.position + _offset;
+                }
                 if (_showTime <= 0)
                 {
                     Hide();
@@ -121,7 +124,10 @@ public class FloatingEmoji : MonoBehaviour
                 break;
 
         }
-        transform.position = _followedTrans.position + _offset;
+        if (_followedTrans != null)
+        {
+            transform.position = _followedTrans.position + _offset;
+        }
     }
 
     public void Hide()
