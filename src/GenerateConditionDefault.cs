@@ -163,6 +163,8 @@ public class GenerateConditionDefault : IGenerateCondition
             return null;
 
         var randomIdx = GetRandomElementModelByWeights(_validElementsWeight);
+        if (randomIdx < 0)
+            return null;
 
         if(_multiDropMode != null)
             _multiDropMode.RegisterElementPrototype(this, _validElements[randomIdx]);
@@ -230,9 +232,10 @@ public class GenerateConditionDefault : IGenerateCondition
             var key = enumerator.Current.Key;
             if (TargetMatch(key, target))
             {
-                // Add throws if the key already exists, for example when two targets match the
-                // same prototype.
-                _activeReductionRate.Add(enumerator.Current.Key, enumerator.Current.Value);
+                // A rate already active for the key, for example when two targets match the
+                // same prototype, is kept.
+                if (!_activeReductionRate.ContainsKey(enumerator.Current.Key))
+                    _activeReductionRate.Add(enumerator.Current.Key, enumerator.Current.Value);
             }
         }
     }
