@@ -174,6 +174,10 @@ public class GeneratorModel
 		
 		ElementType type=elementModels[index].type;
 		int[] weightList=elementModels[index].colorWeights;
+		if(weightList==null)
+		{
+			return null;
+		}
 		int count=weightList.Length;
 		// Works on a copy so CanGenerateMusic and the colour pick never change the configured
 		// weights.
