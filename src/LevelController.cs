@@ -1578,7 +1578,7 @@ public class LevelController : MonoBehaviour {
         {
             return;
         }
-        if (LevelBottomBar.Current.UsingProps(cell))
+        if (LevelBottomBar.Current != null && LevelBottomBar.Current.UsingProps(cell))
         {
             return;
         }
