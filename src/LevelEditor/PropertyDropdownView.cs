@@ -77,7 +77,7 @@ namespace LevelEditor {
         /// maxValue is below minValue.
         /// </summary>
         public void SetView(string name, int minValue, int maxValue, int index, Dropdown.DropdownEvent onValueChanged = null) {
-            List<Dropdown.OptionData> options = new List<Dropdown.OptionData>(maxValue - minValue + 1);
+            List<Dropdown.OptionData> options = new List<Dropdown.OptionData>(Mathf.Max(0, maxValue - minValue + 1));
             for (int i = minValue; i <= maxValue; i++) {
                 options.Add(new Dropdown.OptionData(i.ToString()));
             }
