@@ -158,7 +158,7 @@ public class LevelStart : PopupPanel, UICacheInfo {
         } else {
             bonusLevelTitle.gameObject.SetActive(false);
             levelTitle.gameObject.SetActive(true);
-            levelTitle._arg = (GameManager.Instance.User.CurrMaxLevel + 1).ToString();
+            levelTitle._arg = _levelid.ToString();
             levelTitle.Refresh();
         }
     }
