@@ -145,7 +145,7 @@ public class MailData {
 		receiveTime = curJson.GetInt("receiveTime",0);
 	}
 	/// <summary>
-	/// A null urlList would throw in the loop below, so every saved mail needs one.
+	/// A null urlList is saved as an empty list.
 	/// </summary>
 	public MTJSONObject SerializeToJson()
 	{
@@ -163,7 +163,7 @@ public class MailData {
 		dict.Set("sendTime",SendTime);
 		dict.Set("avatarId",AvatarId);
 		MTJSONObject list = MTJSONObject.CreateList();
-		foreach(var iter in urlList)
+		foreach(var iter in urlList ?? new string[0])
 		{
 			list.Add(iter);
 		}
