@@ -93,7 +93,7 @@ public class MapEnviromentObject : MapObject
         if(this.gameObject != null)
         {
             var curSkin = GetCurrentSkin();
-            bool currentActive = curSkin.activeSelf;
+            bool currentActive = curSkin != null && curSkin.activeSelf;
             var mEnvSpineList = this.gameObject.GetComponentsInChildren<SpineAnimOneByOne>();
             SpineOneByOneCount = mEnvSpineList.Length;
 
@@ -180,6 +180,7 @@ public class MapEnviromentObject : MapObject
         {
             EditorPressProgress.Current.Hide();
             this.isHold = false;
+            this.isShow = false;
         }
         else if (alpha < 1f && this.isHold && this.isShow)
         {
@@ -190,7 +191,8 @@ public class MapEnviromentObject : MapObject
             EditorPressProgress.Current.Hide();
             this.isShow = false;
             EventManager.ExecuteEvent<string>(SkinCustomizePanel.UpdateEditerSkinEvent, this.MapObjectItem.skinId);
-            HopEnvController.Current.Status = HopEnvStatus.Editer;
+            if (HopEnvController.Current != null)
+                HopEnvController.Current.Status = HopEnvStatus.Editer;
         }
     }
 
