@@ -633,7 +633,7 @@ public class MapManager : MonoBehaviour
 
         Ray ray = Camera.main.ScreenPointToRay(pos);
         RaycastHit hit;
-        if (!Physics.Raycast(ray, out hit, 500, LayerMask.NameToLayer("EnvCollider")))
+        if (!Physics.Raycast(ray, out hit, 500, LayerMask.GetMask("EnvCollider")))
         {
             return;
         }
@@ -657,7 +657,7 @@ public class MapManager : MonoBehaviour
         RaycastHit hit;
         // Casts down from height 50 over 100 units, so only ground between y 50 and y -50 is
         // found.
-        if (Physics.Raycast(new Vector3(source.x, 50, source.z), -Vector3.up, out hit, 100, LayerMask.NameToLayer("EnvCollider")))
+        if (Physics.Raycast(new Vector3(source.x, 50, source.z), -Vector3.up, out hit, 100, LayerMask.GetMask("EnvCollider")))
         {
             return hit.point;
         }

@@ -11,5 +11,17 @@ namespace UnityEngine
         {
             return Array.IndexOf(_builtInLayers, layerName);
         }
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string layerName in layerNames)
+            {
+                int layer = NameToLayer(layerName);
+                if (layer >= 0)
+                    mask |= 1 << layer;
+            }
+            return mask;
+        }
     }
 }
