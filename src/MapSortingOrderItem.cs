@@ -61,6 +61,7 @@ public class MapSortingOrderItem : MonoBehaviour
         {
             // With nothing under the object the order falls back to 0, plus orderOffset.
             _currentOrder = 0;
+            _currentOrderTag = null;
         }
 
         return _currentOrder + this.orderOffset;        
