@@ -22,6 +22,7 @@ public class MapUIBase : MonoBehaviour
     {
         // Cancels a pending hide so its status change and cutscene do not run.
         MTActionManager.StopAction(_hideAction);
+        _hideAction = null;
     }
 
     public virtual void Hide(HopEnvStatus status, string cutscene, CutsceneStartType type)
