@@ -9,6 +9,7 @@ public class PopupPanelManager : MonoBehaviour,
     private PopupPanelAnimInfo _currLoadInfo;
     private UIBoxOverlayInfo _UIBoxOverlayInfo;
     private List<PopupPanelAnimInfo> _popupPanelLoadInfoes = new List<PopupPanelAnimInfo>();
+    private List<Action> _popupPanelLoadDones = new List<Action>();
     private PopupPanelAutoShowHelper _autoShowHelper;
 
     /// <summary>
@@ -103,6 +104,7 @@ public class PopupPanelManager : MonoBehaviour,
     public void Reset() {
         _currLoadInfo = null;
         _popupPanelLoadInfoes.Clear();
+        _popupPanelLoadDones.Clear();
 
         UpdateView();
     }
@@ -122,9 +124,10 @@ public class PopupPanelManager : MonoBehaviour,
 
         if (popup == null) {
             _popupPanelLoadInfoes.Add(info);
+            _popupPanelLoadDones.Add(onLoadDone);
             // onLoadDone runs after the panel is instantiated and shown, which may be frames later
             // than this call.
-            CheckLoadBox(onLoadDone);
+            CheckLoadBox();
         } else {
             popup.ShowPopupPanel(info);
             if (onLoadDone != null) {
@@ -143,7 +146,7 @@ public class PopupPanelManager : MonoBehaviour,
     /// Starts loading the head of the queue unless a load is already in flight. Null entries at the
     /// head are dropped so they cannot block the queue.
     /// </summary>
-    private void CheckLoadBox(Action onLoadDone = null) {
+    private void CheckLoadBox() {
         if (_currLoadInfo != null) {
             return;
         }
@@ -158,11 +161,11 @@ public class PopupPanelManager : MonoBehaviour,
             _currLoadInfo = _popupPanelLoadInfoes[0];
             if (_currLoadInfo == null) {
                 _popupPanelLoadInfoes.RemoveAt(0);
+                _popupPanelLoadDones.RemoveAt(0);
             } else {
-                // onLoadDone belongs to the request that triggered this call; when a load is
-                // already running the early return drops it, so callbacks of requests queued
-                // behind a running load are never called.
-                StartCoroutine(AsyncLoadBox(onLoadDone));
+                // Each queued request keeps its own callback at the same index, so callbacks of
+                // requests queued behind a running load are still called.
+                StartCoroutine(AsyncLoadBox(_popupPanelLoadDones[0]));
                 break;
             }
         }
@@ -207,11 +210,10 @@ public class PopupPanelManager : MonoBehaviour,
             // The head of the list is always the request just shown, since CheckLoadBox only ever
             // loads element 0.
             _popupPanelLoadInfoes.RemoveAt(0);
+            _popupPanelLoadDones.RemoveAt(0);
         }
 
-        // Passes null so the caller's onLoadDone fires once, for its own box only, and not again
-        // for boxes queued after it.
-        CheckLoadBox(null);
+        CheckLoadBox();
     }
 
     private static Action qq = null;
