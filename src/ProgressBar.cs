@@ -9,7 +9,7 @@ public class ProgressBar : MonoBehaviour {
     [SerializeField] private Text progressText;
     public float minValue = 0;
     public float maxValue = 1;
-    public ProgressType progressType = ProgressType.PER_DELTA;
+    public ProgressType progressType = ProgressType.Speed;
     public Action finishedCallback = null;
 
     private float currValue = 0f;
@@ -50,8 +50,8 @@ public class ProgressBar : MonoBehaviour {
     void Update() {
         // Only moves upward; a lower tween target leaves the bar where it is.
         if(CurrValue < progressRate) {
-            // PER_STEP adds 0.05 per frame, so 0 to 1 takes 20 frames.
-            var delta = (progressType == ProgressType.PER_DELTA) ? (progressSpeed * Time.deltaTime) : progressStep;
+            // Step adds 0.05 per frame, so 0 to 1 takes 20 frames.
+            var delta = (progressType == ProgressType.Speed) ? (progressSpeed * Time.deltaTime) : progressStep;
             CurrValue = Mathf.Min(CurrValue + delta, progressRate);
         }
     }

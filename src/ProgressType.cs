@@ -7,6 +7,5 @@ using System;
 public enum ProgressType
 {
     Speed,
-    PER_DELTA = Speed,
     Step
 }
