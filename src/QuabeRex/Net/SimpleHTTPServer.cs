@@ -3,6 +3,7 @@ using System.Net;
 using System.Text;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 
 namespace QuabeRex.Net
 {
@@ -111,66 +112,79 @@ namespace QuabeRex.Net
 
 		private void OnHttpRequest(IAsyncResult result)
 		{
-			if (_httpListener == null) {
+			HttpListener listener = _httpListener;
+			if (listener == null) {
 				return;
 			}
 
-			HttpListenerContext context = _httpListener.EndGetContext(result);
-			HttpListenerRequest request = context.Request;
-			HttpListenerResponse response = context.Response;
-			Stream inStream = request.InputStream;
-			Stream outStream = response.OutputStream;
+			HttpListenerContext context = null;
+			try {
+				context = listener.EndGetContext(result);
+				HttpListenerRequest request = context.Request;
+				HttpListenerResponse response = context.Response;
+				Stream inStream = request.InputStream;
+				Stream outStream = response.OutputStream;
 
-			string absPath =  request.Url.AbsolutePath;
-			absPath = Uri.UnescapeDataString(absPath);
-			absPath = Path.Combine(_docRoot, absPath.Substring(1));
+				string absPath =  request.Url.AbsolutePath;
+				absPath = Uri.UnescapeDataString(absPath);
+				absPath = Path.Combine(_docRoot, absPath.Substring(1));
 
-			string language = null;
-			if (request.UserLanguages != null && request.UserLanguages.Length > 0) {
-				language = request.UserLanguages [0];
-			}
-			if (!String.IsNullOrEmpty(language)) {
-				int index = language.IndexOf ('-');
-				if (index != -1) {
-					language = language.Substring (0, index);
+				string language = null;
+				if (request.UserLanguages != null && request.UserLanguages.Length > 0) {
+					language = request.UserLanguages [0];
 				}
-			} else {
-				language = "zh";
-			}
-
-			bool insideRoot = IsInsideDocRoot(absPath);
-			if(insideRoot && Directory.Exists(absPath)) {
-				if(request.HttpMethod == "POST" && request.ContentType.StartsWith("multipart/form-data; boundary=", StringComparison.Ordinal)) {
-					string boundary = request.ContentType.Substring("multipart/form-data; boundary=".Length); 
-					HandleMultipartFormData(inStream, boundary, request.ContentEncoding, absPath);
+				if (!String.IsNullOrEmpty(language)) {
+					int index = language.IndexOf ('-');
+					if (index != -1) {
+						language = language.Substring (0, index);
+					}
+				} else {
+					language = "zh";
 				}
 
-				response.StatusCode = 200;
-				response.ContentType = _mime[".html"];
-				ListDirectory (absPath, outStream, language);
-			} else if (insideRoot && File.Exists(absPath)) {
-				response.StatusCode = 200;
+				bool insideRoot = IsInsideDocRoot(absPath);
+				if(insideRoot && Directory.Exists(absPath)) {
+					if(request.HttpMethod == "POST" && request.ContentType != null && request.ContentType.StartsWith("multipart/form-data; boundary=", StringComparison.Ordinal)) {
+						string boundary = request.ContentType.Substring("multipart/form-data; boundary=".Length); 
+						HandleMultipartFormData(inStream, boundary, request.ContentEncoding, absPath);
+					}
 
-				string ext = Path.GetExtension(absPath);
-				string mimeType = null;
-				if(String.IsNullOrEmpty(ext) || !_mime.TryGetValue(ext.ToLower(), out mimeType)) {
-					mimeType = _mime[".bin"];
+					response.StatusCode = 200;
+					response.ContentType = _mime[".html"];
+					ListDirectory (absPath, outStream, language);
+				} else if (insideRoot && File.Exists(absPath)) {
+					response.StatusCode = 200;
+
+					string ext = Path.GetExtension(absPath);
+					string mimeType = null;
+					if(String.IsNullOrEmpty(ext) || !_mime.TryGetValue(ext.ToLower(), out mimeType)) {
+						mimeType = _mime[".bin"];
+					}
+
+					response.ContentType = (mimeType);
+					response.ContentLength64 = new FileInfo(absPath).Length;
+					WriteFile (absPath, outStream);
+				} else {
+					int code = 404;
+					string text = code + " " + _status[code];
+					response.StatusCode = code;
+					response.ContentType = _mime[".txt"];
+					StreamWriter writer = new StreamWriter (outStream);
+					writer.Write (text);
+					writer.Close();
 				}
-
-				response.ContentType = (mimeType);
-				response.ContentLength64 = new FileInfo(absPath).Length;
-				WriteFile (absPath, outStream);
-			} else {
-				int code = 404;
-				string text = code + " " + _status[code];
-				response.StatusCode = code;
-				response.ContentType = _mime[".txt"];
-				StreamWriter writer = new StreamWriter (outStream);
-				writer.Write (text);
-				writer.Close();
+			} catch (Exception) {
+				if (context != null) {
+					try { context.Response.Abort(); } catch (Exception) { }
+				}
 			}
 
-			_httpListener.BeginGetContext(this.OnHttpRequest, result.AsyncState);
+			try {
+				if (listener.IsListening) {
+					listener.BeginGetContext(this.OnHttpRequest, result.AsyncState);
+				}
+			} catch (Exception) {
+			}
 		}
 
 		private bool IsInsideDocRoot(string path)
@@ -334,6 +348,12 @@ namespace QuabeRex.Net
 									Buffer.BlockCopy(buffer, byteIndex, buffer, 0, bufferLen); 
 									byteIndex = 0;
 								} else {
+									if(tmpBufferIdx > 1) {
+										writer.WriteByte((byte)'\r');
+									}
+									if(tmpBufferIdx > 0) {
+										writer.WriteByte((byte)'\n');
+									}
 									writer.Write(buffer, 0, buffer.Length);
 									byteIndex = bufferLen = tmpBufferIdx = 0;
 									ignoreOnce = true;
@@ -472,9 +492,9 @@ namespace QuabeRex.Net
 					sbBody.Append("<li>");
 				}
 				sbBody.Append("<a href=\"");
-				sbBody.Append(dirName);
+				sbBody.Append(SecurityElement.Escape(dirName));
 				sbBody.Append("/\">");
-				sbBody.Append(dirName);
+				sbBody.Append(SecurityElement.Escape(dirName));
 				sbBody.Append("/</a>");
 				sbBody.Append("<span>");
 				sbBody.Append(Directory.GetLastWriteTime(dirs1[i]).ToString("yyyy-MM-dd HH:mm:ss"));
@@ -492,9 +512,9 @@ namespace QuabeRex.Net
 					sbBody.Append("<li>");
 				}
 				sbBody.Append( "<a href=\"" );
-				sbBody.Append( fi.Name );
+				sbBody.Append( SecurityElement.Escape(fi.Name) );
 				sbBody.Append( "\">" );
-				sbBody.Append( fi.Name );
+				sbBody.Append( SecurityElement.Escape(fi.Name) );
 				sbBody.Append( "</a>" );
 				sbBody.Append( "<span>" );
 				sbBody.Append(GetBytesReadable (fi.Length)); // File Size
