@@ -18,6 +18,7 @@ namespace QuabeRex
         State _state = State.Stopped;
 
         float _startTime;
+        float _pauseTime;
         Subtitle[] _subs;
         int _cur;
 
@@ -34,13 +35,18 @@ namespace QuabeRex
 
         public void Pause()
         {
+            if (_state == State.Playing)
+                _pauseTime = Time.time;
             _state = State.Paused;
         }
 
         public void UnPause()
         {
             if (_state == State.Paused)
+            {
+                _startTime += Time.time - _pauseTime;
                 _state = State.Playing;
+            }
         }
 
         public void Stop()
