@@ -197,7 +197,9 @@ public class RoomCompeleteBox : PopupPanel, UICacheInfo
 
 	public IEnumerator TakeScreenShot()
 	{
-		Camera.main.targetTexture = new RenderTexture(Screen.width, Screen.height, 0);
+		Camera cam = Camera.main;
+		RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 0);
+		cam.targetTexture = rt;
 		yield return new WaitForEndOfFrame();//We should only read the screen after all rendering is complete
 
 		int width=Screen.width;
@@ -206,8 +208,14 @@ public class RoomCompeleteBox : PopupPanel, UICacheInfo
 		// Create a texture the size of the screen, RGB24 format
 		Texture2D tex = new Texture2D( width, height, TextureFormat.RGB24, false);
 		// Read screen contents into the texture
+		RenderTexture prevActive = RenderTexture.active;
+		RenderTexture.active = rt;
 		tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		tex.Apply();
+		RenderTexture.active = prevActive;
+		cam.targetTexture = null;
+		rt.Release();
+		Destroy(rt);
 		// Encode texture into PNG
 		Destroy(tex);
 		_screenshot = tex.EncodeToPNG();

@@ -18,6 +18,12 @@ namespace UnityEngine
             return new RenderTexture(width, height, 0);
         }
 
+        public void Release()
+        {
+            if (active == this)
+                active = null;
+        }
+
         public static void ReleaseTemporary(RenderTexture temp)
         {
             if (active == temp)
