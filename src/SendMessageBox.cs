@@ -119,6 +119,7 @@ public class SendMessageBox : PopupPanel
         }
         // RefreshEndlessGrid runs before SelectAll, so the views bound here also receive the
         // selection state.
+        ResetEndlessGrid();
         RefreshEndlessGrid();
         SelectAll(true);
     }
@@ -142,6 +143,7 @@ public class SendMessageBox : PopupPanel
         }
         itemHolder.sizeDelta = new Vector2(itemHolder.sizeDelta.x, Mathf.CeilToInt(this.messageList.Count * 1.0f / this.layoutColCount) * this .layoutItemHeight);
         RefreshButtonsState();
+        ResetEndlessGrid();
         this.RefreshEndlessGrid();
     }
     public void OnFacebookLoginLogoutChanged(object changeValue)
@@ -259,6 +261,18 @@ public class SendMessageBox : PopupPanel
         // finish refresh
         layoutVisibleMaxItemIndexPre = layoutVisibleMaxItemIndex;
         layoutVisibleMinItemIndexPre = layoutVisibleMinItemIndex;
+    }
+
+    private void ResetEndlessGrid()
+    {
+        foreach (SendMessageItem item in endlessItemsVisible)
+        {
+            item.gameObject.SetActive(false);
+            endlessItemsInvisible.AddLast(item);
+        }
+        endlessItemsVisible.Clear();
+        layoutVisibleMinItemIndexPre = -1;
+        layoutVisibleMaxItemIndexPre = -1;
     }
 
     /// <summary>
