@@ -63,6 +63,7 @@ public class SkinCustomizePanel : ContentUIBase<SkinCustomizePanel>
 		if (IsShow) {
 			playAnim = (_hideAction != null);
 			MTActionManager.StopAction(_hideAction);
+			_hideAction = null;
 			RecoverSkin();
 			Tracker.Instance.TrackSkinCustomize(_skinId, _entry, _toggleCount, 
 			                                    _skinStatus.CurrSkin, false,
@@ -274,9 +275,8 @@ public class SkinCustomizePanel : ContentUIBase<SkinCustomizePanel>
 
 		SkinItem skin = _skinItems[_index];
 
-		// This compares CurrSkin with a list position, while the branches below compare it with
-		// skin.index.
-		bool updateNoti = (_skinStatus.CurrSkin != _index);
+		// This compares CurrSkin with skin.index, as the branches below do.
+		bool updateNoti = (_skinStatus.CurrSkin != skin.index);
 		bool initSkin = _skinStatus.IsInitFree();
 
 		if (_skinStatus.IsOwnSkin (skin.index)) {
