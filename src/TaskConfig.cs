@@ -114,12 +114,12 @@ public class TaskConfig {
                     var item = new TaskItem(key);
                     var pree = rawItem.GetString("groupPre");
                     if (pree.Length > 0) {
-                        // A second task with the same groupPre is logged here, and then pre.Add
-                        // throws on the duplicate key.
+                        // A second task with the same groupPre is logged here, and then replaces
+                        // the earlier task as the successor.
                         if (pre.ContainsKey(pree)) {
                             Debug.LogError("[TaskConfig] Init TaskConfig more than one groupPre = " + pree);
                         }
-                        pre.Add(pree, key);
+                        pre[pree] = key;
                         hasPre.Add(key);
                         // A key that has a predecessor cannot be a group head, so any head list
                         // opened under it earlier is dropped.
@@ -130,7 +130,7 @@ public class TaskConfig {
                         // someone's successor. Whether a key becomes a head therefore depends on
                         // enumeration order.
                         if (!hasPre.Contains(pree)) {
-                            _groups.Add(pree, new List<string>());
+                            _groups[pree] = new List<string>();
                         }
                     }
 
