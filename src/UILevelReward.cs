@@ -248,11 +248,13 @@ public class UILevelReward : PopupPanel
         // pieces, the last worth 8.
         int goldNum = coinReward / coinValue;
         lastCoinValue = coinValue + coinReward % coinValue;
-        if (_targetCoinsCount > 0)
+        if (_targetCoinsCount > 0 && goldNum > 0)
         {
             // After doubling, the piece count is divided back so the video does not double the
             // number of flying coins, only their total value.
-            goldNum = (int)(goldNum / (1f + VideoAdsConfig.Current.levelWinCoinsTimes));
+            goldNum = Mathf.Max(1, (int)(goldNum / (1f + VideoAdsConfig.Current.levelWinCoinsTimes)));
+            coinValue = coinReward / goldNum;
+            lastCoinValue = coinReward - coinValue * (goldNum - 1);
         }
         //No gold forward
         if (goldNum == 0)

@@ -57,6 +57,30 @@ public class ContentTests {
         Assert.True(ads.nextResetTimeAdd5 > Timmer.localTimeStamp);
     }
 
+    [Fact]
+    public void WinBox_AdsButton_PlayedAdMultipliesCoins_TopBarHoldsThemAllBackUntilTheyFlyIn() {
+        AdsAndNoticesTests.WithGameServer(new GameServer.GameStore(), () => GamePlayer.Run(WinBoxAdPlayed));
+    }
+
+    // The win box's ad multiplies the level's coins; as they fly to the top bar, its gold holds back every coin still in the air.
+    private static void WinBoxAdPlayed() {
+        AppLovin.TestSetAdReady(true);
+        LevelController controller = PlayLevelTests.EnterLevel(1);
+        AllowAds();
+        TargetModel target = controller.level.targets[0];
+        target.AddNumElim(target.GetRemainNum());
+        PlayLevelTests.PlayHint();
+        UILevelReward reward = Shown<UILevelReward>();
+        UserModel user = GameManager.Instance.User;
+        int cash = user.Cash;
+        int coins = (int)(LevelTopBar.Current.CoinReward * (1f + VideoAdsConfig.Current.levelWinCoinsTimes));
+
+        Tap(reward, "DoubleCoins");
+        Assert.True(GamePlayer.RunUntil(() => user.Cash == cash - LevelTopBar.Current.CoinReward + coins && reward.continueWord.gameObject.activeSelf, 10));
+        EventSystem.Tap(reward.gameObject);
+        Assert.Equal((user.Cash - coins).ToString(), UserInfo.Current.goldPropertyView.text.text);
+    }
+
     // Level 1 played online by a player past the ads' unlock, whose last move doesn't reach the target, brings the +5 box with its ad button.
     private static AddFiveStep RunOutOfMoves() {
         LevelController controller = PlayLevelTests.EnterLevel(1);
