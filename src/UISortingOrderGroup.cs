@@ -28,6 +28,9 @@ public class UISortingOrderGroup : MonoBehaviour
 
         for (int i = 0; i < groups.Length; i++)
         {
+            // Groups that have not started yet compute their order on their first Update.
+            if (groups[i]._selfUISortingOrders == null) continue;
+
             groups[i].UpdateOrder();
         }
     }
