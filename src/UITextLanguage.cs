@@ -151,7 +151,7 @@ public class UITextLanguage : MonoBehaviour
             StringBuilder sb = new StringBuilder();
             // 只考虑`多对的情况，单个`没有处理
             int tagArrLen = tagArray.Length;
-            bool useTag = key[0] == '`';
+            bool useTag = false;
             for (int i = 0; i < tagArrLen; i++)
             {
                 sb.Append(useTag ? GetLangByKey(tagArray[i], _arg) : tagArray[i]);
