@@ -2667,6 +2667,7 @@ public class UserModel
     public void SendGift(List<string> friends, SysteItemType sysType, object subType, SocialTrackSource source, System.Action resultCallBack)
     {
         string selector = FriendActionType.Send.ToString() + GetSystemId(sysType, subType);
+        bool callbackDone = false;
 
         Tracker.Instance.SendGift(sysType, subType, source, SocialAction.Send);
 
@@ -2682,8 +2683,9 @@ public class UserModel
                     model.GiftSended = true;
                 }
             }
-            if (resultCallBack != null)
+            if (resultCallBack != null && !callbackDone)
             {
+                callbackDone = true;
                 resultCallBack();
             }
         });
@@ -2692,8 +2694,9 @@ public class UserModel
         {
             FacebookHelper.Instance.RequestFriends(friends, selector, (bool res) =>
             {
-                if (resultCallBack != null)
+                if (resultCallBack != null && !callbackDone)
                 {
+                    callbackDone = true;
                     resultCallBack();
                 }
             }
