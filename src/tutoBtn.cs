@@ -356,9 +356,13 @@ public class tutoBtn : MonoBehaviour
         MTRepeatForever rep = new MTRepeatForever (seq);
         icon.gameObject.RunAction (rep);
 
-        // dirID 1 leaves whatever rotation was set last; 2, 3 and 4 rotate the arrow -90, 180 and
+        // dirID 1 resets the rotation to zero; 2, 3 and 4 rotate the arrow -90, 180 and
         // 90 degrees.
-        if (dirID == 2)
+        if (dirID == 1)
+        {
+            Arrow.transform.eulerAngles = new Vector3(0, 0, 0);
+        }
+        else if (dirID == 2)
         {
             Arrow.transform.eulerAngles = new Vector3(0, 0, -90);
          }
