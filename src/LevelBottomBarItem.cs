@@ -39,17 +39,17 @@ public class LevelBottomBarItem : MonoBehaviour
         int num = GameManager.Instance.User.GetProp(type);
         if (locked)
         {
-            // A locked prop hides the frame, count, plus, background and icon all at once.
-            lockFrame.SetActive(false);
+            // A locked prop shows its lock frame and background; count, plus and icon are hidden.
+            lockFrame.SetActive(true);
 			numBg.SetActive(false);
             plusIcon.SetActive(false);
-            LockedBG.gameObject.SetActive(false);
+            LockedBG.gameObject.SetActive(true);
             daojuImage.gameObject.SetActive(false);
         }
         else
         {
-            lockFrame.SetActive(true);
-            LockedBG.gameObject.SetActive(true);
+            lockFrame.SetActive(false);
+            LockedBG.gameObject.SetActive(false);
             daojuImage.gameObject.SetActive(true);
             // With no stock a plus icon replaces the count to offer a purchase.
             if (num > 0)
