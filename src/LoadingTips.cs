@@ -337,17 +337,17 @@ public class LoadingTips : MonoBehaviour
     }
 
     /// <summary>
-    /// The animation instance is destroyed after each hide; the Anim getter builds it again from
-    /// the prefab on the next Show.
+    /// The animation instance is destroyed after each hide, before the finish callback; the Anim
+    /// getter builds it again from the prefab on the next Show, also one that the callback starts.
     /// </summary>
     private void HideFinish()
     {
         gameObject.SetActive(false);
         UIManager.Instance.HideUILoadingOverlay();
-        InvokeAnimFinish();
         Destroy(_anim.gameObject);
         _anim = null;
         Resources.UnloadUnusedAssets();
+        InvokeAnimFinish();
     }
 
     public void SetProgress(float value)

@@ -37,6 +37,11 @@ public class LaunchTests {
         GamePlayer.Launch();
         Assert.False(GameManager.Instance.NewInstallUser);
         Assert.Equal(File.ReadAllText(Path.Combine(Application.persistentDataPath, "devId.txt")), GameManager.Instance.User.devId);
+
+        // The loading screen shown again from its hide's callback finishes showing.
+        bool shown = false;
+        LoadingTips.Instance.Show(false, () => LoadingTips.Instance.Hide(() => LoadingTips.Instance.Show(false, () => shown = true)));
+        Assert.True(GamePlayer.RunUntil(() => shown, 10));
     }
 
     [Fact]
