@@ -204,13 +204,12 @@ public class MapCamera : MonoBehaviour {
         // Aspect ratio is taken once in Awake, so later resolution changes are not seen.
         _sceneRate = Screen.width * 1.0f / Screen.height;
         _sceneDiagonalRate = Mathf.Sqrt(_sceneRate * _sceneRate + 1);
-        // The child camera is fetched only when one is already assigned; when none is, camera
-        // stays null and LateUpdate throws.
-        if (camera != null) {
+        // The child camera is fetched when none is assigned.
+        if (camera == null) {
             camera = gameObject.GetComponentInChildren<Camera>();
-            camera.farClipPlane = cameraFar;
-            SetOrthographicSizeToDefault();
         }
+        camera.farClipPlane = cameraFar;
+        SetOrthographicSizeToDefault();
     }
 
     void LateUpdate() {
@@ -352,7 +351,10 @@ public class MapCamera : MonoBehaviour {
     private void UpdateSpeedInfo(Vector3 sPos, float deltaTime)
     {
         FixCamera();
-        // Speed comes from the clamped frame move; a deltaTime of zero would divide by zero.
+        // Speed comes from the clamped frame move; a frame without time keeps the speed it had.
+        if (deltaTime <= 0) {
+            return;
+        }
         _moveSpeed = (camera.transform.localPosition - sPos) / deltaTime;
         _inchAccelerated = -_moveSpeed / inchAcceleratedTime;
     }

@@ -343,6 +343,14 @@ public class HomeMapTests {
         GamePlayer.RunFrames(1);
         Assert.True(camera.localPosition.x > start.x);
         Assert.True(camera.localPosition.y > start.y);
+
+        // A queued move in a frame without game time leaves the camera where it is.
+        Vector3 paused = camera.localPosition;
+        Time.timeScale = 0;
+        HopEnvController.Current.mapCamera.MoveToLocalPosition(Vector3.zero, 1);
+        GamePlayer.RunFrames(1);
+        Time.timeScale = 1;
+        Assert.Equal(paused, camera.localPosition);
     }
 
     private static void Tap(GameObject root, string name) {
