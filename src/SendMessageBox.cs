@@ -33,7 +33,7 @@ public class SendMessageBox : PopupPanel
     public LinkedList<SendMessageItem> endlessItemsInvisible        = new LinkedList<SendMessageItem>();
     public LinkedList<SendMessageItem> endlessItemsVisible          = new LinkedList<SendMessageItem>(); 
     private List<SendMessageItem.Info> messageList= new List<SendMessageItem.Info>();
-    public int testCount = 100;
+    public int testCount = 0;
 
     protected override void Awake()
     {

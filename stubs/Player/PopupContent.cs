@@ -243,7 +243,6 @@ public static class PopupContent {
     // SendMessageBox wires its send, ask, invite and login buttons itself.
     private static void SendAndAskLifeBox(GameObject go) {
         SendMessageBox box = Box<SendMessageBox>(go);
-        box.testCount = 0;
         box.layoutItemWidth = box.layoutItemHeight = 200;
         box.titleSend = Label(go, "TitleSend", "sendLife.title").GetComponent<Text>();
         box.titleAsk = Label(go, "TitleAsk", "askLife.title").GetComponent<Text>();
