@@ -153,20 +153,20 @@ public class MapUISocial : MapUIBase
     public void Update()
     {
         //检查请求中的朋友是否刷新成功
-        if (Input.GetKeyDown(KeyCode.A))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.A))
         {
             GameManager.Instance.User.AddFriendModel("testfriend"+UnityEngine.Random.Range(0,10000000));
         }
-        if (Input.GetKeyDown(KeyCode.C))
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.C))
         {
             GameManager.Instance.User.ClearFriendModels();
         }
 
         RefreshEndlessGrid(false);
 
-        if (Input.GetKeyDown(KeyCode.H)) {
+        if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.H)) {
             Hide(HopEnvStatus.Cutscene, String.Empty, CutsceneStartType.Block);
-        } else if (Input.GetKeyDown(KeyCode.S)) {
+        } else if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.S)) {
             Show();
         }
     }

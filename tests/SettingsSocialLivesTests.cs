@@ -70,6 +70,14 @@ public class SettingsSocialLivesTests {
         Assert.True(RunUntil(() => !ConnectingServerCanvas.instance.IsShowing, 5));
         Assert.False(FacebookHelper.Instance.IsLoggedIn);
         Assert.True(connect.activeSelf);
+
+        // The tab takes no debug keys: A adds no test friend, H leaves it open.
+        int friends = GameManager.Instance.User.sortedFriend.Length;
+        Input.PressKey(KeyCode.A);
+        Input.PressKey(KeyCode.H);
+        GamePlayer.RunFrames(10);
+        Assert.Equal(friends, GameManager.Instance.User.sortedFriend.Length);
+        Assert.Equal(HopEnvStatus.Social, HopEnvController.Current.Status);
     }
 
     [Fact]
