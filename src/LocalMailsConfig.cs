@@ -2,11 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using QuabeRex.Utils;
 
-public enum LocalMailsEnumsFileEnum 
-{
-    localMails,
-}
-
 /// <summary>
 /// Holds the localMails config, keyed by mail id.
 /// </summary>
